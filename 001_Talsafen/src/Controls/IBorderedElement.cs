@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+
+namespace Talsafen.Controls
+{
+	/// <summary>
+	/// Shared border settings for custom bordered controls.
+	/// </summary>
+	internal interface IBorderedElement
+	{
+		float CornerRadius {get;set;}
+		float BorderWidth {get;set;}
+		Thickness Padding { get; set; }
+	}
+}

@@ -1,0 +1,50 @@
+using Talsafen.Services;
+using Talsafen.Views;
+using Xamarin.Forms;
+
+namespace Talsafen.Extensions
+{
+    public static class IOffersViewExtensions
+    {
+        /// <summary>
+        /// Only scrolling further down than the furthest point reached so far marks more offers as
+        /// shown. ShownN is the index of the first child not yet marked.
+        /// </summary>
+        public static void Offers_Scrolled(this IOffersView me, object sender, ScrolledEventArgs e)
+        {
+            if (me.ShownY >= e.ScrollY)
+                return;
+
+            int n = me.ShownN;
+            while (n< me.FlexView.Children.Count)
+            {
+                View vw = me.FlexView.Children[n];
+                // A child counts as shown once its top is above the scroll position, adjusted by
+                // ScrollY_Offset.
+                if (e.ScrollY - me.ScrollY_Offset < vw.Bounds.Y)
+                    break;
+                var iOf = vw.BindingContext as IOffer;
+                iOf.TrackingStatus |= OffersService.TrackingFlag.Shown;
+
+                // Also marks the next child, for two-column rows. The loop can then step two
+                // indices per pass.
+                if (n++ < me.FlexView.Children.Count - 1)
+                {
+
+                    vw = me.FlexView.Children[n++];
+                    iOf = vw.BindingContext as IOffer;
+                    iOf.TrackingStatus |= OffersService.TrackingFlag.Shown;
+                }
+            }
+
+            if (me.ShownN < n)
+            {
+                me.ShownN = n;
+                // A short delay lets several scroll events share one tracking upload.
+                me.OffersService.ScheduleTrackOffersOnBackGround(2000);
+            }
+
+            me.ShownY = e.ScrollY;
+        }
+    }
+}

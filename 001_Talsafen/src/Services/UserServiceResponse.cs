@@ -1,0 +1,33 @@
+using Talsafen.Api;
+using P42.Utils;
+using System.Security.Cryptography;
+using System.Web;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+
+namespace Talsafen.Services
+{
+    /// <summary>
+    /// Carries the outcome of a user-account operation; Field and ErrorMessage stay null unless
+    /// supplied, so callers must null-check them.
+    /// </summary>
+    public class UserServiceResponse
+    {
+        public UserServiceResponse()
+        {
+        }
+
+
+        public UserServiceResponse(UserServiceUIResponse resp, string field = null, string errorMessage = null)
+        {
+            ErrorMessage = errorMessage;
+            Response = resp;
+            Field = field;
+        }
+
+        public string ErrorMessage { get; set; }
+        public UserServiceUIResponse Response { get; set; }
+        public string Field { get; set; }
+    }
+
+}

@@ -1,0 +1,54 @@
+using Talsafen.Models;
+namespace Talsafen.Validation
+{
+    /// <summary>
+    /// Validates an EnrollmentField wrapper rather than a raw value, so requiredness follows the
+    /// field's own flags.
+    /// </summary>
+    public class RequiredFieldAttribute : System.ComponentModel.DataAnnotations.ValidationAttribute
+    {
+        public override string FormatErrorMessage(string name)
+        {
+            // An explicit message wins over the built-in one.
+            if (!string.IsNullOrWhiteSpace(ErrorMessage))
+                return ErrorMessage;
+
+            return "The " + name + " field is required.";
+
+        }
+
+        public override bool IsValid(object value)
+        {
+            // Anything other than an EnrollmentField fails, including null.
+            if (!(value is EnrollmentField field))
+                return false;
+            //skip requiredness if not required or not visible
+            if (!field.IsRequired || field.IsHidden)
+                return true;
+            // Null and whitespace-only strings count as missing; non-string values only need to be
+            // non-null.
+            if (field.GetValue() == null)
+                return false;
+            if (field.GetValue() is string value2 && string.IsNullOrWhiteSpace(value2))
+                return false;
+
+            return true;
+        }
+
+        protected override System.ComponentModel.DataAnnotations.ValidationResult IsValid(object value, System.ComponentModel.DataAnnotations.ValidationContext validationContext)
+        {
+            // Mirrors the single-argument overload but attaches the member name so the error maps
+            // to its field.
+            if (!(value is EnrollmentField field))
+                return new System.ComponentModel.DataAnnotations.ValidationResult("Invalid property type", new string[] { validationContext.MemberName });
+            //skip requiredness if not required or not visible
+            if (!field.IsRequired || field.IsHidden)
+                return System.ComponentModel.DataAnnotations.ValidationResult.Success;
+            if (field.GetValue() == null)
+                return new System.ComponentModel.DataAnnotations.ValidationResult(FormatErrorMessage(validationContext.MemberName), new string[] { validationContext.MemberName });
+            if (field.GetValue() is string && string.IsNullOrWhiteSpace((string)field.GetValue()))
+                return new System.ComponentModel.DataAnnotations.ValidationResult(FormatErrorMessage(validationContext.MemberName), new string[] { validationContext.MemberName });
+            return System.ComponentModel.DataAnnotations.ValidationResult.Success;
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using Xamarin.Forms;
+
+namespace Talsafen.Views
+{
+    public partial class HomePage : ContentPage
+    {
+        public HomePage()
+        {
+            // Loads the XAML; without it, no HomeView content and no autowired view model.
+            InitializeComponent();
+        }
+    }
+}

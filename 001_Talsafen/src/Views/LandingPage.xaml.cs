@@ -1,0 +1,15 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Talsafen.Views
+{
+    [XamlFilePath("Views/LandingPage.xaml")]
+    public partial class LandingPage : ContentPage
+    {
+        public LandingPage()
+        {
+            // Builds the XAML layout; without this call the page shows nothing.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,68 @@
+using Talsafen.Events;
+using Talsafen.ViewModels;
+
+using System.Linq;
+
+using Xamarin.Forms;
+
+using Prism;
+using Prism.Common;
+using Prism.Ioc;
+using Prism.Events;
+using Talsafen.Controls;
+
+namespace Talsafen.Views
+{
+    /// <summary>
+    /// Displays the personal profile.
+    /// </summary>
+    public partial class ProfileView : ContentView
+    {
+        private IEventAggregator _eventAggregator = null;
+        private CustomFieldEvent _event = null;
+
+        public ProfileView()
+        {
+            InitializeComponent();
+            // Subscribe to the CustomFieldEvent
+            _eventAggregator = PrismApplicationBase.Current.Container.Resolve<IEventAggregator>();
+            _event = _eventAggregator.GetEvent<CustomFieldEvent>();
+            _event.Subscribe(CreateCustomFields);
+        }
+
+        /// <summary>
+        /// The subscription is held by the event aggregator, so this only runs once that reference
+        /// no longer keeps the view alive.
+        /// </summary>
+        ~ProfileView()
+        {
+            _event.Unsubscribe(CreateCustomFields);
+        }
+
+        /// <summary>
+        /// Adds one entry per visible custom field just above the row holding the Submit button, so
+        /// the fields appear after the opt-ins; each event raised inserts another set.
+        /// </summary>
+        private void CreateCustomFields(UserInfoViewModel vm)
+        {
+            var visibleEnrollmentFields = vm.CustomEnrollmentFields.Where( ef => ef.IsVisible);
+            for(int i = 0; i < visibleEnrollmentFields.Count(); i++)
+            {
+                var floatingEntry = new FloatingPlaceholderEntry();
+                // Binds by index into the full CustomEnrollmentFields list, so index i matches the
+                // i-th visible field only while no hidden field comes before it.
+                floatingEntry.SetBinding(FloatingPlaceholderEntry.TextProperty, $"{nameof(vm.CustomEnrollmentFields)} [{i}].Value");
+                floatingEntry.SetBinding(FloatingPlaceholderEntry.PlaceholderProperty, $"{nameof(vm.CustomEnrollmentFields)} [{i}].Label");
+                floatingEntry.SetBinding(FloatingPlaceholderEntry.IsVisibleProperty, $"{nameof(vm.CustomEnrollmentFields)} [{i}].IsVisible");
+                floatingEntry.SetBinding(FloatingPlaceholderEntry.EnrollmentFieldProperty, $"{nameof(vm.CustomEnrollmentFields)} [{i}]");
+                // SubmitButton.Parent is the horizontal button row, a direct child of StackLayout,
+                // so its index is the insertion point.
+                StackLayout.Children.Insert(StackLayout.Children.IndexOf((View)SubmitButton.Parent), floatingEntry);
+            }
+
+            // the email address entry submits the form
+            UserInfoFields.EmailAddressEntry.ReturnType = ReturnType.Done;
+            UserInfoFields.EmailAddressEntry.SetBinding(FloatingPlaceholderEntry.ReturnCommandProperty, "SubmitCommand");
+        }
+    }
+}
