@@ -38,7 +38,7 @@ namespace Talsafen.Helpers
             }
 
             // Even 0-based indexes are UPC positions 1,3,5..., weighted by 3. Example
-            // "03600029145": 3*14+44=86, 86%10=6, check 4.
+            // "03600029145": 3*14+16=58, 58%10=8, check 2.
             int sum = (evenStrNum.Sum() * 3 + oddStrNum.Sum()) % 10;
 
             // The outer modulo turns a remainder of 0 into check digit 0 rather than 10.

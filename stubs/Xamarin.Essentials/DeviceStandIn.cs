@@ -1,0 +1,88 @@
+// Stand-in for Xamarin.Essentials' device side: the console phone's controls (main loop, network, GPS fix, data folder, opened URIs).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Threading;
+
+namespace Xamarin.Essentials
+{
+    public static class DeviceStandIn
+    {
+        static SynchronizationContext _main;
+        static Thread _mainThread;
+        static string _dataFolder;
+        static Location _fix;
+        static readonly object _gate = new object();
+
+        public static SynchronizationContext MainContext
+        {
+            get => _main;
+            set { _main = value; _mainThread = value == null ? null : Thread.CurrentThread; }
+        }
+
+        public static NetworkAccess Network { get; set; } = NetworkAccess.Internet;
+
+        public static string DataFolder
+        {
+            get
+            {
+                if (_dataFolder == null)
+                {
+                    var env = Environment.GetEnvironmentVariable("TALSAFEN_DATA");
+                    _dataFolder = string.IsNullOrWhiteSpace(env) ? Path.Combine(Directory.GetCurrentDirectory(), ".device-data") : env;
+                }
+                return _dataFolder;
+            }
+            set { _dataFolder = value; KeyValueStore.ReloadAll(); }
+        }
+
+        public static List<string> OpenedUris { get; } = new List<string>();
+
+        public static event Action<Location> LocationChanged;
+
+        public static void SetLocation(double lat, double lon)
+        {
+            lock (_gate) _fix = new Location(lat, lon);
+            var handler = LocationChanged;
+            if (handler != null) RunOnMain(() => handler(new Location(lat, lon)));
+        }
+
+        internal static Location CurrentFix
+        {
+            get
+            {
+                lock (_gate)
+                {
+                    _fix ??= FirstFix();
+                    return new Location(_fix.Latitude, _fix.Longitude);
+                }
+            }
+        }
+
+        static Location FirstFix()
+        {
+            var parts = (Environment.GetEnvironmentVariable("TALSAFEN_LOCATION") ?? "").Split(',');
+            if (parts.Length == 2
+                && double.TryParse(parts[0].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out var lat)
+                && double.TryParse(parts[1].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out var lon))
+                return new Location(lat, lon);
+            var home = Gazetteer.Places[0];
+            return new Location(home.Lat, home.Lon);
+        }
+
+        internal static void RunOnMain(Action action)
+        {
+            var ctx = _main;
+            if (ctx == null || Thread.CurrentThread == _mainThread) action();
+            else ctx.Post(_ => action(), null);
+        }
+
+        internal static bool Open(string uri)
+        {
+            if (!Uri.TryCreate(uri, UriKind.Absolute, out _)) return false;
+            lock (OpenedUris) OpenedUris.Add(uri);
+            return true;
+        }
+    }
+}

@@ -1,0 +1,78 @@
+using System;
+using Talsafen.Converters;
+using Talsafen.Extensions;
+using Talsafen.Helpers;
+using Talsafen.Validation;
+using Xunit;
+
+namespace Talsafen.Tests
+{
+    // The rules behind the sign-in and enrolment fields and the member card's barcode.
+    public class FieldRulesTests
+    {
+        [Theory]
+        [InlineData("12345", false, true)]
+        [InlineData("12345-6789", false, true)]
+        [InlineData("1234", false, false)]
+        [InlineData("K1A 0B1", false, false)]
+        [InlineData("K1A 0B1", true, true)]
+        [InlineData("", false, true)]
+        public void ZipCodeValidatorAcceptsUsZipsAndCanadianCodesOnlyWhenAllowed(string zip, bool canada, bool valid)
+        {
+            Assert.Equal(valid, new ZipCodeValidator("Zip", canada).IsValid(zip));
+        }
+
+        [Fact]
+        public void EmailValidatorLeavesBlankToTheRequiredCheck()
+        {
+            var v = new EmailValidator();
+            Assert.True(v.IsValid(" "));
+            Assert.True(v.IsValid("member@example.com"));
+            Assert.False(v.IsValid("member.example.com"));
+        }
+
+        [Fact]
+        public void EntryConvertersFormatAndStripDigits()
+        {
+            Assert.Equal("555-123-4567", new PhoneNumberConverter().Convert("(555) 1234567", null, null, null));
+            Assert.Equal("55", new PhoneNumberConverter().Convert("55", null, null, null));
+            Assert.Equal("5551234567", new PhoneNumberConverter().ConvertBack("555-123-4567", null, null, null));
+            Assert.Equal("1234-5678-9", new CardEntryConverter().Convert("123456789", null, null, null));
+            Assert.Equal("1234-5678", new CardEntryConverter().Convert("12345678", null, null, null));
+            Assert.Equal("123456789", new CardEntryConverter().ConvertBack("1234-5678-9", null, null, null));
+            Assert.Equal("123", new DigitsOnlyConverter().Convert("1a2b3c4", null, "3", null));
+            Assert.Equal("1234", new DigitsOnlyConverter().Convert("1a2b3c4", null, "0", null));
+        }
+
+        [Fact]
+        public void BarcodeOfTheCardIsAUpcAWithItsCheckDigit()
+        {
+            Assert.Equal(2, BarcodeUtils.CheckDigit("03600029145"));
+            Assert.Equal(0, BarcodeUtils.CheckDigit("00000000000"));
+            var upc = BarcodeUtils.To2UPC_A("7000000123456789");
+            Assert.Equal("4" + "0123456789", upc.Substring(0, 11));
+            Assert.Equal(BarcodeUtils.CheckDigit(upc.Substring(0, 11)).ToString(), upc.Substring(11));
+            Assert.Equal("000000000000", BarcodeUtils.To2UPC_A("700000012345"));
+        }
+
+        [Fact]
+        public void StringExtensionsParseSettingsValues()
+        {
+            Assert.Equal(42, "42".ToInt64(7));
+            Assert.Equal(7, "x".ToInt64(7));
+            Assert.False("false".ToBoolean());
+            Assert.False("0".ToBoolean());
+            Assert.True("1".ToBoolean());
+            Assert.True("True".ToBoolean());
+            Assert.Equal("Abc", "abc".FirstLetterToUpper());
+        }
+
+        [Fact]
+        public void AgeCountsWholeYears()
+        {
+            var today = DateTime.Now;
+            Assert.Equal(21, today.AddYears(-21).GetAge());
+            Assert.Equal(20, today.AddYears(-21).AddDays(2).GetAge());
+        }
+    }
+}
