@@ -32,7 +32,7 @@ namespace Talsafen.Api {
   ///  AgeChecker api implementation.
   /// </summary>
   public class AgeCheckerApi : IAgeVerificationApi {
-    private static Uri AgeCheckerUrl = new Uri("https://api.agechecker.net/v1/");
+    private static Uri AgeCheckerUrl = new Uri(Settings.AgeCheckerApiBase);
     private const string StatusEndpoint = "status";
     private const string CreateEndpoint = "create";
 

@@ -31,7 +31,7 @@ namespace Talsafen.Api {
       _kickbackApi = kickbackApi;
 
       // Every request is limited to 10 seconds and sent with basic authentication from Settings.
-      var options = new RestClientOptions("https://api.bybe.io/v1") { Timeout = 10_000 };
+      var options = new RestClientOptions(Settings.BybeApiBase) { Timeout = 10_000 };
       _restClient = new RestClient(options);
       _restClient.UseNewtonsoftJson();
       var authenticator =

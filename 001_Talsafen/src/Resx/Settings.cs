@@ -43,6 +43,12 @@ namespace Talsafen.Resx {
             }
         }
 
+        public static string AgeCheckerApiBase {
+            get {
+                return ResourceManager.GetString("AgeCheckerApiBase", resourceCulture);
+            }
+        }
+
         public static string AgeVerificationKey {
             get {
                 return ResourceManager.GetString("AgeVerificationKey", resourceCulture);
@@ -116,6 +122,12 @@ namespace Talsafen.Resx {
         public static string BackgroundsDefaultingToCommon {
             get {
                 return ResourceManager.GetString("BackgroundsDefaultingToCommon", resourceCulture);
+            }
+        }
+
+        public static string BybeApiBase {
+            get {
+                return ResourceManager.GetString("BybeApiBase", resourceCulture);
             }
         }
 
