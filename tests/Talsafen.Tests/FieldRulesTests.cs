@@ -2,6 +2,7 @@ using System;
 using Talsafen.Converters;
 using Talsafen.Extensions;
 using Talsafen.Helpers;
+using KickbackValidations;
 using Talsafen.Validation;
 using Xunit;
 
@@ -20,6 +21,30 @@ namespace Talsafen.Tests
         public void ZipCodeValidatorAcceptsUsZipsAndCanadianCodesOnlyWhenAllowed(string zip, bool canada, bool valid)
         {
             Assert.Equal(valid, new ZipCodeValidator("Zip", canada).IsValid(zip));
+        }
+
+        [Theory]
+        [InlineData("1234-5678-9012-3456", true)]
+        [InlineData("(555) 123-4567", true)]
+        [InlineData("12345", false)]
+        [InlineData("555123456a", false)]
+        [InlineData("", true)]
+        public void SignInAcceptsACardOfAConfiguredLengthOrAPhone(string input, bool valid)
+        {
+            var v = new CardOrPhoneValidator();
+            Assert.Equal(valid, v.IsValid(input));
+            Assert.Contains("16", v.ErrorMessage);
+        }
+
+        [Fact]
+        public void CardAndPhoneValidatorsKeepToTheirOwnForm()
+        {
+            Assert.True(new KickbackCardValidator(new[] { 16, 19 }).IsValid("1234 5678 9012 3456"));
+            Assert.False(new KickbackCardValidator(new[] { 16, 19 }).IsValid("5551234567"));
+            Assert.True(new PhoneValidatorAttribute().IsValid("555.123.4567"));
+            Assert.False(new PhoneValidatorAttribute().IsValid("555-1234"));
+            Assert.True(new SpecialCharacterValidator().IsValid("O'Neil-Smith, Jr."));
+            Assert.False(new SpecialCharacterValidator().IsValid("Smith<script>"));
         }
 
         [Fact]
