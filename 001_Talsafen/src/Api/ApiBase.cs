@@ -19,6 +19,7 @@ namespace Talsafen.Api {
     internal readonly ICrashLog _crashLog;
     internal readonly IPageDialogService _pageDialogService;
     internal readonly IAnalyticsService _analyticsService;
+    internal readonly ToastConfig _toastConfig;
 
     public ApiBase(IUserDialogs userDialogs,
       INavigationService navigationService, ICrashLog crashLog, IPageDialogService pageDialogService, IAnalyticsService analyticsService) {

@@ -20,6 +20,9 @@ namespace Talsafen.Models
 		double Distance {get;set;}
 		string FullAddress {get;set;}
 		bool AmenitiesVisible {get;}
-		string StoreNumber {get;}		
+		string StoreNumber {get;}
+		string SiteId {get;}
+		bool? CanOpenLocation {get;}
+		int StudentCount {get;}
 	}
 }

@@ -20,7 +20,7 @@ namespace Talsafen.Api.Responses
     {
 
         [JsonProperty("groupnumber")]
-        public string Groupnumber { get; set; }
+        public string GroupNumber { get; set; }
 
         [JsonProperty("expirations")]
         public string[] Expirations { get; set; }
