@@ -764,5 +764,60 @@ namespace Talsafen.Resx {
                 return ResourceManager.GetString("VerifyPhoneTitle", resourceCulture);
             }
         }
+    
+
+        public static string ProfileUpdatedMessage {
+            get {
+                return ResourceManager.GetString("ProfileUpdatedMessage", resourceCulture);
+            }
+        }
+
+        public static string DeleteAccountConfirmMessage {
+            get {
+                return ResourceManager.GetString("DeleteAccountConfirmMessage", resourceCulture);
+            }
+        }
+
+        public static string NoTransactionsTitle {
+            get {
+                return ResourceManager.GetString("NoTransactionsTitle", resourceCulture);
+            }
+        }
+
+        public static string NoTransactionsText {
+            get {
+                return ResourceManager.GetString("NoTransactionsText", resourceCulture);
+            }
+        }
+
+        public static string PasswordPopupWrongPin {
+            get {
+                return ResourceManager.GetString("PasswordPopupWrongPin", resourceCulture);
+            }
+        }
+
+        public static string TutorialText1 {
+            get {
+                return ResourceManager.GetString("TutorialText1", resourceCulture);
+            }
+        }
+
+        public static string TutorialText2 {
+            get {
+                return ResourceManager.GetString("TutorialText2", resourceCulture);
+            }
+        }
+
+        public static string TutorialText3 {
+            get {
+                return ResourceManager.GetString("TutorialText3", resourceCulture);
+            }
+        }
+
+        public static string TutorialText4 {
+            get {
+                return ResourceManager.GetString("TutorialText4", resourceCulture);
+            }
+        }
     }
 }

@@ -41,5 +41,6 @@ namespace Talsafen.Services
         Task<bool> UpdateAllBybeOffers(Position? position, bool showLoading = true);
 
         System.Threading.Tasks.Task<System.Collections.Generic.List<Talsafen.Models.CatalogOffer>> GetCatalogOffers();
+        IOffer FindOffer(string offerId);
     }
 }

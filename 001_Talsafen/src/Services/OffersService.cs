@@ -641,6 +641,8 @@ namespace Talsafen.Services
 
 
 
+        public IOffer FindOffer(string offerId) => _allOffers.Concat<IOffer>(_allBybeOffers ?? new List<BybeOffer>()).FirstOrDefault(o => o.Id == offerId);
+
         public async Task<List<CatalogOffer>> GetCatalogOffers()
         {
             // Catalog offers are cached after the first successful load. A failed load returns
