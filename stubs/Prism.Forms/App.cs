@@ -19,6 +19,7 @@ using Xamarin.Forms;
 
 [assembly: XmlnsDefinition("http://prismlibrary.com", "Prism.Mvvm")]
 [assembly: XmlnsDefinition("http://prismlibrary.com", "Prism.Behaviors")]
+[assembly: XmlnsDefinition("http://prismlibrary.com", "Prism.DryIoc")]
 
 namespace Prism
 {

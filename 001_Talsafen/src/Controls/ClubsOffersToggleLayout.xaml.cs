@@ -29,7 +29,7 @@ namespace Talsafen.Controls
                 // instead, matching the login prompt.
                 if (!_userService.IsLoggedIn)
                 {
-                    _userService.ShowPopUpOnNotLoggedIn(showIndicator: false);
+                    _userService.ShowPopUpOnNotLoggedIn(false);
                     OnOffersToggled();
                     return;
                 }
@@ -77,7 +77,7 @@ namespace Talsafen.Controls
                 // plain offers.
                 if (!_userService.IsLoggedIn)
                 {
-                    _userService.ShowPopUpOnNotLoggedIn(showIndicator: false);
+                    _userService.ShowPopUpOnNotLoggedIn(false);
                     OnOffersToggled();
                     return;
                 }

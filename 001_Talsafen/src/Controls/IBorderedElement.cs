@@ -7,6 +7,7 @@ namespace Talsafen.Controls
 	/// </summary>
 	internal interface IBorderedElement
 	{
+		Color BorderColor {get;set;}
 		float CornerRadius {get;set;}
 		float BorderWidth {get;set;}
 		Thickness Padding { get; set; }

@@ -18,7 +18,7 @@ namespace Talsafen.Controls
         async void Handle_Unfocused(object sender, Xamarin.Forms.FocusEventArgs eventArgs)
         {
             // BindingContext must be an OffersViewModel, or this throws.
-            await (BindingContext as ViewModels.OffersViewModel).UpdateOffers(manualMode: false, skipAnimation: false);
+            await (BindingContext as ViewModels.OffersViewModel).UpdateOffers();
         }
     }
 }

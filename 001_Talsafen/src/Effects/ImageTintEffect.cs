@@ -5,6 +5,8 @@ namespace Talsafen.Effects
 {
     public partial class ImageTintEffect : RoutingEffect
     {
+        public Color TintColor { get; set; }
+
         public static Color GetTintColor(BindableObject element)
         {
             return (Color)element.GetValue(TintColorProperty);

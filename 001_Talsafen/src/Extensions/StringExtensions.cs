@@ -8,7 +8,7 @@ namespace Talsafen.Extensions
         /// <summary>
         /// Returns defaultValue for null, non-numeric or out-of-range input.
         /// </summary>
-        public static long ToInt64(this string str, long defaultValue)
+        public static long ToInt64(this string str, long defaultValue = 0)
         {
             long val;
             var success = long.TryParse(str, out val);

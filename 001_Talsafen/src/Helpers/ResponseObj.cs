@@ -1,6 +1,5 @@
 using System;
 
-using MainAPIWrapper;
 
 namespace Talsafen.Helpers
 {

@@ -52,7 +52,7 @@ namespace Talsafen.Services
             };
 
             //first session, set earlier day to trigger ASAP
-            doNotEdit_LastReminderNotifyOffers = Preferences.Get(Constants.LAST_TIME_DONT_NOTIFY_OFFERS_REMINDED, DateTime.MinValue);
+            doNotEdit_LastReminderNotifyOffers = Preferences.Get(PreferencesKey.LAST_REMINDER_NOTIFY_OFFERS, DateTime.MinValue);
 
 
         }
@@ -183,7 +183,7 @@ namespace Talsafen.Services
             get => doNotEdit_LastReminderNotifyOffers;
             set {
                 doNotEdit_LastReminderNotifyOffers = value;
-                Preferences.Set(Constants.LAST_TIME_DONT_NOTIFY_OFFERS_REMINDED, doNotEdit_LastReminderNotifyOffers);
+                Preferences.Set(PreferencesKey.LAST_REMINDER_NOTIFY_OFFERS, doNotEdit_LastReminderNotifyOffers);
             }
         }
         DateTime doNotEdit_LastReminderNotifyOffers;

@@ -1,5 +1,6 @@
 using System;
 using Plugin.Geolocator.Abstractions;
+using Talsafen.Events;
 
 namespace Talsafen.Services
 {

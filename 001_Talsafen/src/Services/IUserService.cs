@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
+using Talsafen.Api.Responses;
 using Talsafen.Helpers;
 using Talsafen.Models;
 using Talsafen.ViewModels;
@@ -14,7 +15,7 @@ namespace Talsafen.Services
         /// <summary>
         /// goHomeAfterPopUp chooses whether to navigate home once the popup is done.
         /// </summary>
-        bool ShowPopUpOnNotLoggedIn(bool goHomeAfterPopUp);
+        bool ShowPopUpOnNotLoggedIn(bool goHomeAfterPopUp = false);
 
         /// <summary>
         /// The arrays are exposed through getters only, but their elements can still be written.
@@ -132,6 +133,7 @@ namespace Talsafen.Services
         CardRegistered,
         CardNotRegistered,
         LoginFailed,
+        LoginFailedServerError,
         EnrollFailed,
         UpdateFailed,
         UpdateSucceeded,

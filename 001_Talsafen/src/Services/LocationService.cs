@@ -215,7 +215,7 @@ namespace Talsafen.Services
                 // The first call loads every location in the full default bounds, up to 10000, and
                 // caches them for the service's lifetime. Later calls only filter this cache, so
                 // later server changes are not picked up.
-                GetLocationsInBoxResponse result = await _api.GetLocationsInBox(BOUNDS_ALL, _companyId, maxResults: 10000);
+                GetLocationsInBoxResponse result = await _api.GetLocationsInBox(BOUNDS_ALL, _companyId, limit: 10000);
                 
                 // When the response has no results, nothing is cached, so the next call hits the
                 // API again.
@@ -278,7 +278,7 @@ namespace Talsafen.Services
                     var args = new PopUpArgs
                     {
                         Title = "Please turn on GPS.",
-                        Description = msg,
+                        Message = msg,
                         SubmitText = Resx.Strings.GlobalOkButton,
                     };
 
@@ -290,7 +290,7 @@ namespace Talsafen.Services
                         //if was always location, different title
                         args.Title = permission is Permissions.LocationAlways ? Resx.Strings.GeofencePermissionRequestTitle : "Please allow \n'Location' permissions.";
                         args.SubmitText = "Set Permissions";
-                        args.SubmitCommand = new Xamarin.Forms.Command(a =>
+                        args.SubmitCommand = new Xamarin.Forms.Command<object>(a =>
                         {
                             a = _navigationService.GoBackAsync();
                             AppInfo.ShowSettingsUI();
@@ -304,7 +304,7 @@ namespace Talsafen.Services
             // fires however the popup is dismissed.
             if(aditionalAction != null)
             {
-                args.CancelCommand = new Xamarin.Forms.Command(a =>
+                args.CancelCommand = new Xamarin.Forms.Command<object>(a =>
                 {
                     a = _navigationService.GoBackAsync();
                     aditionalAction?.Invoke();

@@ -8,7 +8,6 @@ using Talsafen.Extensions;
 using Talsafen.Helpers;
 using Talsafen.Models;
 using Talsafen.ViewModels;
-using Talsafen.Views.MaterialViews;
 using Prism.Navigation;
 using Prism.Services;
 using Plugin.Geofence;
@@ -189,6 +188,25 @@ namespace Talsafen.Services
         private string _phoneExpectingVerification;
 
         public bool UseAgeVerification;
+
+        public UserService(Api.IKickbackApi kickbackApi, ISecureStorage secureStorage, Api.IAgeVerificationApi ageVerificationApi,
+            IPageDialogService pageDialogService, IAnalyticsService analyticsService, IPreferences preferences,
+            INavigationService navigationService, IClubsService clubsService, IPromoService promoService,
+            IProgramPropertiesService programPropertiesService, IGeofencingService geofencingService)
+        {
+            _kickbackApi = kickbackApi;
+            _secureStorage = secureStorage;
+            _ageVerificationApi = ageVerificationApi;
+            _pageDialogService = pageDialogService;
+            _analyticsService = analyticsService;
+            _preferences = preferences;
+            _navigationService = navigationService;
+            _clubsService = clubsService;
+            _promoService = promoService;
+            _programPropertiesService = programPropertiesService;
+            _geofencingService = geofencingService;
+            RestrictionOptions = Enumerable.Range(0, 3).Select(i => new CheckedData(((OffersFilterFlag)i).ToString(), i == 0, i)).ToList();
+        }
 
         #region Properties
 
@@ -1473,7 +1491,7 @@ namespace Talsafen.Services
                      _preferences.Set("lastPhoneVerifyDismissedAt", DateTime.Now);
                      _navigationService.GoBackAsync();
                  },
-                 fields: new ObservableCollection<EnrollmentField>() { codeField }
+                 inputFields: new ObservableCollection<EnrollmentField>() { codeField }
              );
 
             return true;
@@ -1495,7 +1513,7 @@ namespace Talsafen.Services
                         // stack reminders.
                         _preferences.Set("lastPhoneVerifyDismissedAt", DateTime.Now);
                         _navigationService.ShowPopup(Resx.Strings.VerifyPhoneTitle, Resx.Strings.VerifyPhoneSmsCofirmation, "Send SMS",
-                            onOk: async (_) =>
+                            submitAction: async (_) =>
                             {
                                 await _navigationService.GoBackAsync();
                                 var response = await _kickbackApi.SendPhoneVerification(CardNumber, Mobile);
@@ -1508,7 +1526,7 @@ namespace Talsafen.Services
                                     _navigationService.ShowPopup(Resx.Strings.VerifyPhoneTitle, "Error on server : " + response.Message, "Dismiss");
                                 }
                             },
-                            onCancel: Resx.Strings.GlobalCancelButton
+                            cancelText: Resx.Strings.GlobalCancelButton
                         );
 
                     }

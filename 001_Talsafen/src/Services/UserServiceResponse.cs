@@ -18,11 +18,11 @@ namespace Talsafen.Services
         }
 
 
-        public UserServiceResponse(UserServiceUIResponse resp, string field = null, string errorMessage = null)
+        public UserServiceResponse(UserServiceUIResponse resp, string Field = null, string ErrorMessage = null)
         {
-            ErrorMessage = errorMessage;
+            this.ErrorMessage = ErrorMessage;
             Response = resp;
-            Field = field;
+            this.Field = Field;
         }
 
         public string ErrorMessage { get; set; }

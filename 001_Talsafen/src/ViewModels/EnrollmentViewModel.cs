@@ -1,5 +1,4 @@
 using Acr.UserDialogs;
-using Essential.Interfaces;
 using Talsafen.Api;
 using Talsafen.Extensions;
 using Talsafen.Models;

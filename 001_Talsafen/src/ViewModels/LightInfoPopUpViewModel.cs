@@ -18,7 +18,6 @@ using Talsafen.Validation;
 using Xamarin.Forms;
 using PanCardView.Extensions;
 using Prism.Services;
-using Talsafen.Views.Popups;
 using Xamarin.Essentials.Interfaces;
 using Prism.Navigation;
 using System.ComponentModel.DataAnnotations;
@@ -384,7 +383,7 @@ namespace Talsafen.ViewModels
             ValidateEnrollmentField(phoneOrCardField);
             // Errors are looked up under the field name with its first letter in upper case, so
             // this relies on the validator adding errors under that key.
-            if (GetErrors(phoneOrCardField.Name.FirstLetterToUpper()).Count() > 0)
+            if (GetErrors(phoneOrCardField.Name.FirstLetterToUpper()).Cast<object>().Count() > 0)
             {
                 await PageDialogService.DisplayAlertAsync(Strings.GlobalErrorTitle, "Please enter a valid phone number to reset your password", Strings.GlobalOkButton);
                 return;
@@ -413,7 +412,7 @@ namespace Talsafen.ViewModels
             _userDialogs.ShowLoading("");
             var pinResetResponse = await _api.SendResetPinLink(userProvidedId);
             _userDialogs.HideLoading();
-            if (pinResetResponse.StatusCode == KickbackResponseCode.Success)
+            if (pinResetResponse.StatusCode == KickbackStatusCode.Success)
             {
                 await PageDialogService.DisplayAlertAsync("Reset password link sent.", Strings.PasswordResetMessage, Strings.GlobalOkButton);
             }
@@ -454,7 +453,7 @@ namespace Talsafen.ViewModels
 			}
             var loginResult = await _userService.Login(registerParameters, _offersService, true);
 
-            if (loginResult.Response != UserServiceUIResponse.Okay)
+            if (loginResult.Response != UserServiceUIResponse.LoginSucceeded)
             {
                 // Bad credentials keep the popup open and show the message under the PIN field.
                 // Other failures close it and show a popup, except phone verification and HTTP

@@ -378,7 +378,7 @@ namespace Talsafen.ViewModels
             parameters.Add(new NameValue("LastName", LastName));
             parameters.Add(new NameValue("PIN", Password));
             var response = await _userService.Login(parameters, _offersService);
-            if (response.Response == UserServiceUIResponse.Ok)
+            if (response.Response == UserServiceUIResponse.LoginSucceeded)
             {
                 AnalyticsService.SetUserProperty("card_number", CardNumber);
                 return true;

@@ -121,7 +121,7 @@ namespace Talsafen.ViewModels
 
                 // A non-empty string is treated as an error message to show; null or whitespace
                 // means the attempt produced nothing to report.
-                var userVerified = await UserService.TryVerifyAge(true);
+                var userVerified = await UserService.VerifyAge(true);
 
                 // The loading dialog is hidden before any alert so the alert is not covered.
                 UserDialogs.HideLoading();
@@ -151,7 +151,7 @@ namespace Talsafen.ViewModels
                     details.Add(new NameValue("tobacco_offers", "1"));
                 }
 
-                await UserService.TryVerifyAge(true);
+                await UserService.VerifyAge(true);
                 // The banner closes after the verification attempt whatever its result, and the
                 // offers reload so newly unlocked ones appear.
                 CloseBanner();
@@ -200,7 +200,7 @@ namespace Talsafen.ViewModels
                 {
                     // Rebuilds the list from scratch so an offer flagged as both alcohol and
                     // tobacco appears once and stays visible while either of its filters is on.
-                    FilteredOffers = new ObservableCollection<Offer>(Offers.Where(o => (o.AlcoholOffer == true && AlcoholFilter == true) || (o.TobaccoOffer == true && TobaccoFilter == true)));
+                    FilteredOffers = new ObservableCollection<Offer>(Offers.OfType<Offer>().Where(o => (o.AlcoholOffer == true && AlcoholFilter == true) || (o.TobaccoOffer == true && TobaccoFilter == true)));
                 }
             }
         }
@@ -221,7 +221,7 @@ namespace Talsafen.ViewModels
                 {
                     // Same rule as the alcohol filter, so turning both filters off leaves an empty
                     // list.
-                    FilteredOffers = new ObservableCollection<Offer>(Offers.Where(o => (o.AlcoholOffer == true && AlcoholFilter == true) || (o.TobaccoOffer == true && TobaccoFilter == true)));
+                    FilteredOffers = new ObservableCollection<Offer>(Offers.OfType<Offer>().Where(o => (o.AlcoholOffer == true && AlcoholFilter == true) || (o.TobaccoOffer == true && TobaccoFilter == true)));
                 }
             }
         }
@@ -252,7 +252,7 @@ namespace Talsafen.ViewModels
 
             // Offers must be set by the base refresh before filtering here, since this line
             // dereferences it without a null check, unlike the filter setters.
-            FilteredOffers = new ObservableCollection<Offer>(Offers.Where(o => (o.AlcoholOffer == true && AlcoholFilter == true) || (o.TobaccoOffer == true && TobaccoFilter == true)));
+            FilteredOffers = new ObservableCollection<Offer>(Offers.OfType<Offer>().Where(o => (o.AlcoholOffer == true && AlcoholFilter == true) || (o.TobaccoOffer == true && TobaccoFilter == true)));
         }
 
         public override async void OnNavigatedTo(INavigationParameters parameters)
@@ -263,8 +263,8 @@ namespace Talsafen.ViewModels
             // below are current.
             await UserService.GetUserAccountInfo();
 
-            AlcoholOptedIn = UserService.AlcoholOffers;
-            TobaccoOptedIn = UserService.TobaccoOffers;
+            AlcoholOptedIn = UserService.AlcoholTobaccoOptIns.HasFlag(Helpers.OffersFilterFlag.Alcohol);
+            TobaccoOptedIn = UserService.AlcoholTobaccoOptIns.HasFlag(Helpers.OffersFilterFlag.Tobacco);
 
             // if the user is opted in for neither and has no age verification stored, we want to display the banner
             var neverVerified = !(AlcoholOptedIn) && !(TobaccoOptedIn) && string.IsNullOrEmpty(UserService.AgeCheckerUuid);

@@ -57,6 +57,14 @@ namespace Talsafen.ViewModels
 
         static public ViewModelBase ActiveViewModel { get; private set; }
 
+        protected async Task<bool> WarnIfNoInternet()
+        {
+            if (Xamarin.Essentials.Connectivity.NetworkAccess == Xamarin.Essentials.NetworkAccess.Internet)
+                return false;
+            await PageDialogService.DisplayAlertAsync(Resx.Strings.GlobalErrorTitle, Resx.Strings.NetworkErrorMessage, Resx.Strings.GlobalOkButton);
+            return true;
+        }
+
         string title;
         public string Title
         {

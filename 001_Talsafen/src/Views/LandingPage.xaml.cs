@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Talsafen.Views
 {
-    [XamlFilePath("Views/LandingPage.xaml")]
     public partial class LandingPage : ContentPage
     {
         public LandingPage()

@@ -1,13 +1,22 @@
 using Talsafen.Controls;
+using Talsafen.Converters;
+using Talsafen.DataTemplateSelectors;
+using Talsafen.Effects;
+using Talsafen.Resx;
+using Rg.Plugins.Popup.Animations;
+using Rg.Plugins.Popup.Enums;
 using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
 
 namespace Talsafen.Views
 {
-    [XamlFilePath("Views/LightInfoPopupPage.xaml")]
     public partial class LightInfoPopupPage : PopupPage
     {
+        private LightInfoPopupPage PageLightInfo;
+        private StackLayout EntryStack;
+
         public LightInfoPopupPage()
         {
             InitializeComponent();
@@ -34,6 +43,643 @@ namespace Talsafen.Views
                     }
                 }
             }
+        }
+
+        private static object ColorResource(string key)
+        {
+            return ((IMarkupExtension)new ColorsExtension { Text = key }).ProvideValue(null);
+        }
+
+        private static object StringResource(string key)
+        {
+            return ((IMarkupExtension)new StringsExtension { Text = key }).ProvideValue(null);
+        }
+
+        /// <summary>
+        /// Builds the popup in code. Shared styles and templates go in before the visual tree,
+        /// because the segmented control and field list bind to them; CustomFields picks one of
+        /// eleven templates.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            EntryStack = new StackLayout();
+
+            var nameScope = NameScope.GetNameScope(this) ?? new NameScope();
+            NameScope.SetNameScope(this, nameScope);
+            nameScope.RegisterName("PageLightInfo", this);
+            if (StyleId == null)
+                StyleId = "PageLightInfo";
+            nameScope.RegisterName("EntryStack", EntryStack);
+            if (EntryStack.StyleId == null)
+                EntryStack.StyleId = "EntryStack";
+            PageLightInfo = this;
+
+            var resources = new ResourceDictionary();
+            Resources = resources;
+
+            var floatingEntryStyle = new Style(typeof(FloatingPlaceholderEntry))
+            {
+                BasedOn = (Style)Application.Current.Resources["FloatingPlaceholderElement"],
+                ApplyToDerivedTypes = true
+            };
+            floatingEntryStyle.Setters.Add(new Setter { Property = FloatingPlaceholderElement.TitleTextColorProperty, Value = Color.Black });
+            floatingEntryStyle.Setters.Add(new Setter { Property = ValidatableElement.BorderColorProperty, Value = ColorResource("CardEntryEditBorderColor") });
+            floatingEntryStyle.Setters.Add(new Setter { Property = ValidatableElement.InstantValidationProperty, Value = true });
+            floatingEntryStyle.Setters.Add(new Setter { Property = FloatingPlaceholderEntry.ReturnTypeProperty, Value = ReturnType.Next });
+            floatingEntryStyle.Setters.Add(new Setter { Property = ValidatableElement.ErrorColorProperty, Value = ColorResource("CardEntryEditErrorBorderColor") });
+            resources.Add(floatingEntryStyle);
+
+            var boolInverter = new BoolInverter();
+            resources.Add("BoolInverter", boolInverter);
+            resources.Add("PhoneNumberConverter", new PhoneNumberConverter());
+            resources.Add("CardEntryConverter", new CardEntryConverter());
+
+            var entryTemplate = CreateTextEntryTemplate();
+            resources.Add("EntryTemplate", entryTemplate);
+
+            var passwordTemplate = CreatePasswordEntryTemplate();
+            resources.Add("PasswordTemplate", passwordTemplate);
+
+            var cardNumberTemplate = CreateCardEntryTemplate();
+            resources.Add("CardNumberTemplate", cardNumberTemplate);
+
+            var cardOrPhoneTemplate = new DataTemplate(() => CreateCardOrPhoneEntry(new object[] { this }));
+            resources.Add("CardOrPhoneTemplate", cardOrPhoneTemplate);
+
+            var phoneTemplate = new DataTemplate();
+            ((IDataTemplate)phoneTemplate).LoadTemplate = new ab { parentValues = new object[] { phoneTemplate, resources, this }, root = this }.LoadDataTemplate;
+            resources.Add("PhoneTemplate", phoneTemplate);
+
+            var dateTemplate = new DataTemplate();
+            ((IDataTemplate)dateTemplate).LoadTemplate = new ad { parentValues = new object[] { dateTemplate, resources, this }, root = this }.LoadDataTemplate;
+            resources.Add("DateTemplate", dateTemplate);
+
+            var stateTemplate = CreateStatePickerTemplate();
+            resources.Add("StateTemplate", stateTemplate);
+
+            var countryTemplate = CreateCountryPickerTemplate();
+            resources.Add("CountryTemplate", countryTemplate);
+
+            var emailTemplate = CreateEmailEntryTemplate();
+            resources.Add("EmailTemplate", emailTemplate);
+
+            var zipProvidenceTemplate = new DataTemplate(LoadUpperCaseDataTemplate);
+            resources.Add("ZipProvidenceTemplate", zipProvidenceTemplate);
+
+            var zipTemplate = new DataTemplate(LoadDataTemplate);
+            resources.Add("ZipTemplate", zipTemplate);
+
+            var enrollmentFieldTemplateSelector = new EnrollmentFieldTemplateSelector
+            {
+                EntryTemplate = entryTemplate,
+                PasswordTemplate = passwordTemplate,
+                DateTemplate = dateTemplate,
+                StateTemplate = stateTemplate,
+                CountryTemplate = countryTemplate,
+                PhoneTemplate = phoneTemplate,
+                EmailTemplate = emailTemplate,
+                ZipTemplate = zipTemplate,
+                ZipProvidenceTemplate = zipProvidenceTemplate,
+                CardNumberTemplate = cardNumberTemplate,
+                CardOrPhoneTemplate = cardOrPhoneTemplate
+            };
+            resources.Add("enrollmentFieldTemplateSelector", enrollmentFieldTemplateSelector);
+
+            CloseWhenBackgroundIsClicked = true;
+            Animation = new ScaleAnimation
+            {
+                PositionIn = MoveAnimationOptions.Center,
+                PositionOut = MoveAnimationOptions.Center,
+                ScaleIn = 1.2,
+                ScaleOut = 0.8,
+                DurationIn = 400,
+                DurationOut = 300,
+                EasingIn = Easing.SinOut,
+                EasingOut = Easing.SinIn,
+                HasBackgroundAnimation = true
+            };
+
+            var frame = new Frame
+            {
+                BackgroundColor = (Color)ColorResource("PopupBackgroundColor"),
+                VerticalOptions = LayoutOptions.Center,
+                HorizontalOptions = LayoutOptions.Center,
+                WidthRequest = 250d
+            };
+
+            var layout = new StackLayout();
+
+            var cardSegments = new Forms9Patch.SegmentedControl
+            {
+                BackgroundColor = (Color)ColorResource("PersonalInfoSegmentedControlBackgroundColor"),
+                TextColor = (Color)ColorResource("PersonalInfoSegmentedControlTextColor"),
+                SelectedTextColor = (Color)ColorResource("PersonalInfoSegmentedControlSelectedTextColor"),
+                SelectedBackgroundColor = (Color)ColorResource("PersonalInfoSegmentedControlTintColor")
+            };
+            cardSegments.SetBinding(VisualElement.IsVisibleProperty, "AllowCardNumberForEnrollment");
+            cardSegments.SetValue(Forms9Patch.ManualLayout.BorderColorProperty, ColorResource("PersonalInfoSegmentedControlTintColor"));
+
+            var needsCardSegment = new Forms9Patch.Segment { Text = (string)StringResource("NeedsCardEnrollmentButton") };
+            needsCardSegment.SetBinding(Forms9Patch.Segment.IsSelectedProperty, new Binding("HaveCardSegmentSelected", converter: boolInverter));
+            cardSegments.Segments.Add(needsCardSegment);
+
+            var hasCardSegment = new Forms9Patch.Segment { Text = (string)StringResource("HasCardEnrollmentButton") };
+            cardSegments.Segments.Add(hasCardSegment);
+            layout.Children.Add(cardSegments);
+
+            EntryStack.Spacing = 15d;
+            EntryStack.Padding = new Thickness(0d, 10d, 0d, 0d);
+            EntryStack.SetBinding(BindableLayout.ItemsSourceProperty, "CustomFields");
+            BindableLayout.SetItemTemplateSelector(EntryStack, enrollmentFieldTemplateSelector);
+            layout.Children.Add(new ScrollView { Content = EntryStack });
+
+            var submitButton = new PopupButton
+            {
+                Margin = new Thickness(0d, 10d, 0d, 0d),
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                Style = (Style)Application.Current.Resources["PopupButton"]
+            };
+            submitButton.SetBinding(Button.TextProperty, "SubmitText");
+            submitButton.SetBinding(Button.CommandProperty, "SubmitCommand");
+            layout.Children.Add(submitButton);
+
+            var forgotPinLabel = new Label
+            {
+                Text = (string)StringResource("LoginForgotPinButton"),
+                TextColor = (Color)ColorResource("LoginPageForgotPasswordTextColor"),
+                FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
+                HorizontalTextAlignment = TextAlignment.Center,
+                TextDecorations = TextDecorations.Underline
+            };
+            forgotPinLabel.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsEnroll", converter: boolInverter));
+            var forgotPinTap = new TapGestureRecognizer();
+            forgotPinTap.SetBinding(TapGestureRecognizer.CommandProperty, "ForgotPinCommand");
+            forgotPinLabel.GestureRecognizers.Add(forgotPinTap);
+            layout.Children.Add(forgotPinLabel);
+
+            frame.Content = layout;
+            Content = frame;
+        }
+
+		private DataTemplate CreateTextEntryTemplate()
+		{
+			// The factory runs once per created view, so every field gets its own entry and
+			// bindings.
+			return new DataTemplate(() =>
+			{
+				var entry = CreateFieldEntry(null);
+				entry.SetValue(FloatingPlaceholderElement.TitleTextColorProperty, Color.Black);
+				entry.SetValue(FloatingPlaceholderEntry.KeyboardProperty, Keyboard.Create(KeyboardFlags.CapitalizeWord));
+				return entry;
+			});
+		}
+
+		private DataTemplate CreatePasswordEntryTemplate()
+		{
+			return new DataTemplate(() =>
+			{
+				var entry = CreateFieldEntry(null);
+				entry.SetValue(FloatingPlaceholderEntry.IsPasswordProperty, true);
+				entry.SetValue(FloatingPlaceholderEntry.KeyboardProperty, Keyboard.Create(KeyboardFlags.CapitalizeNone));
+				entry.Effects.Add(new ShowHidePasswordEffect());
+				return entry;
+			});
+		}
+
+		private DataTemplate CreateCardEntryTemplate()
+		{
+			return new DataTemplate(() =>
+			{
+				// If "CardEntryConverter" is missing or isn't an IValueConverter, the cast yields
+				// null and the value binds without conversion.
+				var entry = CreateFieldEntry(FindResource("CardEntryConverter") as IValueConverter);
+				entry.SetValue(FloatingPlaceholderEntry.KeyboardProperty, Keyboard.Numeric);
+				return entry;
+			});
+		}
+
+		/// <summary>
+		/// Pass null for a plain two-way value binding.
+		/// </summary>
+		private FloatingPlaceholderEntry CreateFieldEntry(IValueConverter valueConverter)
+		{
+			var entry = new FloatingPlaceholderEntry();
+			entry.SetBinding(FloatingPlaceholderEntry.TextProperty, new Binding("Value", converter: valueConverter));
+			entry.SetBinding(FloatingPlaceholderElement.PlaceholderProperty, new Binding("Label"));
+			entry.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsVisible"));
+			// Binds to the whole item ("."), not to a property, so the validatable element gets
+			// the field object itself.
+			entry.SetBinding(ValidatableElement.EnrollmentFieldProperty, new Binding("."));
+			entry.SetBinding(ValidatableElement.ErrorTextProperty, new Binding("ErrorText"));
+			entry.SetBinding(VisualElement.IsEnabledProperty, new Binding("IsEnabled"));
+			return entry;
+		}
+
+		/// <summary>
+		/// Looks the key up in the page's own resources first, then in the application's, so a
+		/// page-level entry overrides an app-wide one. Returns null when neither has it.
+		/// </summary>
+		private object FindResource(string key)
+		{
+			object value;
+			if (Resources != null && Resources.TryGetValue(key, out value))
+				return value;
+			if (Application.Current?.Resources != null && Application.Current.Resources.TryGetValue(key, out value))
+				return value;
+			return null;
+		}
+
+		/// <summary>
+		/// Returns the first named element found in any name scope along the given values, checked
+		/// in array order. Earlier entries shadow later ones with the same name. A null array,
+		/// non-bindable entries or no match all give null.
+		/// </summary>
+		private static object FindReference(object[] values, string name)
+		{
+			if (values == null)
+				return null;
+			foreach (var value in values)
+			{
+				// Only bindable objects can carry a name scope, so other values in the chain are
+				// skipped.
+				if (value is BindableObject bindable)
+				{
+					// An object without a name scope yields null through the null-conditional call
+					// and the search moves on.
+					var found = NameScope.GetNameScope(bindable)?.FindByName(name);
+					if (found != null)
+						return found;
+				}
+			}
+			return null;
+		}
+
+		internal static FloatingPlaceholderEntry CreateCardOrPhoneEntry(object[] parentValues)
+		{
+			var entry = new FloatingPlaceholderEntry();
+			// Each created entry gets its own name scope, so names inside one row cannot clash
+			// with another row's or the page's.
+			NameScope.SetNameScope(entry, new NameScope());
+			entry.SetBinding(FloatingPlaceholderEntry.TextProperty, new Binding("Value"));
+			entry.SetBinding(FloatingPlaceholderElement.PlaceholderProperty, new Binding("Label"));
+			entry.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsVisible"));
+			// Path "." binds the whole item, so the validation logic sees the full field
+			// object rather than one property.
+			entry.SetBinding(ValidatableElement.EnrollmentFieldProperty, new Binding("."));
+			entry.SetBinding(ValidatableElement.ErrorTextProperty, new Binding("ErrorText"));
+			entry.SetBinding(VisualElement.IsEnabledProperty, new Binding("IsEnabled"));
+			// The limit is read from the page's binding context through the PageLightInfo
+			// name, not from the item, so all card rows share one maximum length. If the name
+			// is not found, the binding gets a null source.
+			entry.SetBinding(FloatingPlaceholderEntry.MaxLengthProperty, new Binding("BindingContext.MaxCardLength", source: FindReference(parentValues, "PageLightInfo")));
+			// Numeric keyboard only limits the on-screen input; MaxLength above caps the
+			// length.
+			entry.SetValue(FloatingPlaceholderEntry.KeyboardProperty, Keyboard.Numeric);
+			return entry;
+		}
+
+		private sealed class ab
+		{
+			internal object[] parentValues;
+			internal LightInfoPopupPage root;
+			public ab()
+			{
+			}
+
+			internal object LoadDataTemplate()
+			{
+				global::Xamarin.Forms.Xaml.StaticResourceExtension a;
+				global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo((object)(a = new global::Xamarin.Forms.Xaml.StaticResourceExtension()), new global::System.Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", global::System.UriKind.RelativeOrAbsolute), 91, 40);
+				global::Xamarin.Forms.Xaml.BindingExtension b;
+				global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo((object)(b = new global::Xamarin.Forms.Xaml.BindingExtension()), new global::System.Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", global::System.UriKind.RelativeOrAbsolute), 91, 40);
+				global::Xamarin.Forms.Xaml.BindingExtension c;
+				global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo((object)(c = new global::Xamarin.Forms.Xaml.BindingExtension()), new global::System.Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", global::System.UriKind.RelativeOrAbsolute), 92, 16);
+				global::Xamarin.Forms.Xaml.BindingExtension e;
+				global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo((object)(e = new global::Xamarin.Forms.Xaml.BindingExtension()), new global::System.Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", global::System.UriKind.RelativeOrAbsolute), 93, 16);
+				global::Xamarin.Forms.Xaml.BindingExtension f;
+				global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo((object)(f = new global::Xamarin.Forms.Xaml.BindingExtension()), new global::System.Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", global::System.UriKind.RelativeOrAbsolute), 94, 16);
+				global::Xamarin.Forms.Xaml.BindingExtension l;
+				global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo((object)(l = new global::Xamarin.Forms.Xaml.BindingExtension()), new global::System.Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", global::System.UriKind.RelativeOrAbsolute), 95, 16);
+				global::Xamarin.Forms.Xaml.BindingExtension m;
+				global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo((object)(m = new global::Xamarin.Forms.Xaml.BindingExtension()), new global::System.Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", global::System.UriKind.RelativeOrAbsolute), 96, 16);
+				global::Talsafen.Controls.FloatingPlaceholderEntry n;
+				global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo((object)(n = new global::Talsafen.Controls.FloatingPlaceholderEntry()), new global::System.Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", global::System.UriKind.RelativeOrAbsolute), 91, 6);
+				global::Xamarin.Forms.Internals.NameScope o = new global::Xamarin.Forms.Internals.NameScope();
+				global::Xamarin.Forms.Internals.NameScope.SetNameScope((BindableObject)n, (global::Xamarin.Forms.Internals.INameScope)o);
+				a.Key = "PhoneNumberConverter";
+				global::Xamarin.Forms.Xaml.StaticResourceExtension @in = a;
+				global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider @is = new global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider();
+				global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider me = @is;
+				global::System.Type mg = typeof(global::Xamarin.Forms.Xaml.IProvideValueTarget);
+				int p;
+				// The array holds the binding extension first, then the entry, then the page's
+				// parent chain, innermost first. Resource and name lookups walk it in that order,
+				// so the two new items must stay at the front.
+				object[] r = new object[(p = parentValues.Length) + 2];
+				// Parents are copied from index 0 into slot 2 onward. For 3 parent values, r has
+				// length 5 and they land in slots 2 to 4.
+				global::System.Array.Copy((global::System.Array)parentValues, 0, (global::System.Array)r, 2, p);
+				r[0] = b;
+				r[1] = n;
+				// Converter is named as the target property so the static resource extension knows
+				// which member it is supplying a value for.
+				global::Xamarin.Forms.Xaml.Internals.SimpleValueTargetProvider on = new global::Xamarin.Forms.Xaml.Internals.SimpleValueTargetProvider(r, (object)global::System.Reflection.RuntimeReflectionExtensions.GetRuntimeProperty(typeof(global::Xamarin.Forms.Xaml.BindingExtension), "Converter"), (global::Xamarin.Forms.Internals.INameScope)o);
+				object s = on;
+				me.Add(mg, (object)on);
+				@is.Add(typeof(global::Xamarin.Forms.Xaml.IReferenceProvider), s);
+				global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider @or = @is;
+				global::System.Type st = typeof(global::Xamarin.Forms.Xaml.IXamlTypeResolver);
+				global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver sw = new global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver();
+				sw.Add("", "http://xamarin.com/schemas/2014/forms");
+				sw.Add("x", "http://schemas.microsoft.com/winfx/2009/xaml");
+				sw.Add("mrt", "clr-namespace:Talsafen.Resx");
+				sw.Add("effects", "clr-namespace:Talsafen.Effects");
+				sw.Add("pages", "clr-namespace:Rg.Plugins.Popup.Pages;assembly=Rg.Plugins.Popup");
+				sw.Add("animations", "clr-namespace:Rg.Plugins.Popup.Animations;assembly=Rg.Plugins.Popup");
+				sw.Add("controls", "clr-namespace:Talsafen.Controls");
+				sw.Add("selectors", "clr-namespace:Talsafen.DataTemplateSelectors");
+				sw.Add("converters", "clr-namespace:Talsafen.Converters;assembly=Talsafen");
+				sw.Add("f9p", "clr-namespace:Forms9Patch;assembly=Forms9Patch");
+				// Prefixes without an assembly part resolve against the assembly that holds this
+				// page.
+				@or.Add(st, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver((global::System.Xml.IXmlNamespaceResolver)sw, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(LightInfoPopupPage.ab)).Assembly));
+				// The XAML position is passed along so errors from the resource lookup point at
+				// the markup that caused them.
+				@is.Add(typeof(global::Xamarin.Forms.Xaml.IXmlLineInfoProvider), (object)new global::Xamarin.Forms.Xaml.Internals.XmlLineInfoProvider((global::System.Xml.IXmlLineInfo)new global::Xamarin.Forms.Xaml.XmlLineInfo(91, 40)));
+				object t = ((global::Xamarin.Forms.Xaml.IMarkupExtension)@in).ProvideValue((global::System.IServiceProvider)@is);
+				// The converter must be on the binding extension before ProvideValue builds the
+				// binding below. A converter set afterwards would not be carried into the binding
+				// the entry gets.
+				b.Converter = (global::Xamarin.Forms.IValueConverter)t;
+				b.Path = "Value";
+				// The binding extension gets no service provider because all it needs, path and
+				// converter, is already set on it.
+				global::Xamarin.Forms.BindingBase v = ((global::Xamarin.Forms.Xaml.IMarkupExtension<global::Xamarin.Forms.BindingBase>)b).ProvideValue((global::System.IServiceProvider)null);
+				n.SetBinding(global::Talsafen.Controls.FloatingPlaceholderEntry.TextProperty, v);
+				c.Path = "Label";
+				global::Xamarin.Forms.BindingBase x = ((global::Xamarin.Forms.Xaml.IMarkupExtension<global::Xamarin.Forms.BindingBase>)c).ProvideValue((global::System.IServiceProvider)null);
+				n.SetBinding(global::Talsafen.Controls.FloatingPlaceholderElement.PlaceholderProperty, x);
+				e.Path = "IsVisible";
+				global::Xamarin.Forms.BindingBase y = ((global::Xamarin.Forms.Xaml.IMarkupExtension<global::Xamarin.Forms.BindingBase>)e).ProvideValue((global::System.IServiceProvider)null);
+				n.SetBinding(global::Xamarin.Forms.VisualElement.IsVisibleProperty, y);
+				f.Path = ".";
+				global::Xamarin.Forms.BindingBase ac = ((global::Xamarin.Forms.Xaml.IMarkupExtension<global::Xamarin.Forms.BindingBase>)f).ProvideValue((global::System.IServiceProvider)null);
+				n.SetBinding(global::Talsafen.Controls.ValidatableElement.EnrollmentFieldProperty, ac);
+				l.Path = "ErrorText";
+				global::Xamarin.Forms.BindingBase @as = ((global::Xamarin.Forms.Xaml.IMarkupExtension<global::Xamarin.Forms.BindingBase>)l).ProvideValue((global::System.IServiceProvider)null);
+				n.SetBinding(global::Talsafen.Controls.ValidatableElement.ErrorTextProperty, @as);
+				m.Path = "IsEnabled";
+				global::Xamarin.Forms.BindingBase bb = ((global::Xamarin.Forms.Xaml.IMarkupExtension<global::Xamarin.Forms.BindingBase>)m).ProvideValue((global::System.IServiceProvider)null);
+				n.SetBinding(global::Xamarin.Forms.VisualElement.IsEnabledProperty, bb);
+				// The phone field has a fixed limit of 12 characters, unlike the card number
+				// field, whose limit is bound to the page.
+				n.SetValue(global::Talsafen.Controls.FloatingPlaceholderEntry.MaxLengthProperty, 12);
+				// Telephone is parsed from its string form with the invariant culture, so device
+				// locale does not affect which keyboard is chosen.
+				n.SetValue(global::Talsafen.Controls.FloatingPlaceholderEntry.KeyboardProperty, (object)new global::Xamarin.Forms.KeyboardTypeConverter().ConvertFromInvariantString("Telephone"));
+				return n;
+			}
+		}
+
+		private sealed class ad
+		{
+			internal object[] parentValues;
+			internal LightInfoPopupPage root;
+			public ad()
+			{
+			}
+
+			internal object LoadDataTemplate()
+			{
+				global::Xamarin.Forms.Xaml.BindingExtension a;
+				global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo((object)(a = new global::Xamarin.Forms.Xaml.BindingExtension()), new global::System.Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", global::System.UriKind.RelativeOrAbsolute), 101, 39);
+				global::Xamarin.Forms.Xaml.BindingExtension b;
+				global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo((object)(b = new global::Xamarin.Forms.Xaml.BindingExtension()), new global::System.Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", global::System.UriKind.RelativeOrAbsolute), 102, 15);
+				global::Xamarin.Forms.Xaml.BindingExtension c;
+				global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo((object)(c = new global::Xamarin.Forms.Xaml.BindingExtension()), new global::System.Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", global::System.UriKind.RelativeOrAbsolute), 103, 15);
+				global::Xamarin.Forms.Xaml.BindingExtension e;
+				global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo((object)(e = new global::Xamarin.Forms.Xaml.BindingExtension()), new global::System.Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", global::System.UriKind.RelativeOrAbsolute), 104, 15);
+				global::Xamarin.Forms.Xaml.BindingExtension f;
+				global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo((object)(f = new global::Xamarin.Forms.Xaml.BindingExtension()), new global::System.Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", global::System.UriKind.RelativeOrAbsolute), 105, 15);
+				global::Xamarin.Forms.Xaml.BindingExtension l;
+				global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo((object)(l = new global::Xamarin.Forms.Xaml.BindingExtension()), new global::System.Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", global::System.UriKind.RelativeOrAbsolute), 106, 15);
+				global::Xamarin.Forms.Xaml.ReferenceExtension m;
+				global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo((object)(m = new global::Xamarin.Forms.Xaml.ReferenceExtension()), new global::System.Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", global::System.UriKind.RelativeOrAbsolute), 109, 15);
+				global::Xamarin.Forms.Xaml.BindingExtension n;
+				global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo((object)(n = new global::Xamarin.Forms.Xaml.BindingExtension()), new global::System.Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", global::System.UriKind.RelativeOrAbsolute), 109, 15);
+				global::Talsafen.Controls.FloatingTitleDatePicker o;
+				global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo((object)(o = new global::Talsafen.Controls.FloatingTitleDatePicker()), new global::System.Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", global::System.UriKind.RelativeOrAbsolute), 101, 6);
+				global::Xamarin.Forms.Internals.NameScope p = new global::Xamarin.Forms.Internals.NameScope();
+				// As with the entries, each picker gets its own name scope so row names stay
+				// separate.
+				global::Xamarin.Forms.Internals.NameScope.SetNameScope((BindableObject)o, (global::Xamarin.Forms.Internals.INameScope)p);
+				a.Path = "Label";
+				global::Xamarin.Forms.BindingBase r = ((global::Xamarin.Forms.Xaml.IMarkupExtension<global::Xamarin.Forms.BindingBase>)a).ProvideValue((global::System.IServiceProvider)null);
+				o.SetBinding(global::Talsafen.Controls.FloatingPlaceholderElement.PlaceholderProperty, r);
+				b.Path = "Value";
+				global::Xamarin.Forms.BindingBase s = ((global::Xamarin.Forms.Xaml.IMarkupExtension<global::Xamarin.Forms.BindingBase>)b).ProvideValue((global::System.IServiceProvider)null);
+				// Value must be convertible to a date for this binding; the same Value path feeds
+				// a text field in the other templates.
+				o.SetBinding(global::Talsafen.Controls.FloatingTitleDatePicker.DateProperty, s);
+				c.Path = "IsVisible";
+				global::Xamarin.Forms.BindingBase t = ((global::Xamarin.Forms.Xaml.IMarkupExtension<global::Xamarin.Forms.BindingBase>)c).ProvideValue((global::System.IServiceProvider)null);
+				o.SetBinding(global::Xamarin.Forms.VisualElement.IsVisibleProperty, t);
+				e.Path = "IsEnabled";
+				global::Xamarin.Forms.BindingBase v = ((global::Xamarin.Forms.Xaml.IMarkupExtension<global::Xamarin.Forms.BindingBase>)e).ProvideValue((global::System.IServiceProvider)null);
+				o.SetBinding(global::Xamarin.Forms.VisualElement.IsEnabledProperty, v);
+				f.Path = ".";
+				global::Xamarin.Forms.BindingBase x = ((global::Xamarin.Forms.Xaml.IMarkupExtension<global::Xamarin.Forms.BindingBase>)f).ProvideValue((global::System.IServiceProvider)null);
+				o.SetBinding(global::Talsafen.Controls.ValidatableElement.EnrollmentFieldProperty, x);
+				l.Path = "ErrorText";
+				global::Xamarin.Forms.BindingBase y = ((global::Xamarin.Forms.Xaml.IMarkupExtension<global::Xamarin.Forms.BindingBase>)l).ProvideValue((global::System.IServiceProvider)null);
+				o.SetBinding(global::Talsafen.Controls.ValidatableElement.ErrorTextProperty, y);
+				// The title colour is fixed to black here and is not bound to the item.
+				o.SetValue(global::Talsafen.Controls.FloatingPlaceholderElement.TitleTextColorProperty, (object)global::Xamarin.Forms.Color.Black);
+				// The earliest date is a fixed tick count set on each picker, not bound, so
+				// changing it means editing this constant.
+				o.SetValue(global::Talsafen.Controls.FloatingTitleDatePicker.MinimumDateProperty, (object)new global::System.DateTime(608732928000000000L));
+				m.Name = "PageLightInfo";
+				global::Xamarin.Forms.Xaml.ReferenceExtension mg = m;
+				global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider nv = new global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider();
+				global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider on = nv;
+				global::System.Type @or = typeof(global::Xamarin.Forms.Xaml.IProvideValueTarget);
+				int ac;
+				// Same layout as the phone template: binding extension, date picker, then the
+				// parent chain. The PageLightInfo name is found by walking outward from the
+				// picker.
+				object[] @as = new object[(ac = parentValues.Length) + 2];
+				global::System.Array.Copy((global::System.Array)parentValues, 0, (global::System.Array)@as, 2, ac);
+				@as[0] = n;
+				@as[1] = o;
+				// Source is named as the target property so the reference extension resolves
+				// PageLightInfo as the value for the binding's Source.
+				global::Xamarin.Forms.Xaml.Internals.SimpleValueTargetProvider sw = new global::Xamarin.Forms.Xaml.Internals.SimpleValueTargetProvider(@as, (object)global::System.Reflection.RuntimeReflectionExtensions.GetRuntimeProperty(typeof(global::Xamarin.Forms.Xaml.BindingExtension), "Source"), (global::Xamarin.Forms.Internals.INameScope)p);
+				object bb = sw;
+				on.Add(@or, (object)sw);
+				nv.Add(typeof(global::Xamarin.Forms.Xaml.IReferenceProvider), bb);
+				global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider vm = nv;
+				global::System.Type @add = typeof(global::Xamarin.Forms.Xaml.IXamlTypeResolver);
+				global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver @and = new global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver();
+				@and.Add("", "http://xamarin.com/schemas/2014/forms");
+				@and.Add("x", "http://schemas.microsoft.com/winfx/2009/xaml");
+				@and.Add("mrt", "clr-namespace:Talsafen.Resx");
+				@and.Add("effects", "clr-namespace:Talsafen.Effects");
+				@and.Add("pages", "clr-namespace:Rg.Plugins.Popup.Pages;assembly=Rg.Plugins.Popup");
+				@and.Add("animations", "clr-namespace:Rg.Plugins.Popup.Animations;assembly=Rg.Plugins.Popup");
+				@and.Add("controls", "clr-namespace:Talsafen.Controls");
+				@and.Add("selectors", "clr-namespace:Talsafen.DataTemplateSelectors");
+				@and.Add("converters", "clr-namespace:Talsafen.Converters;assembly=Talsafen");
+				@and.Add("f9p", "clr-namespace:Forms9Patch;assembly=Forms9Patch");
+				vm.Add(@add, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver((global::System.Xml.IXmlNamespaceResolver)@and, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(LightInfoPopupPage.ad)).Assembly));
+				nv.Add(typeof(global::Xamarin.Forms.Xaml.IXmlLineInfoProvider), (object)new global::Xamarin.Forms.Xaml.Internals.XmlLineInfoProvider((global::System.Xml.IXmlLineInfo)new global::Xamarin.Forms.Xaml.XmlLineInfo(109, 15)));
+				// The reference has to resolve before the binding is built. Source is read when
+				// ProvideValue runs, so setting it later would have no effect on the picker.
+				object by = ((global::Xamarin.Forms.Xaml.IMarkupExtension)mg).ProvideValue((global::System.IServiceProvider)nv);
+				n.Source = by;
+				// MaximumDate comes from the page's binding context, not from the list item. Every
+				// row's picker shares the page's upper bound, while the item supplies the other
+				// values.
+				n.Path = "BindingContext.MaximumDate";
+				global::Xamarin.Forms.BindingBase ci = ((global::Xamarin.Forms.Xaml.IMarkupExtension<global::Xamarin.Forms.BindingBase>)n).ProvideValue((global::System.IServiceProvider)null);
+				o.SetBinding(global::Talsafen.Controls.FloatingTitleDatePicker.MaximumDateProperty, ci);
+				return o;
+			}
+		}
+
+		DataTemplate CreateStatePickerTemplate () {
+			return new DataTemplate (() => {
+				var statePicker = new FloatingTitlePicker { StyleId = "StatePicker" };
+				// TwoWay so a picked item writes back into the field's Value; the other bindings
+				// only read from the field.
+				statePicker.SetBinding (FloatingTitlePicker.SelectedItemProperty, new Binding ("Value", BindingMode.TwoWay));
+				statePicker.SetValue (FloatingPlaceholderElement.TitleTextColorProperty, Color.Black);
+				statePicker.SetBinding (FloatingPlaceholderElement.PlaceholderProperty, new Binding ("Label"));
+				statePicker.SetBinding (VisualElement.IsVisibleProperty, new Binding ("IsVisible"));
+				// Binding "." hands the whole field object to the control, so validation sees the
+				// field, not just its value.
+				statePicker.SetBinding (ValidatableElement.EnrollmentFieldProperty, new Binding ("."));
+				statePicker.SetBinding (ValidatableElement.ErrorTextProperty, new Binding ("ErrorText"));
+				statePicker.SetBinding (VisualElement.IsEnabledProperty, new Binding ("IsEnabled"));
+				// ItemsSource binds through the page's BindingContext, not the item's, because
+				// each template instance's context is the enrollment field itself; re-pointing
+				// BindingContext updates the list.
+				statePicker.SetBinding (FloatingTitlePicker.ItemsSourceProperty, new Binding ("BindingContext.States", source: this));
+				// Items are shown by their State property; the country picker sets no display
+				// binding, so its items show as themselves.
+				statePicker.SetValue (FloatingTitlePicker.ItemDisplayBindingProperty, "State");
+				return statePicker;
+			});
+		}
+
+		DataTemplate CreateCountryPickerTemplate () {
+			return new DataTemplate (() => {
+				var countryPicker = new FloatingTitlePicker { StyleId = "CountryPicker" };
+				countryPicker.SetBinding (FloatingTitlePicker.SelectedItemProperty, new Binding ("Value", BindingMode.TwoWay));
+				countryPicker.SetValue (FloatingPlaceholderElement.TitleTextColorProperty, Color.Black);
+				countryPicker.SetBinding (FloatingPlaceholderElement.PlaceholderProperty, new Binding ("Label"));
+				countryPicker.SetBinding (VisualElement.IsVisibleProperty, new Binding ("IsVisible"));
+				countryPicker.SetBinding (ValidatableElement.EnrollmentFieldProperty, new Binding ("."));
+				countryPicker.SetBinding (ValidatableElement.ErrorTextProperty, new Binding ("ErrorText"));
+				countryPicker.SetBinding (VisualElement.IsEnabledProperty, new Binding ("IsEnabled"));
+				countryPicker.SetBinding (FloatingTitlePicker.ItemsSourceProperty, new Binding ("BindingContext.Countries", source: this));
+				return countryPicker;
+			});
+		}
+
+		DataTemplate CreateEmailEntryTemplate () {
+			return new DataTemplate (() => {
+				var emailEntry = new FloatingPlaceholderEntry ();
+				// Default mode is used here, unlike the pickers' explicit TwoWay, so how typed
+				// text reaches Value depends on the property's own default.
+				emailEntry.SetBinding (FloatingPlaceholderEntry.TextProperty, new Binding ("Value"));
+				emailEntry.SetBinding (FloatingPlaceholderElement.PlaceholderProperty, new Binding ("Label"));
+				emailEntry.SetBinding (VisualElement.IsVisibleProperty, new Binding ("IsVisible"));
+				emailEntry.SetBinding (ValidatableElement.EnrollmentFieldProperty, new Binding ("."));
+				emailEntry.SetBinding (ValidatableElement.ErrorTextProperty, new Binding ("ErrorText"));
+				emailEntry.SetBinding (VisualElement.IsEnabledProperty, new Binding ("IsEnabled"));
+				emailEntry.SetValue (FloatingPlaceholderEntry.KeyboardProperty, Keyboard.Email);
+				return emailEntry;
+			});
+		}
+
+        /// <summary>
+        /// Builds one input field for a form-field model; the model becomes the binding context
+        /// when the view is used as a data template.
+        /// </summary>
+        private object LoadUpperCaseDataTemplate( )
+        {
+            FloatingPlaceholderEntry view = new FloatingPlaceholderEntry()
+            {
+                StyleId = "ZipEntry",
+            };
+            view.SetBinding( FloatingPlaceholderEntry.TextProperty, new Binding
+            {
+                Path = "Value"
+            });
+            view.SetBinding( FloatingPlaceholderElement.PlaceholderProperty, new Binding {
+                Path = "Label"
+            } );
+            view.SetBinding( VisualElement.IsVisibleProperty, new Binding
+            {
+                Path = "IsVisible"
+            } );
+            // Path "." binds the whole binding context, so the control receives the form-field
+            // model itself, not one of its properties.
+            view.SetBinding(ValidatableElement.EnrollmentFieldProperty, new Binding
+            {
+                Path = "."
+            });
+            view.SetBinding( ValidatableElement.ErrorTextProperty, new Binding {
+                Path = "ErrorText"
+            }  );
+            view.SetBinding( VisualElement.IsEnabledProperty, new Binding
+            {
+                Path = "IsEnabled"
+            } );
+            // Allows up to 10 characters with per-character capitalization, unlike the 5-character
+            // numeric variant below.
+            view.SetValue( FloatingPlaceholderEntry.MaxLengthProperty, 10 );
+            view.SetValue( FloatingPlaceholderEntry.KeyboardProperty, Keyboard.Create( KeyboardFlags.CapitalizeCharacter ) );
+            return view;
+        }
+
+        /// <summary>
+        /// Same bindings as the upper-case variant; only the length limit and keyboard differ, so
+        /// binding changes must be made in both methods.
+        /// </summary>
+        private object LoadDataTemplate( )
+        {
+            FloatingPlaceholderEntry view = new FloatingPlaceholderEntry()
+            {
+                StyleId = "ZipEntry",
+            };
+            view.SetBinding( FloatingPlaceholderEntry.TextProperty, new Binding
+            {
+                Path = "Value"
+            });
+            view.SetBinding( FloatingPlaceholderElement.PlaceholderProperty, new Binding {
+                Path = "Label"
+            } );
+            view.SetBinding( VisualElement.IsVisibleProperty, new Binding
+            {
+                Path = "IsVisible"
+            } );
+            view.SetBinding(ValidatableElement.EnrollmentFieldProperty, new Binding
+            {
+                Path = "."
+            });
+            view.SetBinding( ValidatableElement.ErrorTextProperty, new Binding {
+                Path = "ErrorText"
+            }  );
+            view.SetBinding( VisualElement.IsEnabledProperty, new Binding
+            {
+                Path = "IsEnabled"
+            } );
+            view.SetValue( FloatingPlaceholderEntry.MaxLengthProperty, 5 );
+            // The converter maps "Numeric" to the numeric keyboard; the "as" cast yields null if
+            // the conversion returns something other than a Keyboard.
+            view.SetValue( FloatingPlaceholderEntry.KeyboardProperty, new KeyboardTypeConverter().ConvertFromInvariantString( "Numeric" ) as Keyboard );
+            return view;
         }
     }
 }

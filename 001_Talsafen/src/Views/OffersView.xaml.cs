@@ -10,6 +10,10 @@ namespace Talsafen.Views {
         private int shownN;
         private double scrollY_Offset;
 
+        public OffersView() {
+            InitializeComponent();
+        }
+
         public FlexLayout FlexView {
             get => flexView;
             set {

@@ -1,12 +1,10 @@
 using Talsafen.Api;
 using Talsafen.Models;
-using Talsafen.Services;
-using Talsafen.ViewModels;
 using System;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 
-namespace Talsafen.ViewModels
+namespace Talsafen.Services
 {
 	public class ClubsService : IClubsService
     {

@@ -1,8 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using Prism.Navigation;
-
 namespace Talsafen.Views
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]

@@ -1,12 +1,5 @@
-using FFImageLoading.Forms;
-using Talsafen.Helpers;
-using Talsafen.Models;
 using Talsafen.Services;
-using Talsafen.ViewModels;
-using Prism.Navigation;
-using Xamarin.Essentials;
 using Xamarin.Forms;
-using Xamarin.Forms.Internals;
 
 namespace Talsafen.Views
 {

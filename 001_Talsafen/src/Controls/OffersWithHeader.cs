@@ -1,0 +1,34 @@
+using Xamarin.Forms;
+
+namespace Talsafen.Controls
+{
+    /// <summary>
+    /// The offers header (radius picker) above a wrapping FlexView of OfferCells bound to the
+    /// view model's Offers. A tap runs OfferDetailsCommand and the clip button ClipOfferCommand,
+    /// each with the offer.
+    /// </summary>
+    public class OffersWithHeader : StackLayout
+    {
+        public OffersWithHeader()
+        {
+            Spacing = 0;
+            FlexView = new FlexLayout { Wrap = FlexWrap.Wrap, JustifyContent = FlexJustify.SpaceAround };
+            FlexView.SetBinding(BindableLayout.ItemsSourceProperty, "Offers");
+            BindableLayout.SetItemTemplate(FlexView, new DataTemplate(() =>
+            {
+                var cell = new OfferCell();
+                cell.SetBinding(WidthRequestProperty, nameof(IOffer.CellWidth));
+                cell.SetBinding(OfferCell.ClipCommandProperty, new Binding("BindingContext.ClipOfferCommand", source: this));
+                var tap = new TapGestureRecognizer();
+                tap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.OfferDetailsCommand", source: this));
+                tap.SetBinding(TapGestureRecognizer.CommandParameterProperty, ".");
+                cell.GestureRecognizers.Add(tap);
+                return cell;
+            }));
+            Children.Add(new OffersHeader());
+            Children.Add(FlexView);
+        }
+
+        public FlexLayout FlexView { get; }
+    }
+}
