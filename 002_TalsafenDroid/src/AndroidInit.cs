@@ -24,6 +24,7 @@ namespace Talsafen.Droid
             containerRegistry.RegisterSingleton<IKioskService, KioskService>();
             containerRegistry.RegisterSingleton<IWalletService, WalletService>();
             containerRegistry.RegisterSingleton<IPlatformService, PlatformService>();
+            containerRegistry.RegisterSingleton<IBackgroundLocationManager, LocationManager>();
         }
     }
 

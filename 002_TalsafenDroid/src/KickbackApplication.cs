@@ -1,6 +1,8 @@
 using Android.App;
 using Android.Runtime;
+using Plugin.Geofence;
 using System;
+using Talsafen.Delegates;
 
 namespace Talsafen.Droid
 {
@@ -20,6 +22,7 @@ namespace Talsafen.Droid
 		public override void OnCreate()
 		{
 			base.OnCreate();
+			CrossGeofence.Initialize<GeofenceDelegate>();
 		}
 	}
 }

@@ -1,6 +1,5 @@
 using Android.Content;
 using Android.Webkit;
-using Talsafen.BaseClasses;
 using System;
 using Xamarin.Essentials;
 using Xamarin.Forms;

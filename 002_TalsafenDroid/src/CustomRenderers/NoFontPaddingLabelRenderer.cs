@@ -5,7 +5,6 @@ using Talsafen.Droid.CustomRenderers;
 using System.Runtime.CompilerServices;
 using Android.Graphics.Drawables;
 using AppCompatButton = AndroidX.AppCompat.Widget.AppCompatButton;
-using Talsafen.Services.Theme;
 using Android.Util;
 using Android.Content.Res;
 

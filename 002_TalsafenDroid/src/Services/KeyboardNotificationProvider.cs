@@ -70,7 +70,7 @@ namespace Talsafen.Droid.Services
                     return;
                 }
 
-                Rect r = new Rect();
+                Android.Graphics.Rect r = new Android.Graphics.Rect();
 
                 _contentView.GetWindowVisibleDisplayFrame(r);
 

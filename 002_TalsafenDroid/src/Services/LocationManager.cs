@@ -6,6 +6,7 @@ using Android.OS;
 using Android.Util;
 using Talsafen.Services;
 using Plugin.Geolocator.Abstractions;
+using Talsafen.Events;
 using Xamarin.Essentials;
 
 namespace Talsafen.Droid.Services

@@ -1,0 +1,9 @@
+using Xamarin.Forms;
+
+namespace Talsafen.Services
+{
+    public interface ISafeAreaService
+    {
+        Thickness SafeAreaInsets { get; }
+    }
+}

@@ -1,0 +1,565 @@
+// Stand-in for Mono.Android (Android.App, Android.Content, Android.OS, Android.Runtime, Java.Lang): a headless activity/service host.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Runtime;
+
+namespace Android.App
+{
+    // Device-facing state of the headless phone.
+    public static class AndroidHost
+    {
+        public static readonly List<Activity> Activities = new List<Activity>();
+        public static readonly List<Notification> Notifications = new List<Notification>();
+        public static readonly List<NotificationChannel> Channels = new List<NotificationChannel>();
+        public static readonly Dictionary<Type, Service> Services = new Dictionary<Type, Service>();
+        public static readonly List<PendingIntent> LocationRequests = new List<PendingIntent>();
+        public static readonly List<Intent> ExternalIntents = new List<Intent>();
+        public static readonly List<object> Dialogs = new List<object>();
+        public static readonly List<string> AnalyticsLog = new List<string>();
+        public static bool PlayServicesAvailable = true;
+        public static bool NotificationsEnabled = true;
+        public static Application App;
+
+        public static Activity CurrentActivity => Activities.LastOrDefault(a => !a.IsFinishing);
+        public static Context AppContext => (Context)App ?? CurrentActivity;
+
+        internal static Context Ctx(Context c) => c ?? AppContext ?? (App = new Application());
+
+        internal static T Create<T>(Type t) where T : class
+        {
+            if (t == null || !typeof(T).IsAssignableFrom(t)) return null;
+            return (T)Activator.CreateInstance(t, true);
+        }
+
+        public static void StartApplication(Type appType)
+        {
+            App = appType == null ? new Application() : (Application)Activator.CreateInstance(appType, IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
+            App.OnCreate();
+        }
+
+        // Starts the activity an explicit intent names (ClearTop reuses a running one), or records an external intent.
+        public static void StartActivity(Intent intent)
+        {
+            if (intent.ComponentType == null || !typeof(Activity).IsAssignableFrom(intent.ComponentType))
+            {
+                ExternalIntents.Add(intent);
+                Android.Util.Log.Info("AndroidHost", $"external activity: {intent}");
+                if (intent.Action == Intent.ActionView && intent.Data != null) Xamarin.Essentials.Launcher.TryOpenAsync(intent.Data.ToString());
+                return;
+            }
+            if ((intent.Flags & ActivityFlags.ClearTop) != 0)
+            {
+                var old = Activities.FirstOrDefault(a => a.GetType() == intent.ComponentType && !a.IsFinishing);
+                if (old != null)
+                    foreach (var a in Activities.SkipWhile(a => a != old).ToList()) a.Finish();
+            }
+            CurrentActivity?.Pause();
+            var act = Create<Activity>(intent.ComponentType);
+            act.Intent = intent;
+            Activities.Add(act);
+            act.Create(null);
+            act.Resume();
+        }
+
+        public static void Sleep() => CurrentActivity?.Pause();
+        public static void Resume() => CurrentActivity?.Resume();
+        public static void Back() => CurrentActivity?.OnBackPressed();
+
+        // Taps a posted notification: sends its content intent.
+        public static void Tap(Notification n)
+        {
+            if (n.AutoCancel) Notifications.Remove(n);
+            n.ContentIntent?.Send();
+        }
+
+        // Delivers a location fix to every receiver registered for location updates.
+        public static void DeliverLocation(double latitude, double longitude)
+        {
+            var result = new Android.Gms.Location.LocationResult(new Android.Locations.Location { Latitude = latitude, Longitude = longitude });
+            foreach (var p in LocationRequests.ToList())
+            {
+                var i = p.Intent.Clone();
+                i.Put(Android.Gms.Location.LocationResult.ExtraKey, result);
+                p.Send(i);
+            }
+        }
+
+        // Delivers a push message to the app's FirebaseMessagingService.
+        public static void DeliverMessage(Firebase.Messaging.RemoteMessage message)
+        {
+            var t = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => { try { return a.GetTypes(); } catch { return Type.EmptyTypes; } })
+                .FirstOrDefault(x => !x.IsAbstract && typeof(Firebase.Messaging.FirebaseMessagingService).IsAssignableFrom(x));
+            if (t == null) return;
+            var i = new Intent(AppContext, t).SetAction("com.google.firebase.MESSAGING_EVENT");
+            try { ((Firebase.Messaging.FirebaseMessagingService)StartService(i)).OnMessageReceived(message); }
+            finally { StopService(i); }
+        }
+
+        public static Service StartService(Intent intent)
+        {
+            if (!Services.TryGetValue(intent.ComponentType, out var s))
+            {
+                s = Create<Service>(intent.ComponentType);
+                Services[intent.ComponentType] = s;
+                s.OnCreate();
+            }
+            s.OnStartCommand(intent, 0, 1);
+            return s;
+        }
+
+        public static bool StopService(Intent intent)
+        {
+            if (!Services.Remove(intent.ComponentType, out var s)) return false;
+            s.OnDestroy();
+            return true;
+        }
+
+        public static Xamarin.Forms.Platform.Android.IVisualElementRenderer CreateRenderer(Xamarin.Forms.VisualElement element, Context context = null)
+        {
+            var r = Xamarin.Forms.Internals.Registrar.Registered.GetHandlerForObject<Xamarin.Forms.Platform.Android.IVisualElementRenderer>(element, Ctx(context ?? CurrentActivity));
+            r?.SetElement(element);
+            return r;
+        }
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ActivityAttribute : Attribute
+    {
+        public bool MainLauncher { get; set; }
+        public string Theme { get; set; }
+        public string Label { get; set; }
+        public string Icon { get; set; }
+        public bool NoHistory { get; set; }
+        public bool Exported { get; set; }
+        public Android.Content.PM.ScreenOrientation ScreenOrientation { get; set; }
+        public Android.Content.PM.ConfigChanges ConfigurationChanges { get; set; }
+        public LaunchMode LaunchMode { get; set; }
+    }
+
+    public enum LaunchMode { Multiple, SingleTop, SingleTask, SingleInstance }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ServiceAttribute : Attribute { public bool Exported { get; set; } public string Name { get; set; } }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class BroadcastReceiverAttribute : Attribute { public bool Exported { get; set; } public bool Enabled { get; set; } public string Name { get; set; } }
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class IntentFilterAttribute : Attribute
+    {
+        public IntentFilterAttribute(string[] actions) { Actions = actions; }
+        public string[] Actions { get; }
+        public string[] Categories { get; set; }
+        public string DataScheme { get; set; }
+        public string DataHost { get; set; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ApplicationAttribute : Attribute { public string Label { get; set; } public string Icon { get; set; } public bool Debuggable { get; set; } }
+
+    public class Application : Context
+    {
+        public Application() { }
+        public Application(IntPtr javaReference, JniHandleOwnership transfer) { }
+        public static Context Context => AndroidHost.Ctx(null);
+        public virtual void OnCreate() { AndroidHost.App ??= this; }
+    }
+
+    public class Activity : Context
+    {
+        Android.Views.ViewGroup _content;
+        bool _resumed;
+        public Intent Intent { get; set; }
+        public bool IsFinishing { get; private set; }
+
+        protected virtual void OnCreate(Bundle savedInstanceState) { }
+        internal void Create(Bundle b) => OnCreate(b);
+        protected virtual void OnStart() { }
+        protected virtual void OnResume() { }
+        protected virtual void OnPause() { }
+        protected virtual void OnStop() { }
+        protected virtual void OnDestroy() { }
+        internal void Resume() { if (_resumed || IsFinishing) return; _resumed = true; OnStart(); OnResume(); }
+        internal void Pause() { if (!_resumed) return; _resumed = false; OnPause(); OnStop(); }
+
+        public virtual void OnBackPressed() => Finish();
+        public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Android.Content.PM.Permission[] grantResults) { }
+
+        public virtual void Finish()
+        {
+            if (IsFinishing) return;
+            Pause();
+            IsFinishing = true;
+            AndroidHost.Activities.Remove(this);
+            OnDestroy();
+            AndroidHost.CurrentActivity?.Resume();
+        }
+
+        public void SetContentView(Android.Views.View view) => Content.AddView(view);
+        public Android.Views.ViewGroup Content => _content ??= new Android.Views.ViewGroup(this) { Id = Android.Resource.Id.Content };
+        public Android.Views.View FindViewById(int id) => Content.FindViewById(id);
+        public T FindViewById<T>(int id) where T : Android.Views.View => Content.FindViewById(id) as T;
+    }
+
+    public class Service : Context
+    {
+        public virtual void OnCreate() { }
+        public virtual StartCommandResult OnStartCommand(Intent intent, StartCommandFlags flags, int startId) => StartCommandResult.Sticky;
+        public virtual IBinder OnBind(Intent intent) => null;
+        public virtual void OnDestroy() { }
+        public void StopSelf() => AndroidHost.StopService(new Intent(this, GetType()));
+    }
+
+    public enum StartCommandResult { NotSticky = 2, Sticky = 1, RedeliverIntent = 3 }
+    [Flags] public enum StartCommandFlags { Redelivery = 1, Retry = 2 }
+
+    public enum NotificationImportance { None = 0, Min = 1, Low = 2, Default = 3, High = 4, Max = 5 }
+
+    public class NotificationChannel : Java.Lang.Object
+    {
+        public NotificationChannel(string id, string name, NotificationImportance importance) { Id = id; Name = name; Importance = importance; }
+        public string Id { get; }
+        public string Name { get; }
+        public NotificationImportance Importance { get; }
+        public string Description { get; set; }
+    }
+
+    public class Notification : Java.Lang.Object
+    {
+        public int Id { get; internal set; }
+        public string ChannelId { get; set; }
+        public string Title { get; set; }
+        public string Text { get; set; }
+        public int SmallIcon { get; set; }
+        public bool AutoCancel { get; set; }
+        public PendingIntent ContentIntent { get; set; }
+        public override string ToString() => $"[{Id}] {Title}: {Text}";
+    }
+
+    public class NotificationManager : Java.Lang.Object
+    {
+        public void CreateNotificationChannel(NotificationChannel channel)
+        {
+            AndroidHost.Channels.RemoveAll(c => c.Id == channel.Id);
+            AndroidHost.Channels.Add(channel);
+        }
+
+        public void Notify(int id, Notification notification)
+        {
+            notification.Id = id;
+            AndroidHost.Notifications.RemoveAll(n => n.Id == id);
+            AndroidHost.Notifications.Add(notification);
+            Android.Util.Log.Info("Notification", notification.ToString());
+        }
+
+        public void Cancel(int id) => AndroidHost.Notifications.RemoveAll(n => n.Id == id);
+        public bool AreNotificationsEnabled() => AndroidHost.NotificationsEnabled;
+    }
+
+    public class AlarmManager : Java.Lang.Object
+    {
+        public readonly List<PendingIntent> Alarms = new List<PendingIntent>();
+        public void Cancel(PendingIntent operation) => Alarms.RemoveAll(p => p.Equals(operation));
+    }
+
+    [Flags]
+    public enum PendingIntentFlags { OneShot = 0x40000000, NoCreate = 0x20000000, CancelCurrent = 0x10000000, UpdateCurrent = 0x8000000, Immutable = 0x4000000, Mutable = 0x2000000 }
+
+    public class PendingIntent : Java.Lang.Object
+    {
+        enum Kind { Activity, Service, Broadcast }
+        readonly Kind _kind;
+        readonly Context _context;
+        public int RequestCode { get; }
+        public Intent Intent { get; }
+        PendingIntent(Kind kind, Context c, int code, Intent i) { _kind = kind; _context = c; RequestCode = code; Intent = i; }
+
+        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(Kind.Activity, context, requestCode, intent);
+        public static PendingIntent GetService(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(Kind.Service, context, requestCode, intent);
+        public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(Kind.Broadcast, context, requestCode, intent);
+
+        public void Send() => Send(Intent);
+
+        internal void Send(Intent i)
+        {
+            switch (_kind)
+            {
+                case Kind.Activity: AndroidHost.StartActivity(i); break;
+                case Kind.Service: AndroidHost.StartService(i); break;
+                default: AndroidHost.Create<BroadcastReceiver>(i.ComponentType)?.OnReceive(AndroidHost.Ctx(_context), i); break;
+            }
+        }
+
+        public override bool Equals(object obj) => obj is PendingIntent p && p._kind == _kind && p.RequestCode == RequestCode
+            && p.Intent.ComponentType == Intent.ComponentType && p.Intent.Action == Intent.Action;
+        public override int GetHashCode() => HashCode.Combine(_kind, RequestCode, Intent.ComponentType, Intent.Action);
+    }
+}
+
+namespace Android.Content
+{
+    public class Context : Java.Lang.Object
+    {
+        public const string NotificationService = "notification";
+        public const string AlarmService = "alarm";
+        public const string InputMethodService = "input_method";
+        public const string LayoutInflaterService = "layout_inflater";
+        public const string LocationService = "location";
+        static readonly Dictionary<string, object> s_services = new Dictionary<string, object>();
+        Android.Content.Res.Resources _resources;
+
+        public virtual Android.Content.Res.Resources Resources => _resources ??= new Android.Content.Res.Resources();
+        public string PackageName => "com.talsafen.android";
+        public Context ApplicationContext => AndroidHost.Ctx(null);
+
+        public virtual void StartActivity(Intent intent) => AndroidHost.StartActivity(intent);
+        public virtual ComponentName StartService(Intent service) { AndroidHost.StartService(service); return new ComponentName(service.ComponentType?.FullName); }
+        public virtual bool StopService(Intent service) => AndroidHost.StopService(service);
+
+        public virtual object GetSystemService(string name)
+        {
+            lock (s_services)
+            {
+                if (!s_services.TryGetValue(name, out var s))
+                    s_services[name] = s = name switch
+                    {
+                        NotificationService => new Android.App.NotificationManager(),
+                        AlarmService => new Android.App.AlarmManager(),
+                        InputMethodService => new Android.Views.InputMethods.InputMethodManager(),
+                        LayoutInflaterService => new Android.Views.LayoutInflater(this),
+                        _ => null,
+                    };
+                return s;
+            }
+        }
+
+        public Android.Graphics.Drawables.Drawable GetDrawable(int id) => id == 0 ? throw new Android.Content.Res.Resources.NotFoundException("Resource ID #0x0") : new Android.Graphics.Drawables.BitmapDrawable(Resources, new Android.Graphics.Bitmap { ResourceId = id });
+
+        public Context CreateConfigurationContext(Android.Content.Res.Configuration overrideConfiguration)
+        {
+            var c = new Context();
+            c._resources = new Android.Content.Res.Resources(overrideConfiguration, (_resources ??= new Android.Content.Res.Resources()).DisplayMetrics);
+            return c;
+        }
+    }
+
+    public class ComponentName : Java.Lang.Object
+    {
+        public ComponentName(string className) { ClassName = className; }
+        public string ClassName { get; }
+    }
+
+    [Flags]
+    public enum ActivityFlags { NewTask = 0x10000000, ClearTop = 0x4000000, SingleTop = 0x20000000, ClearTask = 0x8000, NoHistory = 0x40000000 }
+
+    public class Intent : Java.Lang.Object
+    {
+        public const string ActionView = "android.intent.action.VIEW";
+        public const string ActionSendto = "android.intent.action.SENDTO";
+        public const string ActionChooser = "android.intent.action.CHOOSER";
+        public const string ExtraEmail = "android.intent.extra.EMAIL";
+        public const string ExtraSubject = "android.intent.extra.SUBJECT";
+        public const string ExtraText = "android.intent.extra.TEXT";
+        public const string ExtraIntent = "android.intent.extra.INTENT";
+        public const string ExtraTitle = "android.intent.extra.TITLE";
+        Bundle _extras;
+
+        public Intent() { }
+        public Intent(string action) { Action = action; }
+        public Intent(string action, Android.Net.Uri uri) { Action = action; Data = uri; }
+        public Intent(Context packageContext, Type type) { ComponentType = type; }
+
+        public Type ComponentType { get; set; }
+        public string Action { get; set; }
+        public Android.Net.Uri Data { get; set; }
+        public string Type { get; set; }
+        public ActivityFlags Flags { get; set; }
+        public Bundle Extras => _extras == null || _extras.IsEmpty ? null : new Bundle(_extras);
+
+        public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
+        public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
+        public Intent SetAction(string action) { Action = action; return this; }
+        public Intent SetData(Android.Net.Uri data) { Data = data; return this; }
+        public Intent SetType(string type) { Type = type; return this; }
+        public Intent PutExtra(string name, string value) => Put(name, value);
+        public Intent PutExtra(string name, string[] value) => Put(name, value);
+        public Intent PutExtra(string name, bool value) => Put(name, value);
+        public Intent PutExtra(string name, int value) => Put(name, value);
+        public Intent PutExtras(Bundle extras) { foreach (var k in extras.KeySet()) Put(k, extras.Get(k)); return this; }
+        internal Intent Put(string name, object value) { (_extras ??= new Bundle()).Put(name, value); return this; }
+
+        public bool HasExtra(string name) => _extras?.ContainsKey(name) == true;
+        public string GetStringExtra(string name) => _extras?.GetString(name);
+        public string[] GetStringArrayExtra(string name) => _extras?.Get(name) as string[];
+        public bool GetBooleanExtra(string name, bool defaultValue) => _extras?.Get(name) is bool b ? b : defaultValue;
+        public int GetIntExtra(string name, int defaultValue) => _extras?.Get(name) is int i ? i : defaultValue;
+
+        public Intent Clone()
+        {
+            var i = new Intent { ComponentType = ComponentType, Action = Action, Data = Data, Type = Type, Flags = Flags };
+            if (_extras != null) i._extras = new Bundle(_extras);
+            return i;
+        }
+
+        public static Intent CreateChooser(Intent target, string title) => new Intent(ActionChooser).Put(ExtraIntent, target).Put(ExtraTitle, title);
+
+        public override string ToString() => $"Intent {{ act={Action} dat={Data} cmp={ComponentType?.Name} extras={_extras} }}";
+    }
+
+    public abstract class BroadcastReceiver : Java.Lang.Object
+    {
+        public abstract void OnReceive(Context context, Intent intent);
+    }
+}
+
+namespace Android.Content.PM
+{
+    public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1 }
+    [Flags] public enum ConfigChanges { Keyboard = 16, KeyboardHidden = 32, Orientation = 128, ScreenSize = 1024, UiMode = 512 }
+    public enum Permission { Denied = -1, Granted = 0 }
+}
+
+namespace Android.Content.Res
+{
+    public class Configuration : Java.Lang.Object
+    {
+        public float FontScale { get; set; } = 1;
+    }
+
+    public class Resources : Java.Lang.Object
+    {
+        public Resources() : this(new Configuration(), new Android.Util.DisplayMetrics()) { }
+        public Resources(Configuration c, Android.Util.DisplayMetrics m) { Configuration = c; DisplayMetrics = m; }
+        public Configuration Configuration { get; private set; }
+        public Android.Util.DisplayMetrics DisplayMetrics { get; private set; }
+        public void UpdateConfiguration(Configuration config, Android.Util.DisplayMetrics metrics) { Configuration = config; DisplayMetrics = metrics ?? DisplayMetrics; }
+
+        // Looks the name up in the app's generated Resource class (Resource.<type>.<name>); 0 when unknown.
+        public int GetIdentifier(string name, string defType, string defPackage)
+        {
+            foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                Type t;
+                try { t = a.GetTypes().FirstOrDefault(x => string.Equals(x.Name, defType, StringComparison.OrdinalIgnoreCase) && x.DeclaringType?.Name == "Resource" && x.DeclaringType.Namespace != "Android"); }
+                catch { continue; }
+                var f = t?.GetField(name);
+                if (f != null) return Convert.ToInt32(f.GetValue(null));
+            }
+            return 0;
+        }
+
+        public class NotFoundException : Exception { public NotFoundException(string message) : base(message) { } }
+    }
+}
+
+namespace Android.OS
+{
+    public class Bundle : Java.Lang.Object
+    {
+        readonly Dictionary<string, object> _map;
+        public Bundle() { _map = new Dictionary<string, object>(); }
+        public Bundle(Bundle b) { _map = new Dictionary<string, object>(b._map); }
+        public bool IsEmpty => _map.Count == 0;
+        public int Size() => _map.Count;
+        public bool ContainsKey(string key) => _map.ContainsKey(key);
+        public ICollection<string> KeySet() => _map.Keys;
+        public object Get(string key) => _map.TryGetValue(key, out var v) ? v : null;
+        public string GetString(string key) => Get(key)?.ToString();
+        public void PutString(string key, string value) => _map[key] = value;
+        internal void Put(string key, object value) => _map[key] = value;
+        public override string ToString() => "{" + string.Join(", ", _map.Select(kv => kv.Key + "=" + kv.Value)) + "}";
+    }
+
+    public interface IBinder { }
+
+    public enum BuildVersionCodes { Kitkat = 19, Lollipop = 21, M = 23, N = 24, NMr1 = 25, O = 26, P = 28, Q = 29, R = 30, S = 31, Tiramisu = 33 }
+
+    public static class Build
+    {
+        public static string Manufacturer => "Headless";
+        public static string Model => "Stand-in phone";
+        public static class VERSION
+        {
+            public static BuildVersionCodes SdkInt => BuildVersionCodes.Tiramisu;
+            public static string Release => "13";
+        }
+    }
+}
+
+namespace Android.Runtime
+{
+    public enum JniHandleOwnership { DoNotTransfer = 0, TransferLocalRef = 1, TransferGlobalRef = 2 }
+
+    [AttributeUsage(AttributeTargets.All)]
+    public sealed class RegisterAttribute : Attribute
+    {
+        public RegisterAttribute(string name) { Name = name; }
+        public string Name { get; }
+        public bool DoNotGenerateAcw { get; set; }
+    }
+
+    [AttributeUsage(AttributeTargets.All)]
+    public sealed class PreserveAttribute : Attribute { public bool AllMembers { get; set; } public bool Conditional { get; set; } }
+
+    [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue)]
+    public sealed class GeneratedEnumAttribute : Attribute { }
+}
+
+namespace Android.Util
+{
+    public static class Log
+    {
+        static int Write(string level, string tag, string msg) { Console.Error.WriteLine($"{level}/{tag}: {msg}"); return 0; }
+        public static int Debug(string tag, string msg) => Write("D", tag, msg);
+        public static int Info(string tag, string msg) => Write("I", tag, msg);
+        public static int Warn(string tag, string msg) => Write("W", tag, msg);
+        public static int Error(string tag, string msg) => Write("E", tag, msg);
+        public static int Verbose(string tag, string msg) => Write("V", tag, msg);
+    }
+
+    public class DisplayMetrics : Java.Lang.Object
+    {
+        public float Density { get; set; } = 3;
+        public int WidthPixels { get; set; } = 1080;
+        public int HeightPixels { get; set; } = 1920;
+    }
+}
+
+namespace Android.Net
+{
+    public class Uri : Java.Lang.Object
+    {
+        readonly string _s;
+        Uri(string s) { _s = s; }
+        public static Uri Parse(string uriString) => new Uri(uriString);
+        public string Scheme => _s.Contains(':') ? _s.Substring(0, _s.IndexOf(':')) : null;
+        public override string ToString() => _s;
+    }
+}
+
+namespace Android.Locations
+{
+    public class Location : Java.Lang.Object
+    {
+        public double Latitude { get; set; }
+        public double Longitude { get; set; }
+        public float Accuracy { get; set; }
+        public long Time { get; set; } = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+    }
+}
+
+namespace Java.Lang
+{
+    public class Object : IDisposable
+    {
+        public Object() { }
+        public Object(IntPtr handle, JniHandleOwnership transfer) { }
+        public IntPtr Handle => IntPtr.Zero;
+        public void Dispose() => Dispose(true);
+        protected virtual void Dispose(bool disposing) { }
+    }
+}
