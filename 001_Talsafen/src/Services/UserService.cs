@@ -27,7 +27,7 @@ namespace Talsafen.Services
         #region IsLoggedIn/Popup
         public bool IsLoggedIn => _kickbackApi.IsLoggedIn;
 
-        public bool ShowPopUpOnNotLoggedIn(bool goHomeAfterPopUp)
+        public bool ShowPopUpOnNotLoggedIn(bool goHomeAfterPopUp = false)
         {
             if (!this.IsLoggedIn)
             {
