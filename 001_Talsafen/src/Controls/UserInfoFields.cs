@@ -4,7 +4,7 @@ namespace Talsafen.Controls
 {
     /// <summary>
     /// Address and contact fields of the member, each bound to the view model's EnrollmentField
-    /// of the same name (Address1, Address2, City, State, Zip, Country, Email, Mobile).
+    /// of the same name (Address1, City, State, Zip, Email, Mobile).
     /// </summary>
     public class UserInfoFields : StackLayout
     {
@@ -13,11 +13,9 @@ namespace Talsafen.Controls
             AutomationId = Helpers.AutomationId.USER_INFO_FIELDS;
             Spacing = 10;
             Children.Add(Entry("Address1", Helpers.AutomationId.USER_INFO_ADDRESS1_ENTRY));
-            Children.Add(Entry("Address2", Helpers.AutomationId.USER_INFO_ADDRESS2_ENTRY));
             Children.Add(Entry("City", Helpers.AutomationId.USER_INFO_CITY_ENTRY));
             Children.Add(Picker("State", "States", Helpers.AutomationId.USER_INFO_STATE_PICKER, "State"));
             Children.Add(Entry("Zip", Helpers.AutomationId.USER_INFO_ZIP_ENTRY, Keyboard.Numeric));
-            Children.Add(Picker("Country", "Countries", Helpers.AutomationId.USER_INFO_COUNTRY_PICKER));
             Children.Add(EmailAddressEntry = Entry("Email", Helpers.AutomationId.USER_INFO_EMAIL_ENTRY, Keyboard.Email));
             Children.Add(Entry("Mobile", Helpers.AutomationId.USER_INFO_MOBILE_ENTRY, Keyboard.Telephone));
             ChainFocus(this);
