@@ -205,6 +205,9 @@ namespace Talsafen.Services
             _promoService = promoService;
             _programPropertiesService = programPropertiesService;
             _geofencingService = geofencingService;
+            // The card fields cache what their setters stored, so a restart signs in with them.
+            _card = _secureStorage.GetAsync(nameof(CardNumber)).Result;
+            _registeredCard = _preferences.Get(nameof(RegisteredCard), null);
             RestrictionOptions = Enumerable.Range(0, 3).Select(i => new CheckedData(((OffersFilterFlag)i).ToString(), i == 0, i)).ToList();
         }
 
