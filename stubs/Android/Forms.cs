@@ -118,6 +118,22 @@ namespace Xamarin.Forms
         }
     }
 
+    // The app's private files (Forms' image cache), in the device's data folder.
+    class HeadlessStorage : IIsolatedStorageFile
+    {
+        static string Full(string path) => Path.Combine(Xamarin.Essentials.DeviceStandIn.DataFolder, "files", path);
+        public Task CreateDirectoryAsync(string path) { Directory.CreateDirectory(Full(path)); return Task.CompletedTask; }
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(Full(path)));
+            return Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
+        }
+    }
+
     class HeadlessPlatformServices : IPlatformServices
     {
         static readonly HttpClient s_http = new HttpClient();
@@ -170,7 +186,7 @@ namespace Xamarin.Forms
         public OSAppTheme RequestedTheme => OSAppTheme.Light;
         public string RuntimePlatform => Device.Android;
         public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => s_http.GetStreamAsync(uri, cancellationToken);
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("no isolated storage on the headless phone");
+        public IIsolatedStorageFile GetUserStoreForApplication() => new HeadlessStorage();
         public void OpenUriAction(Uri uri) => Xamarin.Essentials.Launcher.TryOpenAsync(uri.ToString());
         public void QuitApplication() => AndroidHost.CurrentActivity?.Finish();
 

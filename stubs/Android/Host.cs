@@ -92,7 +92,7 @@ namespace Android.App
         public static void DeliverMessage(Firebase.Messaging.RemoteMessage message)
         {
             var t = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => { try { return a.GetTypes(); } catch { return Type.EmptyTypes; } })
-                .FirstOrDefault(x => !x.IsAbstract && typeof(Firebase.Messaging.FirebaseMessagingService).IsAssignableFrom(x));
+                .FirstOrDefault(x => !x.IsAbstract && x != typeof(Firebase.Messaging.FirebaseMessagingService) && typeof(Firebase.Messaging.FirebaseMessagingService).IsAssignableFrom(x));
             if (t == null) return;
             var i = new Intent(AppContext, t).SetAction("com.google.firebase.MESSAGING_EVENT");
             try { ((Firebase.Messaging.FirebaseMessagingService)StartService(i)).OnMessageReceived(message); }

@@ -99,8 +99,9 @@ namespace Prism.Ioc
             {
                 if (typeof(NavigationPage).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null)
                     return Activator.CreateInstance(type);
-                var ctor = type.GetConstructors().OrderByDescending(c => c.GetParameters().Length).FirstOrDefault()
-                    ?? throw new InvalidOperationException($"{type.FullName} has no public constructor");
+                var ctor = type.GetConstructors().OrderByDescending(c => c.GetParameters().Length)
+                    .FirstOrDefault(c => c.GetParameters().All(p => p.HasDefaultValue || IsResolvable(p.ParameterType)))
+                    ?? throw new InvalidOperationException($"{type.FullName} has no constructor the container can fill");
                 var args = ctor.GetParameters().Select(p => p.HasDefaultValue && !IsResolvable(p.ParameterType) ? p.DefaultValue : Resolve(p.ParameterType, chain)).ToArray();
                 return ctor.Invoke(args);
             }

@@ -1,0 +1,257 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Android.App;
+using Android.Content;
+using Microsoft.Extensions.DependencyInjection;
+using Prism.Navigation;
+using Rg.Plugins.Popup.Pages;
+using Rg.Plugins.Popup.Services;
+using Talsafen.Droid;
+using Talsafen.Helpers;
+using Talsafen.Models;
+using Talsafen.Resx;
+using Talsafen.Services;
+using Talsafen.ViewModels;
+using Talsafen.Views;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xunit;
+using static Talsafen.Tests.AppHost;
+
+namespace Talsafen.Tests
+{
+    // The program's start and its registered routes (issue 12).
+    [Collection("app")]
+    public class StartTests
+    {
+        readonly AppHost _host;
+        public StartTests(AppHost host) => _host = host;
+
+        [Fact]
+        public async Task LauncherActivityLandsOnTheLandingPage()
+        {
+            await _host.Launch();
+            Assert.IsType<MainActivity>(Assert.Single(AndroidHost.Activities));
+            Assert.IsType<NavigationPage>(_host.App.MainPage);
+            Assert.IsType<LandingViewModel>(Top.BindingContext);
+        }
+
+        static readonly (string Route, Type Page, Type Vm)[] Routes =
+        {
+            ("navigation", typeof(NavigationPage), null), ("main", typeof(MainPage), typeof(MainViewModel)),
+            ("dashboard", typeof(DashboardPage), typeof(DashboardViewModel)), ("landing", typeof(LandingPage), typeof(LandingViewModel)),
+            ("login", typeof(LoginPage), typeof(LoginViewModel)), ("enrollment", typeof(EnrollmentPage), typeof(EnrollmentViewModel)),
+            ("splash", typeof(SplashPage), typeof(SplashViewModel)), ("web", typeof(WebPage), typeof(WebViewModel)),
+            ("webPopup", typeof(WebPopupPage), typeof(WebViewModel)), ("lightPopup", typeof(LightInfoPopupPage), typeof(LightInfoPopUpViewModel)),
+            ("popup", typeof(PopupKbPage), typeof(PopupViewModel)), ("promoCodePopup", typeof(PromoCodePopupPage), typeof(PromoCodePopupViewModel)),
+            ("locations", typeof(LocationsPage), typeof(LocationsViewModel)), ("profile", typeof(ProfilePage), typeof(ProfileViewModel)),
+            ("transactionHistory", typeof(TransactionHistoryPage), typeof(TransactionHistoryViewModel)), ("delivery", typeof(DeliveryPage), typeof(DeliveryViewModel)),
+            ("payment", typeof(PaymentPage), typeof(PaymentViewModel)), ("offers", typeof(OffersPage), typeof(OffersViewModel)),
+            ("catalogOffersPage", typeof(CatalogOffersPage), typeof(CatalogOffersViewModel)), ("home", typeof(HomePage), typeof(HomeViewModel)),
+            ("offerDetails", typeof(OfferDetailsPage), typeof(OfferDetailsViewModel)), ("clubDetails", typeof(ClubDetailsPage), typeof(ClubDetailsViewModel)),
+            ("qrCode", typeof(QRCodeScannerPage), typeof(QRCodeScannerViewModel)), ("wallet", typeof(WalletPopupPage), typeof(WalletViewModel)),
+            ("barcode", typeof(BarcodePage), typeof(BarcodeViewModel)), ("tutorialPopup", typeof(TutorialPopupPage), typeof(TutorialPopupViewModel)),
+            ("about", typeof(AboutPage), typeof(AboutViewModel)),
+        };
+
+        [Fact]
+        public async Task EveryRegisteredRouteOpensItsPageWithItsViewModel()
+        {
+            await _host.SignIn();
+            var offer = (await _host.HomeOffers()).First(o => !string.IsNullOrEmpty(o.Id));
+            var clubs = _host.Resolve<IClubsService>();
+            await clubs.UpdateClubs(Pat);
+            foreach (var (route, pageType, vmType) in Routes)
+            {
+                var ps = new NavigationParameters { { "offer", offer }, { "club", clubs.Clubs.First() },
+                    { "destination", Strings.EnrollSubmitButton }, { "popup", new PopUpArgs("Title", "Message") }, { "source", _host.Url + "/pages/about" } };
+                var path = route == "navigation" ? "/navigation/landing" : route == "main" ? "/main/navigation/dashboard"
+                    : typeof(PopupPage).IsAssignableFrom(pageType) ? route : "/navigation/" + route;
+                await _host.Go(path, ps);
+                Page page = null;
+                await Until(() => (page = new[] { _host.App.MainPage }.Concat(_host.App.MainPage.Navigation.ModalStack).Concat(PopupNavigation.Instance.PopupStack)
+                    .SelectMany(p => new[] { p }.Concat(p.Descendants().OfType<Page>())).FirstOrDefault(p => p.GetType() == pageType)) != null, 3000, route);
+                if (vmType != null) Assert.True(page.BindingContext?.GetType() == vmType, route + " bound " + page.BindingContext);
+                if (route is "navigation" or "landing" or "splash") await Until(() => Top is DashboardPage); // a saved member goes on to the dashboard
+                if (PopupNavigation.Instance.PopupStack.Count > 0) await PopupNavigation.Instance.PopAllAsync(false);
+            }
+        }
+    }
+
+    // The Android head's own rules (issue 11).
+    [Collection("app")]
+    public class AndroidHeadTests
+    {
+        readonly AppHost _host;
+        public AndroidHeadTests(AppHost host) => _host = host;
+
+        [Fact]
+        public async Task IntentExtrasReachTheDeepLinkService()
+        {
+            await _host.Launch();
+            var link = "https://talsafen.app/clubs?club_id=2";
+            AndroidHost.StartActivity(new Intent(AndroidHost.AppContext, typeof(MainActivity)).AddFlags(ActivityFlags.ClearTop)
+                .PutExtra("deeplink", "https://open.talsafen.app/?link=" + Uri.EscapeDataString(link))
+                .PutExtra("offer_id", "101").PutExtra("promo_code", "WELCOME10"));
+            await Until(() => Top is LandingPage);
+            var dl = _host.Resolve<IDeepLinkService>();
+            Assert.Equal(link, dl.DeepLink);
+            Assert.Equal(("2", "101", "WELCOME10"), (dl.ClubId, dl.OfferId, dl.PromoCode));
+            Assert.True(dl.ShouldNavigateToClub && dl.ShouldNavigateToOffer && dl.ShouldNavigateToPromo);
+
+            AndroidHost.StartActivity(new Intent(AndroidHost.AppContext, typeof(MainActivity)).AddFlags(ActivityFlags.ClearTop).PutExtra("club_id", "1"));
+            await Until(() => Top is LandingPage);
+            dl = _host.Resolve<IDeepLinkService>();
+            Assert.Equal("1", dl.ClubId);
+            Assert.False(dl.ShouldNavigateToOffer || dl.ShouldNavigateToPromo);
+        }
+
+        [Fact]
+        public async Task BackOnTheDashboardGoesToTheHomeTabThenLeaves()
+        {
+            await _host.SignIn();
+            var activity = AndroidHost.CurrentActivity;
+            var dashboard = (DashboardViewModel)Top.BindingContext;
+            dashboard.SelectedIndex = dashboard.TabViewModels.Count - 1;
+            AndroidHost.Back();
+            await Until(() => dashboard.SelectedIndex == 0);
+            Assert.IsType<HomeViewModel>(dashboard.CurrentTabViewModel);
+            Assert.False(activity.IsFinishing);
+            AndroidHost.Back();
+            await Until(() => activity.IsFinishing);
+        }
+
+        [Fact]
+        public async Task PushMessageBecomesANotificationThatOpensItsDeepLink()
+        {
+            await _host.Launch();
+            AndroidHost.DeliverMessage(new Firebase.Messaging.RemoteMessage(new Dictionary<string, string> { ["promo_code"] = "BONUS100", ["offer_id"] = "102" }, "Bonus", "100 points for you"));
+            var n = Assert.Single(AndroidHost.Notifications);
+            Assert.Equal(("Bonus", "100 points for you", "default_notification_channel"), (n.Title, n.Text, n.ChannelId));
+            Assert.Equal(typeof(MainActivity), n.ContentIntent.Intent.ComponentType);
+            Assert.Equal("BONUS100", n.ContentIntent.Intent.GetStringExtra("promo_code"));
+
+            AndroidHost.Tap(n);
+            await Until(() => Top is LandingPage && AndroidHost.Activities.Count == 1);
+            var dl = _host.Resolve<IDeepLinkService>();
+            Assert.Equal(("BONUS100", "102"), (dl.PromoCode, dl.OfferId));
+            Assert.Empty(AndroidHost.Notifications);
+        }
+
+        [Fact]
+        public async Task WalletServiceOpensThePassLinkFromTheServer()
+        {
+            await _host.SignIn();
+            await _host.Resolve<IWalletService>().AddCardToWallet();
+            var intent = Assert.Single(AndroidHost.ExternalIntents);
+            Assert.Equal(Intent.ActionView, intent.Action);
+            Assert.Matches(@"^https://pay\.google\.com/gp/v/save/\w+\." + Pat + @"\.[0-9a-f]{12}$", intent.Data.ToString());
+            Assert.Contains(intent.Data.ToString(), DeviceStandIn.OpenedUris);
+        }
+    }
+
+    // The screens' rules through the app's services against the stand-in server (issue 8).
+    [Collection("app")]
+    public class ScreenRuleTests
+    {
+        readonly AppHost _host;
+        public ScreenRuleTests(AppHost host) => _host = host;
+
+        TalsafenServer.Member Member(string card) => _host.Server.Services.GetRequiredService<TalsafenServer.Store>().ByCard(card);
+
+        [Fact]
+        public async Task SignInWithCardOrPhoneReachesTheDashboard()
+        {
+            await _host.SignIn();
+            Assert.True(_host.Resolve<IUserService>().IsLoggedIn);
+            await _host.SignIn(PatPhone);
+            Assert.Equal(Pat, _host.Resolve<IUserService>().CardNumber);
+        }
+
+        [Fact]
+        public async Task EnrolmentFieldsAreValidated()
+        {
+            await _host.Launch();
+            var vm = (EnrollmentViewModel)(await _host.Go("enrollment")).BindingContext;
+            vm.FirstName.Value = "Pat";
+            vm.LastName.Value = "Tester";
+            vm.Email.Value = "not-an-email";
+            vm.Zip.Value = "12";
+            vm.ValidateAllFields();
+            Assert.True(vm.HasErrors);
+            Assert.NotNull(vm.Email.ErrorText);
+            Assert.NotNull(vm.Zip.ErrorText);
+            Assert.Null(vm.FirstName.ErrorText);
+            vm.Email.Value = "pat@example.com";
+            vm.Zip.Value = "62701";
+            vm.ValidateAllFields();
+            Assert.Null(vm.Email.ErrorText);
+            Assert.Null(vm.Zip.ErrorText);
+        }
+
+        [Fact]
+        public async Task OffersFilterKeepsClippedAndRestrictedApart()
+        {
+            await _host.SignIn();
+            var service = _host.Resolve<IOffersService>();
+            var plain = await _host.HomeOffers();
+            Assert.DoesNotContain(plain, o => o.AlcoholOffer || o.TobaccoOffer);
+            var offer = plain.First(o => !o.Clipped && !string.IsNullOrEmpty(o.Id));
+            service.TryFlipClip(offer);
+            await Until(() => Member(Pat).Clips.Contains(offer.Id));
+
+            var vm = (OffersViewModel)(await _host.Go("offers", new NavigationParameters { { NavigationParameterKey.OFFERS_FILTER, OffersFilterFlag.Clipped } })).BindingContext;
+            await Until(() => vm.Offers != null && vm.ShowingClipped);
+            Assert.Contains(offer.Id, vm.Offers.Select(o => o.Id));
+            Assert.All(vm.Offers, o => Assert.Contains(o.Id, Member(Pat).Clips));
+
+            var restricted = await service.FilterOffersForView(true, false, OffersFilterFlag.Alcohol);
+            Assert.Contains(restricted, o => o.Id == "103");
+            Assert.All(restricted, o => Assert.True(o.AlcoholOffer));
+        }
+
+        [Theory]
+        [InlineData("offer_id", "101", typeof(OfferDetailsPage))]
+        [InlineData("club_id", "2", typeof(ClubDetailsPage))]
+        [InlineData("promo_code", "WELCOME10", typeof(PromoCodePopupPage))]
+        public async Task SignedInLaunchOpensTheDeepLinkTarget(string key, string value, Type page)
+        {
+            await _host.SignIn();
+            AndroidHost.StartActivity(new Intent(AndroidHost.AppContext, typeof(MainActivity)).AddFlags(ActivityFlags.ClearTop).PutExtra(key, value));
+            await Until(() => page.IsInstanceOfType(Top) && Top.BindingContext switch
+            {
+                OfferDetailsViewModel o => o.Offer?.Id == value,
+                ClubDetailsViewModel c => c.Club?.Id == value,
+                PromoCodePopupViewModel p => p.PromoCode == value,
+                _ => false
+            });
+            var dl = _host.Resolve<IDeepLinkService>();
+            Assert.False(dl.ShouldNavigateToOffer || dl.ShouldNavigateToClub || dl.ShouldNavigateToPromo);
+        }
+
+        [Fact]
+        public async Task HistoryJoinsIssuesAndRedemptionsNewestFirst()
+        {
+            await _host.SignIn();
+            var vm = (TransactionHistoryViewModel)(await _host.Go("transactionHistory")).BindingContext;
+            await Until(() => vm.Transactions?.Count > 0);
+            Assert.Equal(new[] { "Free Coffee", "Purchase", "Welcome bonus" }, vm.Transactions.Select(t => t.Name));
+            Assert.IsType<Redemption>(vm.Transactions[0]);
+            Assert.IsType<Issue>(vm.Transactions[1]);
+        }
+
+        [Fact]
+        public async Task ProfileSubmitChangesTheMember()
+        {
+            await _host.SignIn(Sam, "Rivera", "4321");
+            var vm = (ProfileViewModel)(await _host.Go("profile")).BindingContext;
+            await Until(() => vm.FirstName.Value == "Sam");
+            vm.City.Value = "Dallas";
+            vm.SubmitCommand.Execute();
+            await Until(() => Member(Sam).Get("City") == "Dallas");
+            Assert.Equal("Rivera", Member(Sam).Get("LastName"));
+        }
+    }
+}
