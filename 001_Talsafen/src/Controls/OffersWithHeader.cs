@@ -4,8 +4,7 @@ namespace Talsafen.Controls
 {
     /// <summary>
     /// The offers header (radius picker) above a wrapping FlexView of OfferCells bound to the
-    /// view model's Offers. A tap runs OfferDetailsCommand and the clip button ClipOfferCommand,
-    /// each with the offer.
+    /// view model's Offers. Tapping a cell selects its offer, which opens the offer's details.
     /// </summary>
     public class OffersWithHeader : StackLayout
     {
@@ -18,10 +17,12 @@ namespace Talsafen.Controls
             {
                 var cell = new OfferCell();
                 cell.SetBinding(WidthRequestProperty, nameof(IOffer.CellWidth));
-                cell.SetBinding(OfferCell.ClipCommandProperty, new Binding("BindingContext.ClipOfferCommand", source: this));
                 var tap = new TapGestureRecognizer();
-                tap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.OfferDetailsCommand", source: this));
-                tap.SetBinding(TapGestureRecognizer.CommandParameterProperty, ".");
+                tap.Tapped += (s, e) =>
+                {
+                    if (BindingContext is ViewModels.OffersViewModel vm)
+                        vm.SelectedOffer = (IOffer)cell.BindingContext;
+                };
                 cell.GestureRecognizers.Add(tap);
                 return cell;
             }));

@@ -18,6 +18,11 @@ namespace Talsafen.Views
         public HomeView()
         {
             InitializeComponent();
+            // Signed-in members see their offers where the sign-up buttons were.
+            _offersWithHeader = new Controls.OffersWithHeader();
+            _offersWithHeader.SetBinding(IsVisibleProperty, "IsLoggedIn");
+            MainStack.Children.Add(_offersWithHeader);
+            FlexView = _offersWithHeader.FlexView;
         }
 
         public FlexLayout FlexView
