@@ -227,7 +227,7 @@ namespace Xamarin.Forms.Platform.Android
             var nav = new HeadlessNavigation();
             application.NavigationProxy.Inner = nav;
             application.DescendantAdded += (s, e) => HeadlessNavigation.Enable(e.Element);
-            application.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(Application.MainPage)) nav.Modals.Clear(); };
+            application.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(Application.MainPage)) { nav.Modals.Clear(); HeadlessNavigation.Enable(application.MainPage); } };
             HeadlessNavigation.Enable(application.MainPage);
             application.SendStart();
         }

@@ -116,6 +116,8 @@ namespace Rg.Plugins.Popup.Services
                 if (page == null) throw new ArgumentNullException(nameof(page));
                 if (_stack.Contains(page)) throw new InvalidOperationException("The page has already been pushed");
                 if (page.Parent == null) page.Parent = Application.Current;
+                // Shown by the platform, so the page can raise alerts like any other.
+                ((IVisualElementController)page).IsPlatformEnabled = true;
                 _stack.Add(page);
                 page.SendAppearing();
                 return Task.CompletedTask;
