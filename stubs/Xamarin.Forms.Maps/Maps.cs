@@ -143,11 +143,15 @@ namespace Xamarin.Forms.Maps
 
         public MapSpan LastMoveToRegion { get; private set; }
 
-        // No camera animates here: the region is shown at once.
+        // No camera animates here: the region is shown at once, widened to the map's shape (a portrait
+        // phone screen until the map has a size), as a real map shows more than the span asked for.
         public void MoveToRegion(MapSpan mapSpan)
         {
             LastMoveToRegion = mapSpan ?? throw new ArgumentNullException(nameof(mapSpan));
-            VisibleRegion = mapSpan;
+            var aspect = Width > 0 && Height > 0 ? Height / Width : 16.0 / 9.0;
+            VisibleRegion = aspect >= 1
+                ? new MapSpan(mapSpan.Center, mapSpan.LatitudeDegrees * aspect, mapSpan.LongitudeDegrees)
+                : new MapSpan(mapSpan.Center, mapSpan.LatitudeDegrees, mapSpan.LongitudeDegrees / aspect);
         }
     }
 }
