@@ -89,13 +89,28 @@ namespace Android.App
         }
 
         // Delivers a push message to the app's FirebaseMessagingService.
-        public static void DeliverMessage(Firebase.Messaging.RemoteMessage message)
+        public static void DeliverMessage(Firebase.Messaging.RemoteMessage message) => ToMessagingService(s => s.OnMessageReceived(message));
+
+        // Firebase hands the install's registration token to the messaging service once it is initialized.
+        internal static void DeliverToken()
+        {
+            var file = System.IO.Path.Combine(Xamarin.Essentials.DeviceStandIn.DataFolder, "firebase-token");
+            if (!System.IO.File.Exists(file))
+            {
+                System.IO.Directory.CreateDirectory(Xamarin.Essentials.DeviceStandIn.DataFolder);
+                System.IO.File.WriteAllText(file, Guid.NewGuid().ToString("N"));
+            }
+            var token = System.IO.File.ReadAllText(file);
+            Xamarin.Forms.Device.BeginInvokeOnMainThread(() => ToMessagingService(s => s.OnNewToken(token)));
+        }
+
+        static void ToMessagingService(Action<Firebase.Messaging.FirebaseMessagingService> deliver)
         {
             var t = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => { try { return a.GetTypes(); } catch { return Type.EmptyTypes; } })
                 .FirstOrDefault(x => !x.IsAbstract && x != typeof(Firebase.Messaging.FirebaseMessagingService) && typeof(Firebase.Messaging.FirebaseMessagingService).IsAssignableFrom(x));
             if (t == null) return;
             var i = new Intent(AppContext, t).SetAction("com.google.firebase.MESSAGING_EVENT");
-            try { ((Firebase.Messaging.FirebaseMessagingService)StartService(i)).OnMessageReceived(message); }
+            try { deliver((Firebase.Messaging.FirebaseMessagingService)StartService(i)); }
             finally { StopService(i); }
         }
 

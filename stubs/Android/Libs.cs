@@ -288,7 +288,11 @@ namespace Firebase
     public class FirebaseApp : Java.Lang.Object
     {
         public static FirebaseApp Instance { get; private set; }
-        public static FirebaseApp InitializeApp(Context context) => Instance ??= new FirebaseApp();
+        public static FirebaseApp InitializeApp(Context context)
+        {
+            if (Instance == null) { Instance = new FirebaseApp(); Android.App.AndroidHost.DeliverToken(); }
+            return Instance;
+        }
     }
 }
 
