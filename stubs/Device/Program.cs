@@ -107,6 +107,7 @@ namespace Device
             switch (cmd)
             {
                 case "screen": break;
+                case "tap" when arg == "menu" && Application.Current?.MainPage is MasterDetailPage md: md.IsPresented = !md.IsPresented; break;
                 case "tap": Tap(Find(arg)); break;
                 case "type": { var (el, text) = FindWithRest(arg); SetText(el, text); break; }
                 case "pick": { var (el, value) = FindWithRest(arg); Pick(el, value); break; }
@@ -310,6 +311,7 @@ namespace Device
             if (hits.Count < nth) hits = all.Where(e => Same(TextOf(e), q) || Same(Prop(e, "Placeholder") as string, q) || (e is Picker p && Same(p.Title, q)))
                 .Where(e => !Inside(e)).ToList();
             if (hits.Count < nth) hits = all.Where(e => TextOf(e)?.IndexOf(q, StringComparison.OrdinalIgnoreCase) >= 0).ToList();
+            if (hits.Count < nth) hits = all.Where(e => e.GetType().Name == q).ToList();
             var el = hits.Count >= nth ? hits[nth - 1] : Top()?.ToolbarItems.FirstOrDefault(t => Same(t.Text, q));
             if (el == null) throw new InvalidOperationException($"nothing on screen matches \"{q}\"");
             return el;
