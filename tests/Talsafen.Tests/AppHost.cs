@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Concurrent;
+using System.Threading;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -8,6 +10,7 @@ using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
 using Prism.Common;
 using Prism.Ioc;
 using Rg.Plugins.Popup.Services;
@@ -48,11 +51,48 @@ namespace Talsafen.Tests
             public override object GetObject(string name, CultureInfo culture) => _inner.GetObject(name, culture);
         }
 
+        // The phone's main thread: one loop that runs the tests' steps and everything the app posts to it.
+        sealed class MainLoop : SynchronizationContext
+        {
+            readonly BlockingCollection<Action> _queue = new BlockingCollection<Action>();
+            public MainLoop()
+            {
+                new Thread(() =>
+                {
+                    SetSynchronizationContext(this);
+                    DeviceStandIn.MainContext = this;
+                    foreach (var a in _queue.GetConsumingEnumerable())
+                        try { a(); } catch (Exception e) { Console.Error.WriteLine(e); }
+                }) { IsBackground = true, Name = "main" }.Start();
+            }
+            public override void Post(SendOrPostCallback d, object state) => _queue.Add(() => d(state));
+            public override void Send(SendOrPostCallback d, object state)
+            {
+                if (Current == this) { d(state); return; }
+                using var done = new ManualResetEventSlim();
+                Post(_ => { try { d(state); } finally { done.Set(); } }, null);
+                done.Wait();
+            }
+        }
+
+        static readonly MainLoop s_main = new MainLoop();
+
+        public Task OnMain(Func<Task> steps)
+        {
+            var result = new TaskCompletionSource();
+            s_main.Post(async _ =>
+            {
+                try { await steps(); result.SetResult(); }
+                catch (Exception e) { result.SetException(e); }
+            }, null);
+            return result.Task;
+        }
+
         public App App => (App)Xamarin.Forms.Application.Current;
         public T Resolve<T>() => App.Container.Resolve<T>();
         public static Page Top => PageUtilities.GetTopPage();
 
-        // A fresh phone (empty data folder): starts KickbackApplication and the MainLauncher activity.
+        // A fresh phone (empty data folder, GPS at store 1): starts KickbackApplication and the MainLauncher activity.
         public async Task Launch()
         {
             foreach (var a in AndroidHost.Activities.ToList()) a.Finish();
@@ -60,7 +100,8 @@ namespace Talsafen.Tests
             AndroidHost.ExternalIntents.Clear();
             DeviceStandIn.OpenedUris.Clear();
             if (PopupNavigation.Instance.PopupStack.Count > 0) await PopupNavigation.Instance.PopAllAsync(false);
-            DeviceStandIn.SetLocation(39.799, -89.644);
+            var site = Server.Services.GetRequiredService<TalsafenServer.Store>().Data["locations"].AsArray().First(l => l["site_id"].ToString() == "1");
+            DeviceStandIn.SetLocation(double.Parse(site["latitude"].ToString(), CultureInfo.InvariantCulture), double.Parse(site["longitude"].ToString(), CultureInfo.InvariantCulture));
             DeviceStandIn.DataFolder = Path.Combine(Path.GetTempPath(), "apptests-" + Guid.NewGuid().ToString("N"));
             AndroidHost.StartApplication(typeof(Droid.KickbackApplication));
             var launcher = typeof(Droid.MainActivity).Assembly.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
@@ -98,11 +139,11 @@ namespace Talsafen.Tests
             return Top;
         }
 
-        public static async Task Until(Func<bool> done, int ms = 10000, string what = null)
+        public static async Task Until(Func<bool> done, int ms = 10000, Func<string> what = null)
         {
             for (var t = 0; !Safe(done); t += 20)
             {
-                if (t > ms) Assert.Fail(what + " timed out; top page: " + Top?.GetType().Name);
+                if (t > ms) Assert.Fail(what?.Invoke() + " timed out; top page: " + Top?.GetType().Name);
                 await Task.Delay(20);
             }
         }
@@ -111,7 +152,7 @@ namespace Talsafen.Tests
 
         public void Dispose()
         {
-            foreach (var a in AndroidHost.Activities.ToList()) a.Finish();
+            s_main.Send(_ => { foreach (var a in AndroidHost.Activities.ToList()) a.Finish(); }, null);
             Server.StopAsync().GetAwaiter().GetResult();
         }
     }

@@ -30,13 +30,13 @@ namespace Talsafen.Tests
         public StartTests(AppHost host) => _host = host;
 
         [Fact]
-        public async Task LauncherActivityLandsOnTheLandingPage()
+        public Task LauncherActivityLandsOnTheLandingPage() => _host.OnMain(async () =>
         {
             await _host.Launch();
             Assert.IsType<MainActivity>(Assert.Single(AndroidHost.Activities));
             Assert.IsType<NavigationPage>(_host.App.MainPage);
             Assert.IsType<LandingViewModel>(Top.BindingContext);
-        }
+        });
 
         static readonly (string Route, Type Page, Type Vm)[] Routes =
         {
@@ -57,7 +57,7 @@ namespace Talsafen.Tests
         };
 
         [Fact]
-        public async Task EveryRegisteredRouteOpensItsPageWithItsViewModel()
+        public Task EveryRegisteredRouteOpensItsPageWithItsViewModel() => _host.OnMain(async () =>
         {
             await _host.SignIn();
             var offer = (await _host.HomeOffers()).First(o => !string.IsNullOrEmpty(o.Id));
@@ -72,12 +72,12 @@ namespace Talsafen.Tests
                 await _host.Go(path, ps);
                 Page page = null;
                 await Until(() => (page = new[] { _host.App.MainPage }.Concat(_host.App.MainPage.Navigation.ModalStack).Concat(PopupNavigation.Instance.PopupStack)
-                    .SelectMany(p => new[] { p }.Concat(p.Descendants().OfType<Page>())).FirstOrDefault(p => p.GetType() == pageType)) != null, 3000, route);
+                    .SelectMany(p => new[] { p }.Concat(p.Descendants().OfType<Page>())).FirstOrDefault(p => p.GetType() == pageType)) != null, 3000, () => route);
                 if (vmType != null) Assert.True(page.BindingContext?.GetType() == vmType, route + " bound " + page.BindingContext);
                 if (route is "navigation" or "landing" or "splash") await Until(() => Top is DashboardPage); // a saved member goes on to the dashboard
                 if (PopupNavigation.Instance.PopupStack.Count > 0) await PopupNavigation.Instance.PopAllAsync(false);
             }
-        }
+        });
     }
 
     // The Android head's own rules (issue 11).
@@ -88,7 +88,7 @@ namespace Talsafen.Tests
         public AndroidHeadTests(AppHost host) => _host = host;
 
         [Fact]
-        public async Task IntentExtrasReachTheDeepLinkService()
+        public Task IntentExtrasReachTheDeepLinkService() => _host.OnMain(async () =>
         {
             await _host.Launch();
             var link = "https://talsafen.app/clubs?club_id=2";
@@ -106,10 +106,10 @@ namespace Talsafen.Tests
             dl = _host.Resolve<IDeepLinkService>();
             Assert.Equal("1", dl.ClubId);
             Assert.False(dl.ShouldNavigateToOffer || dl.ShouldNavigateToPromo);
-        }
+        });
 
         [Fact]
-        public async Task BackOnTheDashboardGoesToTheHomeTabThenLeaves()
+        public Task BackOnTheDashboardGoesToTheHomeTabThenLeaves() => _host.OnMain(async () =>
         {
             await _host.SignIn();
             var activity = AndroidHost.CurrentActivity;
@@ -121,10 +121,10 @@ namespace Talsafen.Tests
             Assert.False(activity.IsFinishing);
             AndroidHost.Back();
             await Until(() => activity.IsFinishing);
-        }
+        });
 
         [Fact]
-        public async Task PushMessageBecomesANotificationThatOpensItsDeepLink()
+        public Task PushMessageBecomesANotificationThatOpensItsDeepLink() => _host.OnMain(async () =>
         {
             await _host.Launch();
             AndroidHost.DeliverMessage(new Firebase.Messaging.RemoteMessage(new Dictionary<string, string> { ["promo_code"] = "BONUS100", ["offer_id"] = "102" }, "Bonus", "100 points for you"));
@@ -138,10 +138,10 @@ namespace Talsafen.Tests
             var dl = _host.Resolve<IDeepLinkService>();
             Assert.Equal(("BONUS100", "102"), (dl.PromoCode, dl.OfferId));
             Assert.Empty(AndroidHost.Notifications);
-        }
+        });
 
         [Fact]
-        public async Task WalletServiceOpensThePassLinkFromTheServer()
+        public Task WalletServiceOpensThePassLinkFromTheServer() => _host.OnMain(async () =>
         {
             await _host.SignIn();
             await _host.Resolve<IWalletService>().AddCardToWallet();
@@ -149,7 +149,7 @@ namespace Talsafen.Tests
             Assert.Equal(Intent.ActionView, intent.Action);
             Assert.Matches(@"^https://pay\.google\.com/gp/v/save/\w+\." + Pat + @"\.[0-9a-f]{12}$", intent.Data.ToString());
             Assert.Contains(intent.Data.ToString(), DeviceStandIn.OpenedUris);
-        }
+        });
     }
 
     // The screens' rules through the app's services against the stand-in server (issue 8).
@@ -162,16 +162,16 @@ namespace Talsafen.Tests
         TalsafenServer.Member Member(string card) => _host.Server.Services.GetRequiredService<TalsafenServer.Store>().ByCard(card);
 
         [Fact]
-        public async Task SignInWithCardOrPhoneReachesTheDashboard()
+        public Task SignInWithCardOrPhoneReachesTheDashboard() => _host.OnMain(async () =>
         {
             await _host.SignIn();
             Assert.True(_host.Resolve<IUserService>().IsLoggedIn);
             await _host.SignIn(PatPhone);
             Assert.Equal(Pat, _host.Resolve<IUserService>().CardNumber);
-        }
+        });
 
         [Fact]
-        public async Task EnrolmentFieldsAreValidated()
+        public Task EnrolmentFieldsAreValidated() => _host.OnMain(async () =>
         {
             await _host.Launch();
             var vm = (EnrollmentViewModel)(await _host.Go("enrollment")).BindingContext;
@@ -189,10 +189,10 @@ namespace Talsafen.Tests
             vm.ValidateAllFields();
             Assert.Null(vm.Email.ErrorText);
             Assert.Null(vm.Zip.ErrorText);
-        }
+        });
 
         [Fact]
-        public async Task OffersFilterKeepsClippedAndRestrictedApart()
+        public Task OffersFilterKeepsClippedAndRestrictedApart() => _host.OnMain(async () =>
         {
             await _host.SignIn();
             var service = _host.Resolve<IOffersService>();
@@ -208,15 +208,15 @@ namespace Talsafen.Tests
             Assert.All(vm.Offers, o => Assert.Contains(o.Id, Member(Pat).Clips));
 
             var restricted = await service.FilterOffersForView(true, false, OffersFilterFlag.Alcohol);
-            Assert.Contains(restricted, o => o.Id == "103");
-            Assert.All(restricted, o => Assert.True(o.AlcoholOffer));
-        }
+            Assert.NotEmpty(restricted);
+            Assert.All(restricted, o => Assert.True(o.AlcoholOffer && !o.TobaccoOffer));
+        });
 
         [Theory]
         [InlineData("offer_id", "101", typeof(OfferDetailsPage))]
         [InlineData("club_id", "2", typeof(ClubDetailsPage))]
         [InlineData("promo_code", "WELCOME10", typeof(PromoCodePopupPage))]
-        public async Task SignedInLaunchOpensTheDeepLinkTarget(string key, string value, Type page)
+        public Task SignedInLaunchOpensTheDeepLinkTarget(string key, string value, Type page) => _host.OnMain(async () =>
         {
             await _host.SignIn();
             AndroidHost.StartActivity(new Intent(AndroidHost.AppContext, typeof(MainActivity)).AddFlags(ActivityFlags.ClearTop).PutExtra(key, value));
@@ -229,10 +229,10 @@ namespace Talsafen.Tests
             });
             var dl = _host.Resolve<IDeepLinkService>();
             Assert.False(dl.ShouldNavigateToOffer || dl.ShouldNavigateToClub || dl.ShouldNavigateToPromo);
-        }
+        });
 
         [Fact]
-        public async Task HistoryJoinsIssuesAndRedemptionsNewestFirst()
+        public Task HistoryJoinsIssuesAndRedemptionsNewestFirst() => _host.OnMain(async () =>
         {
             await _host.SignIn();
             var vm = (TransactionHistoryViewModel)(await _host.Go("transactionHistory")).BindingContext;
@@ -240,10 +240,10 @@ namespace Talsafen.Tests
             Assert.Equal(new[] { "Free Coffee", "Purchase", "Welcome bonus" }, vm.Transactions.Select(t => t.Name));
             Assert.IsType<Redemption>(vm.Transactions[0]);
             Assert.IsType<Issue>(vm.Transactions[1]);
-        }
+        });
 
         [Fact]
-        public async Task ProfileSubmitChangesTheMember()
+        public Task ProfileSubmitChangesTheMember() => _host.OnMain(async () =>
         {
             await _host.SignIn(Sam, "Rivera", "4321");
             var vm = (ProfileViewModel)(await _host.Go("profile")).BindingContext;
@@ -252,6 +252,6 @@ namespace Talsafen.Tests
             vm.SubmitCommand.Execute();
             await Until(() => Member(Sam).Get("City") == "Dallas");
             Assert.Equal("Rivera", Member(Sam).Get("LastName"));
-        }
+        });
     }
 }
