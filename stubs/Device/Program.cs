@@ -375,6 +375,8 @@ namespace Device
 
         static void SetText(Element el, string text)
         {
+            // The camera: "type ZXingScannerView <code>" holds a code with that text in front of it.
+            if (el is ZXing.Net.Mobile.Forms.ZXingScannerView scanner) { if (!scanner.DeliverScan(text)) Console.WriteLine("! not scanning"); return; }
             var target = Prop(el, "Text") is string || el.GetType().GetProperty("Text")?.PropertyType == typeof(string) && el.GetType().GetProperty("Text").CanWrite
                 ? el : Walk(el).Select(x => x.el).FirstOrDefault(e => e is InputView);
             if (target == null) throw new InvalidOperationException("not a text field");
