@@ -4,7 +4,8 @@ namespace Talsafen.Controls
 {
     /// <summary>
     /// The offers header (radius picker) above a wrapping FlexView of OfferCells bound to the
-    /// view model's Offers. Tapping a cell selects its offer, which opens the offer's details.
+    /// view model's Offers. Tapping a cell selects its offer, which opens the offer's details; its
+    /// clip button runs the view model's ClipOfferCommand.
     /// </summary>
     public class OffersWithHeader : StackLayout
     {
@@ -17,6 +18,7 @@ namespace Talsafen.Controls
             {
                 var cell = new OfferCell();
                 cell.SetBinding(WidthRequestProperty, nameof(IOffer.CellWidth));
+                cell.SetBinding(OfferCell.ClipCommandProperty, new Binding("BindingContext.ClipOfferCommand", source: this));
                 var tap = new TapGestureRecognizer();
                 tap.Tapped += (s, e) =>
                 {

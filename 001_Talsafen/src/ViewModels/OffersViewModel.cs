@@ -60,9 +60,12 @@ namespace Talsafen.ViewModels
             OffersService = Prism.PrismApplicationBase.Current.Container.Resolve<IOffersService>();
 
             RefreshOffersCommand = new DelegateCommand(async () => await UpdateOffers(false));
+            ClipOfferCommand = new DelegateCommand<IOffer>(offer => OffersService.TryFlipClip(offer));
         }
 
         public DelegateCommand RefreshOffersCommand { get; }
+
+        public DelegateCommand<IOffer> ClipOfferCommand { get; }
 
         ObservableCollection<IOffer> _offers;
         public ObservableCollection<IOffer> Offers

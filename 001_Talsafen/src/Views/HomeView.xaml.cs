@@ -1,4 +1,5 @@
 using Acr.UserDialogs;
+using Talsafen.Extensions;
 using Talsafen.Services;
 using Prism.Ioc;
 using Xamarin.Forms;
@@ -23,6 +24,9 @@ namespace Talsafen.Views
             _offersWithHeader.SetBinding(IsVisibleProperty, "IsLoggedIn");
             MainStack.Children.Add(_offersWithHeader);
             FlexView = _offersWithHeader.FlexView;
+            // Offers scrolled into view are tracked as shown.
+            OffersService = Prism.PrismApplicationBase.Current.Container.Resolve<IOffersService>();
+            homeScrollView.Scrolled += this.Offers_Scrolled;
         }
 
         public FlexLayout FlexView

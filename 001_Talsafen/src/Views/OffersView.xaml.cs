@@ -1,4 +1,6 @@
 using System;
+using Prism.Ioc;
+using Talsafen.Extensions;
 
 using Xamarin.Forms;
 
@@ -12,6 +14,10 @@ namespace Talsafen.Views {
 
         public OffersView() {
             InitializeComponent();
+            // Offers scrolled into view are tracked as shown.
+            FlexView = _offersWithHeader.FlexView;
+            OffersService = Prism.PrismApplicationBase.Current.Container.Resolve<Talsafen.Services.IOffersService>();
+            _scrollViewOffers.Scrolled += this.Offers_Scrolled;
         }
 
         public FlexLayout FlexView {
