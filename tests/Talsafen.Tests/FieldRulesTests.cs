@@ -1,9 +1,13 @@
 using System;
+using System.Linq;
 using Talsafen.Converters;
 using Talsafen.Extensions;
 using Talsafen.Helpers;
+using Talsafen.Models;
+using System.ComponentModel.DataAnnotations;
 using KickbackValidations;
 using Talsafen.Validation;
+using Talsafen.ViewModels;
 using Xunit;
 
 namespace Talsafen.Tests
@@ -90,6 +94,39 @@ namespace Talsafen.Tests
             Assert.True("1".ToBoolean());
             Assert.True("True".ToBoolean());
             Assert.Equal("Abc", "abc".FirstLetterToUpper());
+        }
+
+        class CardForm : ViewModelBase
+        {
+            public CardForm() : base(null, null, null, null) { }
+            [Required, CardOrPhoneValidator] public string Card { get; set; }
+        }
+
+        [Fact]
+        public void ViewModelBaseKeepsFieldErrorsAndBusyState()
+        {
+            var vm = new CardForm();
+            vm.ValidateProperty("123", nameof(CardForm.Card));
+            Assert.True(vm.HasErrors);
+            Assert.Contains("16", Assert.Single(vm.GetErrors(nameof(CardForm.Card)).Cast<string>()));
+            vm.ValidateProperty("5551234567", nameof(CardForm.Card));
+            Assert.False(vm.HasErrors);
+
+            var zip = new EnrollmentField<string>("zip", "Zip", isRequired: true, validations: new ValidationAttribute[] { new ZipCodeValidator("Zip") });
+            vm.ValidateEnrollmentField(zip);
+            Assert.Equal("Required field", zip.ErrorText);
+            zip.Value = "1234";
+            vm.ValidateEnrollmentField(zip);
+            Assert.Contains("zip code", zip.ErrorText);
+            zip.Value = "12345";
+            vm.ValidateEnrollmentField(zip);
+            Assert.Null(zip.ErrorText);
+            Assert.False(vm.HasErrors);
+
+            vm.IsBusy = true;
+            Assert.False(vm.IsNotBusy);
+            vm.IsNotBusy = true;
+            Assert.False(vm.IsBusy);
         }
 
         [Fact]
