@@ -163,11 +163,5 @@ namespace Talsafen.ViewModels
             base.OnIsActive();
             _ = LoadUserInfo();
         }
-
-        public override void OnNavigatedTo(INavigationParameters parameters)
-        {
-            base.OnNavigatedTo(parameters);
-            _ = LoadUserInfo();
-        }
     }
 }

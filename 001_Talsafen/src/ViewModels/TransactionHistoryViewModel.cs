@@ -80,11 +80,5 @@ namespace Talsafen.ViewModels
             base.OnIsActive();
             _ = LoadTransactions();
         }
-
-        public override void OnNavigatedTo(INavigationParameters parameters)
-        {
-            base.OnNavigatedTo(parameters);
-            _ = LoadTransactions();
-        }
     }
 }
