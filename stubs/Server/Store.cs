@@ -55,7 +55,7 @@ namespace TalsafenServer
                 if (m["groups"] is JsonObject groups) member.Groups = (JsonObject)groups.DeepClone();
                 Members.Add(member);
             }
-            _nextCard = long.Parse((string)Data["card_rule"]["dispense_prefix"]) * 100000;
+            _nextCard = long.Parse((string)Data["card_rule"]["dispense_prefix"]) * 100000000;
         }
 
         public JsonObject Program => Data["program"].AsObject();

@@ -26,7 +26,7 @@ namespace Talsafen.Tests
     // The stand-in server on a free loopback port, and the phone: the app started as Android starts it.
     public sealed class AppHost : IDisposable
     {
-        public const string Pat = "7000000000001", PatPhone = "5555550101", Sam = "7000000000002";
+        public const string Pat = "7000000000000001", PatPhone = "5555550101", Sam = "7000000000000002";
         public readonly WebApplication Server;
         public readonly string Url;
 

@@ -51,7 +51,7 @@ namespace Talsafen.Tests
     [Collection("app")]
     public class KickbackApiTests : IClassFixture<LoyaltyServer>
     {
-        const string Pat = "7000000000001", Sam = "7000000000002";
+        const string Pat = "7000000000000001", Sam = "7000000000000002";
         static readonly BoundingBox Usa = new BoundingBox { NorthernLatitude = 49.5, SouthernLatitude = 24.5, WesternLongitude = -125, EasternLongitude = -66.5 };
 
         readonly LoyaltyServer _server;
@@ -82,10 +82,10 @@ namespace Talsafen.Tests
         [Fact]
         public async Task EnrolRegistersOnceAndDispensesCards()
         {
-            var reg = await _api.Register(Fields("cardnumber", "7000000000444", "PIN", "2222", "LastName", "Lee", "mobile", "5555550144", "Zip", "60601"));
+            var reg = await _api.Register(Fields("cardnumber", "7000000000000444", "PIN", "2222", "LastName", "Lee", "mobile", "5555550144", "Zip", "60601"));
             Assert.True(reg.Succeeded, reg.Message);
-            Assert.Equal("7000000000444", reg.CardNumber);
-            Assert.Equal(KickbackStatusCode.AlreadyEnrolled, (await _api.Register(Fields("cardnumber", "7000000000444", "PIN", "1", "LastName", "Lee", "Zip", "1"))).StatusCode);
+            Assert.Equal("7000000000000444", reg.CardNumber);
+            Assert.Equal(KickbackStatusCode.AlreadyEnrolled, (await _api.Register(Fields("cardnumber", "7000000000000444", "PIN", "1", "LastName", "Lee", "Zip", "1"))).StatusCode);
             var dispensed = await _api.RegisterAndDispense(Fields("PIN", "3333", "LastName", "Ng", "Zip", "60601"));
             Assert.True(dispensed.Succeeded, dispensed.Message);
             Assert.StartsWith("7000", dispensed.CardNumber);
@@ -114,8 +114,8 @@ namespace Talsafen.Tests
         [Fact]
         public async Task NotEnrolledCardsAndPhonesAreToldApart()
         {
-            Assert.Equal(KickbackStatusCode.NotEnrolled, (await _api.CheckRegistered("7000000000555")).StatusCode);
-            Assert.Equal(KickbackStatusCode.NotEnrolled, (await _api.Login(Fields("cardnumber", "7000000000555", "LastName", "X", "PIN", "1"))).StatusCode);
+            Assert.Equal(KickbackStatusCode.NotEnrolled, (await _api.CheckRegistered("7000000000000555")).StatusCode);
+            Assert.Equal(KickbackStatusCode.NotEnrolled, (await _api.Login(Fields("cardnumber", "7000000000000555", "LastName", "X", "PIN", "1"))).StatusCode);
             Assert.Equal(KickbackStatusCode.NotEnrolled, (await _api.CardFromPhone("5555559999")).StatusCode);
             Assert.Equal(KickbackStatusCode.CanceledOrInvalidCard, (await _api.CheckRegistered("123")).StatusCode);
             Assert.Equal(Pat, (await _api.CardFromPhone("555-555-0101")).Data.CardNumber);
