@@ -93,7 +93,8 @@ namespace Talsafen.Tests
         public static Page Top => PageUtilities.GetTopPage();
 
         // A fresh phone (empty data folder, GPS at store 1): starts KickbackApplication and the MainLauncher activity.
-        public async Task Launch()
+        // freshPhone false starts the app again on the same phone, and waits for the landing or the dashboard.
+        public async Task Launch(bool freshPhone = true)
         {
             foreach (var a in AndroidHost.Activities.ToList()) a.Finish();
             AndroidHost.Notifications.Clear();
@@ -102,17 +103,17 @@ namespace Talsafen.Tests
             if (PopupNavigation.Instance.PopupStack.Count > 0) await PopupNavigation.Instance.PopAllAsync(false);
             var site = Server.Services.GetRequiredService<TalsafenServer.Store>().Data["locations"].AsArray().First(l => l["site_id"].ToString() == "1");
             DeviceStandIn.SetLocation(double.Parse(site["latitude"].ToString(), CultureInfo.InvariantCulture), double.Parse(site["longitude"].ToString(), CultureInfo.InvariantCulture));
-            DeviceStandIn.DataFolder = Path.Combine(Path.GetTempPath(), "apptests-" + Guid.NewGuid().ToString("N"));
+            if (freshPhone) DeviceStandIn.DataFolder = Path.Combine(Path.GetTempPath(), "apptests-" + Guid.NewGuid().ToString("N"));
             AndroidHost.StartApplication(typeof(Droid.KickbackApplication));
             var launcher = typeof(Droid.MainActivity).Assembly.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
             AndroidHost.StartActivity(new Intent(AndroidHost.AppContext, launcher));
-            await Until(() => Top is Views.LandingPage);
+            await Until(() => Top is Views.LandingPage || !freshPhone && Top is Views.DashboardPage);
         }
 
         // Signs in through the login screen, as a member types it, and waits for the dashboard.
-        public async Task SignIn(string card = Pat, string lastName = "Tester", string pin = "1234")
+        public async Task SignIn(string card = Pat, string lastName = "Tester", string pin = "1234", bool freshPhone = true)
         {
-            await Launch();
+            if (freshPhone) await Launch();
             await Go("login");
             var vm = (ViewModels.LoginViewModel)Top.BindingContext;
             vm.CardNumber = card;
@@ -120,6 +121,9 @@ namespace Talsafen.Tests
             vm.Password = pin;
             Assert.True(vm.SubmitCommand.CanExecute());
             vm.SubmitCommand.Execute();
+            // A fresh phone shows the tutorial once the dashboard opens.
+            if (freshPhone) await Until(() => Top is Views.TutorialPopupPage);
+            if (freshPhone) ((ViewModels.TutorialPopupViewModel)Top.BindingContext).CloseCommand.Execute();
             await Until(() => Top is Views.DashboardPage);
         }
 

@@ -6,19 +6,22 @@ using Prism.Navigation;
 using Prism.Services;
 using Talsafen.Api;
 using Talsafen.Helpers;
+using Talsafen.Extensions;
 using Talsafen.Models;
+using Talsafen.Resx;
 using Talsafen.Services;
 using Xamarin.Essentials.Interfaces;
 
 namespace Talsafen.ViewModels
 {
     /// <summary>
-    /// The home tab: the member's points, card and clubs, the offers near them, and the sign-up
-    /// and sign-in buttons while nobody is signed in.
+    /// The home tab: the member's clubs, the offers near them (or the age-restricted ones), and
+    /// the sign-up and sign-in buttons while nobody is signed in.
     /// </summary>
     public class HomeViewModel : OffersViewModel
     {
         readonly IClubsService _clubsService;
+        bool _tutorialChecked;
 
         public HomeViewModel(
             INavigationService navigationService,
@@ -40,37 +43,60 @@ namespace Talsafen.ViewModels
             _clubsService = clubsService;
             Title = Resx.Strings.HomeTabTitle;
 
-            EnrollCommand = new DelegateCommand(async () => await NavigationService.NavigateAsync(NavigationId.ENROLLMENT));
-            LoginCommand = new DelegateCommand(async () => await NavigationService.NavigateAsync(NavigationId.LOGIN));
+            EnrollCommand = new DelegateCommand(async () => await SignInOrUp(NavigationId.ENROLLMENT, Strings.EnrollSubmitButton));
+            LoginCommand = new DelegateCommand(async () => await SignInOrUp(NavigationId.LOGIN, Strings.LoginLoginButton));
             ClubDetailsCommand = new DelegateCommand<Club>(async (club) =>
                 await NavigationService.NavigateAsync(NavigationId.CLUB_DETAILS, new NavigationParameters { { NavigationParameterKey.CLUB, club } }));
+            OffersCommand = new DelegateCommand(async () => await NavigationService.NavigateAsync(NavigationId.OFFERS));
+            // A signed-out user's 21+ tap gets the toggle's sign-in prompt and stays on the plain offers.
+            SetOffersFilterCommand = new DelegateCommand<OffersFilterFlag?>(async filter =>
+                await UpdateAndFilterOffers(true, false, IsLoggedIn && filter != OffersFilterFlag.NotRestricted));
         }
 
         public DelegateCommand EnrollCommand { get; }
         public DelegateCommand LoginCommand { get; }
         public DelegateCommand<Club> ClubDetailsCommand { get; }
+        public DelegateCommand OffersCommand { get; }
+        public DelegateCommand<OffersFilterFlag?> SetOffersFilterCommand { get; }
 
         public bool IsLoggedIn => UserService.IsLoggedIn;
-        public int Points => UserService.Balance;
-        public string CardNumber => UserService.CardNumber;
         public ObservableCollection<Club> Clubs => _clubsService.Clubs;
+        public bool ShowClubsOffersToggleLayout => Settings.ClubsOffersLayout == "Toggle";
+        public bool ShowClubsOffersVerticalLayout => Settings.ClubsOffersLayout == "Vertical";
 
         /// <summary>
-        /// Re-reads the member's state (after sign-in or sign-out) and, when signed in, the balance
-        /// and clubs.
+        /// 21+ shows to a member opted in to alcohol or tobacco offers (and to a signed-out user,
+        /// who is asked to sign in); it works once the member's age is verified or needs no check.
+        /// </summary>
+        public bool IsRestrictedToggleVisible => !IsLoggedIn || UserService.AlcoholTobaccoOptIns != OffersFilterFlag.NotRestricted;
+        public bool IsRestrictedButtonEnabled => !IsLoggedIn || UserService.IsAgeVerifiedOrNoVerification;
+
+        /// <summary>
+        /// With light enrollment on, sign-up and sign-in open the light popup with the chosen flow
+        /// as its destination, as EnrollmentRequiredViewModel does; else the full pages.
+        /// </summary>
+        async Task SignInOrUp(string page, string destination)
+        {
+            if (await WarnIfNoInternet())
+                return;
+            if (Settings.UseLightEnrollment.ToBoolean())
+                await NavigationService.NavigateAsync(NavigationId.LIGHT_POPUP, new NavigationParameters { { "destination", destination } });
+            else
+                await NavigationService.NavigateAsync(page);
+        }
+
+        /// <summary>
+        /// Re-reads the member's state (after sign-in or sign-out) and, when signed in, the clubs.
         /// </summary>
         public async void UpdateProperties()
         {
             RaisePropertyChanged(nameof(IsLoggedIn));
             RaisePropertyChanged(nameof(ShowDistancePicker));
             if (IsLoggedIn)
-            {
-                await UserService.GetBalance();
                 await _clubsService.UpdateClubs(UserService.CardNumber);
-            }
-            RaisePropertyChanged(nameof(Points));
-            RaisePropertyChanged(nameof(CardNumber));
             RaisePropertyChanged(nameof(Clubs));
+            RaisePropertyChanged(nameof(IsRestrictedToggleVisible));
+            RaisePropertyChanged(nameof(IsRestrictedButtonEnabled));
         }
 
         public async Task UpdateAndFilterOffers(bool showProgressHud, bool showingClipped, bool showingRestricted)
@@ -84,6 +110,11 @@ namespace Talsafen.ViewModels
         {
             UpdateProperties();
             base.OnIsActive();
+            // The tutorial opens once after a new install or a version change (App.OnInitialized
+            // marks it unseen; closing it marks it seen).
+            if (!_tutorialChecked && !Preferences.Get(PreferencesKey.TUTORIAL_SHOWN, false))
+                _ = NavigationService.NavigateAsync(NavigationId.TUTORIAL_POPUP);
+            _tutorialChecked = true;
         }
     }
 }

@@ -176,6 +176,8 @@ namespace Talsafen.ViewModels
         {
             // before we log out, send the remaining data if we still have user identification data
             _offersService.TrackAllOffersNow();
+            // The next member's offers and clips are fetched for her, not kept from this member.
+            _offersService.LastOffersUpdate = _offersService.LastBybeOffersUpdate = DateTime.MinValue;
 
             _userService.Logout();
             Prism.Navigation.INavigationResult result = null;

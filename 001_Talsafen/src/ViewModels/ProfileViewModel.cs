@@ -146,6 +146,8 @@ namespace Talsafen.ViewModels
 
             // Signed out as the menu's logout does.
             _offersService.TrackAllOffersNow();
+            // The next member's offers and clips are fetched for her, not kept from this member.
+            _offersService.LastOffersUpdate = _offersService.LastBybeOffersUpdate = DateTime.MinValue;
             UserService.Logout();
             if (Settings.LaunchDirectlyToHome.ToBoolean())
             {

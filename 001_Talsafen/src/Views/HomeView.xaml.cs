@@ -19,13 +19,23 @@ namespace Talsafen.Views
         public HomeView()
         {
             InitializeComponent();
-            // Signed-in members see their offers where the sign-up buttons were.
-            _offersWithHeader = new Controls.OffersWithHeader();
-            _offersWithHeader.SetBinding(IsVisibleProperty, "IsLoggedIn");
-            MainStack.Children.Add(_offersWithHeader);
+            // The clubs and offers come in the layout that Settings.ClubsOffersLayout names.
+            var container = Prism.PrismApplicationBase.Current.Container;
+            if (Resx.Settings.ClubsOffersLayout == "Vertical")
+            {
+                var layout = new Controls.ClubsOffersVerticalLayout();
+                _offersWithHeader = layout.OffersWithHeader;
+                MainStack.Children.Add(layout);
+            }
+            else
+            {
+                var layout = new Controls.ClubsOffersToggleLayout(container.Resolve<IUserService>());
+                _offersWithHeader = layout.OffersWithHeader;
+                MainStack.Children.Add(layout);
+            }
             FlexView = _offersWithHeader.FlexView;
             // Offers scrolled into view are tracked as shown.
-            OffersService = Prism.PrismApplicationBase.Current.Container.Resolve<IOffersService>();
+            OffersService = container.Resolve<IOffersService>();
             homeScrollView.Scrolled += this.Offers_Scrolled;
         }
 
