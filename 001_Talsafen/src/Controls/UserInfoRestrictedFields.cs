@@ -16,7 +16,7 @@ namespace Talsafen.Controls
             Children.Add(UserInfoFields.Entry("LastName", Helpers.AutomationId.ENROLLMENT_LAST_NAME_ENTRY));
             var birthDate = UserInfoFields.Bind(new FloatingTitleDatePicker(), "BirthDate", "BirthDatePicker");
             birthDate.SetBinding(FloatingTitleDatePicker.DateProperty, "BirthDate.Value");
-            birthDate.SetBinding(FloatingTitleDatePicker.MaximumDateProperty, "MaximumBirthDate");
+            birthDate.SetBinding(FloatingTitleDatePicker.MaximumDateProperty, "MaximumDate");
             Children.Add(birthDate);
             UserInfoFields.ChainFocus(this);
         }

@@ -744,6 +744,9 @@ namespace Talsafen.Services
             // removed.
             Flag1FromOptIns(list);
 
+            // We need to commit 0 or 1 for tabacco and alcohol, as Update does
+            ConvertAgeRestrictedOptIns(list);
+
             if (this._programPropertiesService.IsUniquePhone)
             {
                 return await this.RegisterUniquePhone(list, offersService);

@@ -160,13 +160,6 @@ namespace Talsafen.ViewModels
             }
         }
 
-        public DateTime MaximumDate
-        {
-            // Latest selectable birth date is 31 December of the year thirteen years back, e.g. in
-            // 2025 it is 2012-12-31, so the age bound is by calendar year only.
-            get => new DateTime(DateTime.Today.Year - 13, 12, 31);
-        }
-
         string activationCode;
         public string ActivationCode
         {

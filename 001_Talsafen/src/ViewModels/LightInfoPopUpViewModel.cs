@@ -416,7 +416,7 @@ namespace Talsafen.ViewModels
             {
                 await PageDialogService.DisplayAlertAsync("Reset password link sent.", Strings.PasswordResetMessage, Strings.GlobalOkButton);
             }
-            else if (pinResetResponse.HttpException != null)
+            else if (pinResetResponse.HttpException == null)
             {
                 await PageDialogService.DisplayAlertAsync("Unable to send reset password link.", pinResetResponse.Message, Strings.GlobalOkButton);
             }

@@ -61,7 +61,12 @@ namespace Talsafen.ViewModels
 
         public List<StateAbbreviation> States { get; } = StateList.States.Concat(Settings.AllowCanada.ToBoolean() ? StateList.Provinces : Enumerable.Empty<StateAbbreviation>()).ToList();
 
-        public DateTime MaximumBirthDate => DateTime.Today;
+        public DateTime MaximumDate
+        {
+            // Latest selectable birth date is 31 December of the year thirteen years back, e.g. in
+            // 2025 it is 2012-12-31, so the age bound is by calendar year only.
+            get => new DateTime(DateTime.Today.Year - 13, 12, 31);
+        }
 
         EnrollmentField<string> _prefix, _firstName, _lastName, _email, _mobile, _address1, _city, _zip;
         EnrollmentField<StateAbbreviation> _state;
@@ -181,7 +186,9 @@ namespace Talsafen.ViewModels
                 return;
             _customFieldsLoaded = true;
 
-            var fields = await UserService.GetCustomEnrollmentFields();
+            // The config also names standard fields for the light popup; this screen has its own.
+            var own = AllFields.Select(f => f.Name).ToList();
+            var fields = (await UserService.GetCustomEnrollmentFields()).Where(f => !own.Contains(f.Name, StringComparer.OrdinalIgnoreCase));
             CustomEnrollmentFields = fields.Select(f => new EnrollmentField<string>(f.Name, f.Label, f.IsHidden, f.IsRequired, f.Validators.ToArray(), null, f.Value) { IsLight = f.IsLight }).ToList();
             OnCustomFieldsLoaded();
             _eventAggregator.GetEvent<CustomFieldEvent>().Publish(this);

@@ -41,6 +41,7 @@ namespace Talsafen.Views
 				cfield.SetBinding(FloatingPlaceholderEntry.PlaceholderProperty, $"{nameof(UserInfoViewModel.CustomEnrollmentFields)} [{count}].Label");
 				cfield.SetBinding(FloatingPlaceholderEntry.IsVisibleProperty, $"{nameof(UserInfoViewModel.CustomEnrollmentFields)} [{count}].IsVisible");
 				cfield.SetBinding(FloatingPlaceholderEntry.EnrollmentFieldProperty, $"{nameof(UserInfoViewModel.CustomEnrollmentFields)} [{count}]");
+				cfield.SetBinding(FloatingPlaceholderEntry.ErrorTextProperty, $"{nameof(UserInfoViewModel.CustomEnrollmentFields)} [{count}].ErrorText");
 
 				// Each field goes in just above EnrollmentErrorLabel, so the custom fields keep
 				// their list order and sit between the opt-ins and the error label.
