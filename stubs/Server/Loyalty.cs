@@ -239,7 +239,7 @@ namespace TalsafenServer
             if (uniquePhone && Store.Digits(phone).Length != 10) return Reply(Fatal, "A 10-digit mobile number is required.");
             if (uniquePhone && s.ByPhone(phone).Any()) return Reply(DuplicatePhone, "That phone number is already registered.");
             var m = new Member { Card = card };
-            Apply(m, c);
+            Apply(s, m, c);
             var bonus = new JsonObject { ["name"] = "Welcome bonus", ["datetime"] = DateTime.Now.ToString("s"), ["points"] = "50" };
             m.Issues.Add(s.History(m, bonus));
             m.Balance = 50;
@@ -255,10 +255,12 @@ namespace TalsafenServer
             return reply;
         }
 
-        static void Apply(Member m, Call c)
+        // The profile keys and the enrollment config's own fields (FavoriteStore...) are kept for the member.
+        static void Apply(Store s, Member m, Call c)
         {
             foreach (var f in c.F)
-                if (Store.Canonical(f.Key) is string key && key != "phone_confirmed_at" && f.Value != null)
+                if ((Store.Canonical(f.Key) ?? s.Data["enrollment_fields"].AsArray().Select(e => (string)e["name"]).FirstOrDefault(n => n.Equals(f.Key, StringComparison.OrdinalIgnoreCase))) is string key
+                    && key != "phone_confirmed_at" && f.Value != null)
                     m.Info[key == "phone" ? "mobile" : key] = key == "mobile" || key == "phone" ? Store.Digits(f.Value) : f.Value;
             foreach (var optIn in new[] { "email_opt_in", "mobile_opt_in" }) m.Info.Remove(optIn);
         }
@@ -309,7 +311,7 @@ namespace TalsafenServer
             var newPhone = phone != null && Store.Digits(phone) != m.Phone;
             if (c["flag1"] is string flag && !"none text email both".Split(' ').Contains(flag)) return Reply(Fatal, "flag1 must be none, text, email or both.");
             var pin = m.Get("PIN");
-            Apply(m, c);
+            Apply(s, m, c);
             m.Info["PIN"] = c["newPIN"] ?? pin;
             if (newPhone) m.Info["phone_confirmed_at"] = "";
             return Done();
