@@ -243,15 +243,27 @@ namespace Talsafen.Tests
         });
 
         [Fact]
-        public Task ProfileSubmitChangesTheMember() => _host.OnMain(async () =>
+        public Task ProfileSavesKeepWhatTheOtherSaved() => _host.OnMain(async () =>
         {
             await _host.SignIn(Sam, "Rivera", "4321");
             var vm = (ProfileViewModel)(await _host.Go("profile")).BindingContext;
-            await Until(() => vm.FirstName.Value == "Sam");
+            await Until(() => vm.FirstName.Value == "Sam" && vm.CustomEnrollmentFields.Count > 0);
             vm.City.Value = "Dallas";
+            vm.State.Value = vm.States.First(s => s.Abbreviation == "OK");
+            vm.EmailOptIn = false;
+            vm.CustomEnrollmentFields.First(f => f.Name == "FavoriteStore").Value = "Elm St";
             vm.SubmitCommand.Execute();
-            await Until(() => Member(Sam).Get("City") == "Dallas");
-            Assert.Equal("Rivera", Member(Sam).Get("LastName"));
+            await Until(() => vm.SubmitButtonEnabled && Member(Sam).Get("City") == "Dallas");
+
+            vm = (ProfileViewModel)(await _host.Go("profile")).BindingContext;
+            await Until(() => vm.City.Value == "Dallas" && vm.CustomEnrollmentFields.Count > 0);
+            Assert.Equal("OK", vm.State.Value?.Abbreviation);
+            Assert.False(vm.EmailOptIn);
+            Assert.Equal("Elm St", vm.CustomEnrollmentFields.First(f => f.Name == "FavoriteStore").Value);
+            vm.Zip.Value = "74101";
+            vm.SubmitCommand.Execute();
+            await Until(() => Member(Sam).Get("Zip") == "74101");
+            Assert.Equal(("Dallas", "OK", "none", "Elm St"), (Member(Sam).Get("City"), Member(Sam).Get("State"), Member(Sam).Get("flag1"), Member(Sam).Get("FavoriteStore")));
         });
     }
 }

@@ -893,11 +893,14 @@ namespace Talsafen.Services
                 response.Response = UserServiceUIResponse.UpdateSucceeded;
                 // Local properties change only after the server accepted the update.
                 UpdatePropertiesFromParams(values);
+                // The member's info is read back as well, so the profile shows and sends what was saved.
+                await GetUserAccountInfo();
             }
             else if (updateResponse.StatusCode == kb.KickbackStatusCode.PhoneVerificationRequired)
             {
                 // already updated, go to pin request
                 response.Response = UserServiceUIResponse.PhoneVerificationRequired;
+                await GetUserAccountInfo();
             }
             else if (updateResponse.StatusCode == KickbackStatusCode.DuplicatePhone)
             {
