@@ -287,17 +287,20 @@ namespace TalsafenServer
                 m = candidates.FirstOrDefault(x => Matches(x, c)) ?? candidates[0];
             }
             if (!Matches(m, c) || c["PIN"] != m.Get("PIN")) return Reply(Fatal, "Invalid Credentials.");
-            if (s.UniquePhone && string.IsNullOrEmpty(m.Get("phone_confirmed_at")))
-            {
-                SendCode(s, m, m.Phone);
-                var verify = Reply(VerifyPhone, "Phone verification required.");
-                verify["cardnumber"] = m.Card;
-                return verify;
-            }
+            if (s.UniquePhone && string.IsNullOrEmpty(m.Get("phone_confirmed_at"))) return PhoneUnconfirmed(s, m);
             var r = Done();
             r["cardnumber"] = m.Card;
             r["token"] = s.IssueToken(m.Card);
             return r;
+        }
+
+        // A code texted to the member's phone, and the answer that it needs confirming.
+        static JsonObject PhoneUnconfirmed(Store s, Member m)
+        {
+            SendCode(s, m, m.Phone);
+            var verify = Reply(VerifyPhone, "Phone verification required.");
+            verify["cardnumber"] = m.Card;
+            return verify;
         }
 
         static bool Matches(Member m, Call c) =>
@@ -314,7 +317,7 @@ namespace TalsafenServer
             Apply(s, m, c);
             m.Info["PIN"] = c["newPIN"] ?? pin;
             if (newPhone) m.Info["phone_confirmed_at"] = "";
-            return Done();
+            return newPhone && s.UniquePhone ? PhoneUnconfirmed(s, m) : Done();
         }
 
         static double[] Box(Call c)
