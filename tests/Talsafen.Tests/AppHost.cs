@@ -41,13 +41,17 @@ namespace Talsafen.Tests
                 field.SetValue(null, new ToServer(Resx.Settings.ResourceManager, Url));
         }
 
+        // Settings a test switches, by name, for as long as it runs.
+        public static readonly System.Collections.Generic.Dictionary<string, string> SettingsSwitched = new System.Collections.Generic.Dictionary<string, string>();
+
         class ToServer : ResourceManager
         {
             readonly ResourceManager _inner;
             readonly string _url;
             public ToServer(ResourceManager inner, string url) { _inner = inner; _url = url; }
             public override string GetString(string name) => GetString(name, null);
-            public override string GetString(string name, CultureInfo culture) => _inner.GetString(name, culture)?.Replace("http://127.0.0.1:5080", _url);
+            public override string GetString(string name, CultureInfo culture) =>
+                SettingsSwitched.TryGetValue(name, out var v) ? v : _inner.GetString(name, culture)?.Replace("http://127.0.0.1:5080", _url);
             public override object GetObject(string name, CultureInfo culture) => _inner.GetObject(name, culture);
         }
 
@@ -107,7 +111,7 @@ namespace Talsafen.Tests
             AndroidHost.StartApplication(typeof(Droid.KickbackApplication));
             var launcher = typeof(Droid.MainActivity).Assembly.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
             AndroidHost.StartActivity(new Intent(AndroidHost.AppContext, launcher));
-            await Until(() => Top is Views.LandingPage || !freshPhone && Top is Views.DashboardPage);
+            await Until(() => Top is Views.LandingPage || Top is Views.TutorialPopupPage || !freshPhone && Top is Views.DashboardPage);
         }
 
         // Signs in through the login screen, as a member types it, and waits for the dashboard.
