@@ -76,7 +76,7 @@ namespace Device
                     .First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
                 AndroidHost.StartActivity(new Intent(AndroidHost.AppContext, launcher));
             });
-            Console.WriteLine("ready; commands: screen, tap, type, pick, answer, back, sleep, resume, notify, message, location, offline, online, quit");
+            Console.WriteLine("ready; commands: screen, tap, type, pick, answer, back, sleep, resume, notify, message, location, offline, online, scroll, pinch, quit");
             string line;
             while ((line = Console.ReadLine()) != null)
             {
@@ -108,7 +108,18 @@ namespace Device
             {
                 case "screen": break;
                 case "tap" when arg == "menu" && Application.Current?.MainPage is MasterDetailPage md: md.IsPresented = !md.IsPresented; break;
+                case "tap" when arg == "outside" && Top() is Rg.Plugins.Popup.Pages.PopupPage popup: _ = popup.SendBackgroundClick(); break;
                 case "tap": Tap(Find(arg)); break;
+                case "scroll": { var sv = Around<ScrollView>(arg); ((IScrollViewController)sv).SetScrolledPosition(sv.ScrollX, sv.ScrollY + Xamarin.Forms.Device.Info.ScaledScreenSize.Height); break; }
+                case "pinch":
+                    {
+                        var v = Around<View>(arg, x => x.GestureRecognizers.OfType<PinchGestureRecognizer>().Any());
+                        var pinch = v.GestureRecognizers.OfType<PinchGestureRecognizer>().First();
+                        pinch.SendPinchStarted(v, Point.Zero);
+                        pinch.SendPinch(v, 1.5, Point.Zero);
+                        pinch.SendPinchEnded(v);
+                        break;
+                    }
                 case "type": { var (el, text) = FindWithRest(arg); SetText(el, text); break; }
                 case "pick": { var (el, value) = FindWithRest(arg); Pick(el, value); break; }
                 case "answer": Answer(arg); break;
@@ -317,6 +328,15 @@ namespace Device
             return el;
         }
 
+        // The element named and then those holding it, or (with no name) everything on screen: the first T that fits.
+        static T Around<T>(string q, Func<T, bool> fits = null) where T : Element
+        {
+            var all = q.Length == 0 ? Roots().SelectMany(r => Walk(r)).Select(x => x.el) : Up(Find(q));
+            return all.OfType<T>().FirstOrDefault(fits ?? (_ => true)) ?? throw new InvalidOperationException($"no {typeof(T).Name} there");
+        }
+
+        static IEnumerable<Element> Up(Element e) { for (; e != null; e = e.Parent) yield return e; }
+
         static bool Inside(Element e) { for (var p = e.Parent; p != null; p = p.Parent) if (Composite(p)) return true; return false; }
 
         static bool Same(string a, string b) => a != null && string.Equals(a.Trim(), b.Trim(), StringComparison.OrdinalIgnoreCase);
@@ -380,7 +400,11 @@ namespace Device
             var target = Prop(el, "Text") is string || el.GetType().GetProperty("Text")?.PropertyType == typeof(string) && el.GetType().GetProperty("Text").CanWrite
                 ? el : Walk(el).Select(x => x.el).FirstOrDefault(e => e is InputView);
             if (target == null) throw new InvalidOperationException("not a text field");
+            // As a finger does: into the field, the text, then on to the next one (its Unfocused checks run).
+            var input = Walk(target).Select(x => x.el).OfType<InputView>().FirstOrDefault() as IVisualElementController;
+            input?.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
             target.GetType().GetProperty("Text").SetValue(target, text);
+            input?.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
         }
 
         static void Pick(Element el, string value)
