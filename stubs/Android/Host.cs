@@ -37,6 +37,8 @@ namespace Android.App
 
         public static void StartApplication(Type appType)
         {
+            // The app's own files (its Documents folder) live in the device's data folder, as Android gives each app its files dir.
+            Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", System.IO.Directory.CreateDirectory(Xamarin.Essentials.DeviceStandIn.DataFolder).FullName);
             App = appType == null ? new Application() : (Application)Activator.CreateInstance(appType, IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
             App.OnCreate();
         }

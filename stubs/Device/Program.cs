@@ -37,8 +37,8 @@ namespace Device
         {
             (SendOrPostCallback d, object s) item;
             lock (_queue) { if (_queue.Count == 0) return false; item = _queue.Dequeue(); }
-            try { item.d(item.s); }
-            catch (Exception e) { Console.WriteLine("! " + (e.InnerException ?? e).GetType().Name + ": " + (e.InnerException ?? e).Message); Console.Error.WriteLine(e); }
+            // What the app's code throws here goes on, as Android sends it: to the unhandled-exception handlers, and the run ends.
+            item.d(item.s);
             return true;
         }
 
@@ -69,6 +69,7 @@ namespace Device
             _loop = new MainLoop();
             SynchronizationContext.SetSynchronizationContext(_loop);
             DeviceStandIn.MainContext = _loop;
+            AppDomain.CurrentDomain.UnhandledException += (s, e) => Console.WriteLine($"!! the app has stopped: {e.ExceptionObject.GetType().Name}: {(e.ExceptionObject as Exception)?.Message}");
             Run("boot", () =>
             {
                 AndroidHost.StartApplication(typeof(Talsafen.Droid.KickbackApplication));
@@ -97,10 +98,14 @@ namespace Device
             _loop.Post(_ =>
             {
                 try { action(); }
-                catch (Exception e) { Console.WriteLine($"! {what}: {e.GetType().Name}: {e.Message}"); Console.Error.WriteLine(e); }
+                catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Throw(e.InnerException); }
+                catch (Exception e) when (Own(e)) { Console.WriteLine($"! {what}: {e.GetType().Name}: {e.Message}"); Console.Error.WriteLine(e); }
             }, null);
             _loop.Pump();
         }
+
+        // The device's own misses (nothing matches, a mistyped value) stay in the device: thrown from its code or the base library only.
+        static bool Own(Exception e) => new System.Diagnostics.StackTrace(e).GetFrames().All(f => f.GetMethod()?.Module.Assembly is Assembly a && (a == typeof(Program).Assembly || a == typeof(object).Assembly));
 
         static void Do(string cmd, string arg)
         {
