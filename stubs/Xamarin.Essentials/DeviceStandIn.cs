@@ -3,6 +3,9 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
 using System.Threading;
 
 namespace Xamarin.Essentials
@@ -22,6 +25,20 @@ namespace Xamarin.Essentials
         }
 
         public static NetworkAccess Network { get; set; } = NetworkAccess.Internet;
+
+        // The phone's connection: with no network, every request the app sends is refused on connecting.
+        static DeviceStandIn() => HttpClient.DefaultProxy = new NoNetwork();
+
+        sealed class NoNetwork : IWebProxy
+        {
+            // A loopback port held without listening: connecting there is refused.
+            static readonly Socket _closed = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            static readonly Uri _nowhere = Bind();
+            static Uri Bind() { _closed.Bind(new IPEndPoint(IPAddress.Loopback, 0)); return new Uri("http://" + _closed.LocalEndPoint); }
+            public ICredentials Credentials { get; set; }
+            public Uri GetProxy(Uri destination) => _nowhere;
+            public bool IsBypassed(Uri host) => Network != NetworkAccess.None;
+        }
 
         public static string DataFolder
         {
