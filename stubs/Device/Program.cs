@@ -42,7 +42,7 @@ namespace Device
             return true;
         }
 
-        // Runs work until nothing arrives for quietMs (and no loading spinner shows), at most maxMs.
+        // Runs work until nothing arrives for quietMs (no loading spinner shows, no request is on its way), at most maxMs.
         public void Pump(int quietMs = 300, int maxMs = 8000)
         {
             var start = Environment.TickCount64;
@@ -50,14 +50,27 @@ namespace Device
             while (Environment.TickCount64 - start < maxMs)
             {
                 if (RunOne()) { quietSince = Environment.TickCount64; continue; }
-                if (Environment.TickCount64 - quietSince >= quietMs && !((UserDialogs.Instance as UserDialogsStandIn)?.IsLoading ?? false)) return;
+                if (Environment.TickCount64 - quietSince >= quietMs && !((UserDialogs.Instance as UserDialogsStandIn)?.IsLoading ?? false) && Requests.InFlight == 0) return;
                 _signal.WaitOne(20);
             }
         }
     }
 
+    // The app's HTTP requests on their way (System.Net.Http's RequestStart/RequestStop events).
+    sealed class Requests : System.Diagnostics.Tracing.EventListener
+    {
+        public static int InFlight;
+        protected override void OnEventSourceCreated(System.Diagnostics.Tracing.EventSource s) { if (s.Name == "System.Net.Http") EnableEvents(s, System.Diagnostics.Tracing.EventLevel.Informational); }
+        protected override void OnEventWritten(System.Diagnostics.Tracing.EventWrittenEventArgs e)
+        {
+            if (e.EventName == "RequestStart") Interlocked.Increment(ref InFlight);
+            else if (e.EventName == "RequestStop") Interlocked.Decrement(ref InFlight);
+        }
+    }
+
     static class Program
     {
+        static readonly Requests _requests = new Requests();
         static MainLoop _loop;
         static int _linksShown, _notesShown;
         static readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> _itemViews = new ConditionalWeakTable<ItemsView, Dictionary<object, View>>();
