@@ -150,6 +150,22 @@ namespace Talsafen.Tests
             Assert.Matches(@"^https://pay\.google\.com/gp/v/save/\w+\." + Pat + @"\.[0-9a-f]{12}$", intent.Data.ToString());
             Assert.Contains(intent.Data.ToString(), DeviceStandIn.OpenedUris);
         });
+
+        [Fact]
+        public Task CrashLogIsReportedOnTheNextStartUntilDeleted() => _host.OnMain(async () =>
+        {
+            await _host.Launch();
+            var log = _host.Resolve<Exceptions.ICrashLog>();
+            log.DevNotificationsEnabled = true;
+            log.CurrentDomainOnUnhandledException(this, new UnhandledExceptionEventArgs(new InvalidOperationException("boom"), true));
+            var dialogs = (Acr.UserDialogs.UserDialogsStandIn)Acr.UserDialogs.UserDialogs.Instance;
+            AndroidHost.StartActivity(new Intent(AndroidHost.AppContext, typeof(MainActivity)).AddFlags(ActivityFlags.ClearTop));
+            await Until(() => dialogs.Pending?.OkText == "Delete Logs");
+            Assert.True(dialogs.Answer("Delete Logs"));
+            AndroidHost.StartActivity(new Intent(AndroidHost.AppContext, typeof(MainActivity)).AddFlags(ActivityFlags.ClearTop));
+            await Until(() => Top is LandingPage);
+            Assert.Empty(dialogs.PendingDialogs);
+        });
     }
 
     // The screens' rules through the app's services against the stand-in server (issue 8).
@@ -240,6 +256,20 @@ namespace Talsafen.Tests
             Assert.Equal(new[] { "Free Coffee", "Purchase", "Welcome bonus" }, vm.Transactions.Select(t => t.Name));
             Assert.IsType<Redemption>(vm.Transactions[0]);
             Assert.IsType<Issue>(vm.Transactions[1]);
+        });
+
+        [Fact]
+        public Task OfflineARequestFailsAndTheAppSaysSo() => _host.OnMain(async () =>
+        {
+            await _host.SignIn();
+            DeviceStandIn.Network = NetworkAccess.None;
+            try
+            {
+                var response = await _host.Resolve<Api.IKickbackApi>().GetBalance(Pat);
+                Assert.IsType<System.Net.Http.HttpRequestException>(response.HttpException);
+                await Until(() => ((Acr.UserDialogs.UserDialogsStandIn)Acr.UserDialogs.UserDialogs.Instance).LastToast?.Message == Strings.NetworkErrorMessage);
+            }
+            finally { DeviceStandIn.Network = NetworkAccess.Internet; }
         });
 
         [Fact]
