@@ -37,12 +37,12 @@ namespace Device
         {
             (SendOrPostCallback d, object s) item;
             lock (_queue) { if (_queue.Count == 0) return false; item = _queue.Dequeue(); }
-            try { item.d(item.s); }
-            catch (Exception e) { Console.WriteLine("! " + (e.InnerException ?? e).GetType().Name + ": " + (e.InnerException ?? e).Message); Console.Error.WriteLine(e); }
+            // What the app's code throws here goes on, as Android sends it: to the unhandled-exception handlers, and the run ends.
+            item.d(item.s);
             return true;
         }
 
-        // Runs work until nothing arrives for quietMs (and no loading spinner shows), at most maxMs.
+        // Runs work until nothing arrives for quietMs (no loading spinner shows, no request is on its way), at most maxMs.
         public void Pump(int quietMs = 300, int maxMs = 8000)
         {
             var start = Environment.TickCount64;
@@ -50,14 +50,27 @@ namespace Device
             while (Environment.TickCount64 - start < maxMs)
             {
                 if (RunOne()) { quietSince = Environment.TickCount64; continue; }
-                if (Environment.TickCount64 - quietSince >= quietMs && !((UserDialogs.Instance as UserDialogsStandIn)?.IsLoading ?? false)) return;
+                if (Environment.TickCount64 - quietSince >= quietMs && !((UserDialogs.Instance as UserDialogsStandIn)?.IsLoading ?? false) && Requests.InFlight == 0) return;
                 _signal.WaitOne(20);
             }
         }
     }
 
+    // The app's HTTP requests on their way (System.Net.Http's RequestStart/RequestStop events).
+    sealed class Requests : System.Diagnostics.Tracing.EventListener
+    {
+        public static int InFlight;
+        protected override void OnEventSourceCreated(System.Diagnostics.Tracing.EventSource s) { if (s.Name == "System.Net.Http") EnableEvents(s, System.Diagnostics.Tracing.EventLevel.Informational); }
+        protected override void OnEventWritten(System.Diagnostics.Tracing.EventWrittenEventArgs e)
+        {
+            if (e.EventName == "RequestStart") Interlocked.Increment(ref InFlight);
+            else if (e.EventName == "RequestStop") Interlocked.Decrement(ref InFlight);
+        }
+    }
+
     static class Program
     {
+        static readonly Requests _requests = new Requests();
         static MainLoop _loop;
         static int _linksShown, _notesShown;
         static readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> _itemViews = new ConditionalWeakTable<ItemsView, Dictionary<object, View>>();
@@ -69,6 +82,7 @@ namespace Device
             _loop = new MainLoop();
             SynchronizationContext.SetSynchronizationContext(_loop);
             DeviceStandIn.MainContext = _loop;
+            AppDomain.CurrentDomain.UnhandledException += (s, e) => Console.WriteLine($"!! the app has stopped: {e.ExceptionObject.GetType().Name}: {(e.ExceptionObject as Exception)?.Message}");
             Run("boot", () =>
             {
                 AndroidHost.StartApplication(typeof(Talsafen.Droid.KickbackApplication));
@@ -76,7 +90,7 @@ namespace Device
                     .First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
                 AndroidHost.StartActivity(new Intent(AndroidHost.AppContext, launcher));
             });
-            Console.WriteLine("ready; commands: screen, tap, type, pick, answer, back, sleep, resume, notify, message, location, offline, online, quit");
+            Console.WriteLine("ready; commands: screen, tap, type, pick, answer, back, sleep, resume, notify, message, location, offline, online, scroll, pinch, quit");
             string line;
             while ((line = Console.ReadLine()) != null)
             {
@@ -97,10 +111,14 @@ namespace Device
             _loop.Post(_ =>
             {
                 try { action(); }
-                catch (Exception e) { Console.WriteLine($"! {what}: {e.GetType().Name}: {e.Message}"); Console.Error.WriteLine(e); }
+                catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Throw(e.InnerException); }
+                catch (Exception e) when (Own(e)) { Console.WriteLine($"! {what}: {e.GetType().Name}: {e.Message}"); Console.Error.WriteLine(e); }
             }, null);
             _loop.Pump();
         }
+
+        // The device's own misses (nothing matches, a mistyped value) stay in the device: thrown from its code or the base library only.
+        static bool Own(Exception e) => new System.Diagnostics.StackTrace(e).GetFrames().All(f => f.GetMethod()?.Module.Assembly is Assembly a && (a == typeof(Program).Assembly || a == typeof(object).Assembly));
 
         static void Do(string cmd, string arg)
         {
@@ -108,7 +126,18 @@ namespace Device
             {
                 case "screen": break;
                 case "tap" when arg == "menu" && Application.Current?.MainPage is MasterDetailPage md: md.IsPresented = !md.IsPresented; break;
+                case "tap" when arg == "outside" && Top() is Rg.Plugins.Popup.Pages.PopupPage popup: _ = popup.SendBackgroundClick(); break;
                 case "tap": Tap(Find(arg)); break;
+                case "scroll": { var sv = Around<ScrollView>(arg); ((IScrollViewController)sv).SetScrolledPosition(sv.ScrollX, sv.ScrollY + Xamarin.Forms.Device.Info.ScaledScreenSize.Height); break; }
+                case "pinch":
+                    {
+                        var v = Around<View>(arg, x => x.GestureRecognizers.OfType<PinchGestureRecognizer>().Any());
+                        var pinch = v.GestureRecognizers.OfType<PinchGestureRecognizer>().First();
+                        pinch.SendPinchStarted(v, Point.Zero);
+                        pinch.SendPinch(v, 1.5, Point.Zero);
+                        pinch.SendPinchEnded(v);
+                        break;
+                    }
                 case "type": { var (el, text) = FindWithRest(arg); SetText(el, text); break; }
                 case "pick": { var (el, value) = FindWithRest(arg); Pick(el, value); break; }
                 case "answer": Answer(arg); break;
@@ -317,6 +346,15 @@ namespace Device
             return el;
         }
 
+        // The element named and then those holding it, or (with no name) everything on screen: the first T that fits.
+        static T Around<T>(string q, Func<T, bool> fits = null) where T : Element
+        {
+            var all = q.Length == 0 ? Roots().SelectMany(r => Walk(r)).Select(x => x.el) : Up(Find(q));
+            return all.OfType<T>().FirstOrDefault(fits ?? (_ => true)) ?? throw new InvalidOperationException($"no {typeof(T).Name} there");
+        }
+
+        static IEnumerable<Element> Up(Element e) { for (; e != null; e = e.Parent) yield return e; }
+
         static bool Inside(Element e) { for (var p = e.Parent; p != null; p = p.Parent) if (Composite(p)) return true; return false; }
 
         static bool Same(string a, string b) => a != null && string.Equals(a.Trim(), b.Trim(), StringComparison.OrdinalIgnoreCase);
@@ -380,7 +418,11 @@ namespace Device
             var target = Prop(el, "Text") is string || el.GetType().GetProperty("Text")?.PropertyType == typeof(string) && el.GetType().GetProperty("Text").CanWrite
                 ? el : Walk(el).Select(x => x.el).FirstOrDefault(e => e is InputView);
             if (target == null) throw new InvalidOperationException("not a text field");
+            // As a finger does: into the field, the text, then on to the next one (its Unfocused checks run).
+            var input = Walk(target).Select(x => x.el).OfType<InputView>().FirstOrDefault() as IVisualElementController;
+            input?.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
             target.GetType().GetProperty("Text").SetValue(target, text);
+            input?.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
         }
 
         static void Pick(Element el, string value)

@@ -48,7 +48,7 @@ namespace Talsafen.Tests
             code.Validate();
             await vm.Submit();
             await AcceptTheTerms();
-            await Until(() => Top is TutorialPopupPage);
+            await Until(() => Member("7000000000000050") != null && Top is TutorialPopupPage);
             Assert.Equal(("1", "0"), (Member("7000000000000050").Get("alcohol_offers"), Member("7000000000000050").Get("tobacco_offers")));
             Assert.Equal(OffersFilterFlag.Alcohol, _host.Resolve<IUserService>().AlcoholTobaccoOptIns);
         });
