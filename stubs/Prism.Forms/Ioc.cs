@@ -22,8 +22,6 @@ namespace Prism.Ioc
         bool IsRegistered(Type type);
     }
 
-    public interface IContainerExtension : IContainerProvider, IContainerRegistry { }
-
     public interface IPlatformInitializer
     {
         void RegisterTypes(IContainerRegistry containerRegistry);
@@ -33,9 +31,7 @@ namespace Prism.Ioc
     {
         public static T Resolve<T>(this IContainerProvider provider) => (T)provider.Resolve(typeof(T));
         public static IContainerRegistry Register<TFrom, TTo>(this IContainerRegistry r) where TTo : TFrom => r.Register(typeof(TFrom), typeof(TTo));
-        public static IContainerRegistry Register<T>(this IContainerRegistry r) => r.Register(typeof(T), typeof(T));
         public static IContainerRegistry RegisterSingleton<TFrom, TTo>(this IContainerRegistry r) where TTo : TFrom => r.RegisterSingleton(typeof(TFrom), typeof(TTo));
-        public static IContainerRegistry RegisterSingleton<T>(this IContainerRegistry r) => r.RegisterSingleton(typeof(T), typeof(T));
         public static IContainerRegistry RegisterInstance<T>(this IContainerRegistry r, T instance) => r.RegisterInstance(typeof(T), instance);
 
         public static void RegisterForNavigation<TView>(this IContainerRegistry r, string name = null) where TView : Page
@@ -51,7 +47,7 @@ namespace Prism.Ioc
         }
     }
 
-    public class Container : IContainerExtension
+    public class Container : IContainerProvider, IContainerRegistry
     {
         class Registration { public Type To; public bool Singleton; public object Instance; }
 
@@ -73,7 +69,7 @@ namespace Prism.Ioc
 
         object Resolve(Type type, Stack<Type> chain)
         {
-            if (type == typeof(IContainerProvider) || type == typeof(IContainerRegistry) || type == typeof(IContainerExtension)) return this;
+            if (type == typeof(IContainerProvider) || type == typeof(IContainerRegistry)) return this;
             if (type == typeof(INavigationService)) return PageNavigationService.CreateFor(this, chain.Count <= 1);
             Registration r;
             lock (_lock) _registrations.TryGetValue(type, out r);

@@ -371,7 +371,6 @@ namespace Prism.Common
                     case MasterDetailPage md when md.Detail != null: page = md.Detail; continue;
                     case NavigationPage nav when nav.CurrentPage != null: page = nav.CurrentPage; continue;
                     case TabbedPage tabs when tabs.CurrentPage != null: page = tabs.CurrentPage; continue;
-                    case CarouselPage c when c.CurrentPage != null: page = c.CurrentPage; continue;
                 }
                 return page;
             }
