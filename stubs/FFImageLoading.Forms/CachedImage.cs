@@ -28,16 +28,12 @@ namespace FFImageLoading.Forms
         public ImageSource ErrorPlaceholder { get => (ImageSource)GetValue(ErrorPlaceholderProperty); set => SetValue(ErrorPlaceholderProperty, value); }
         public ICommand ErrorCommand { get => (ICommand)GetValue(ErrorCommandProperty); set => SetValue(ErrorCommandProperty, value); }
 
-        // What the screen shows: the source, or ErrorPlaceholder once loading failed.
-        public ImageSource ShownSource => LoadError == null ? Source : ErrorPlaceholder;
-        public Exception LoadError { get; private set; }
 
         protected override void OnPropertyChanged(string propertyName = null)
         {
             base.OnPropertyChanged(propertyName);
             if (propertyName == SourceProperty.PropertyName)
             {
-                LoadError = null;
                 if (Source is UriImageSource uri)
                     _ = LoadAsync(uri);
             }
@@ -56,10 +52,8 @@ namespace FFImageLoading.Forms
             }
         }
 
-        public void ReportError(Exception exception)
+        void ReportError(Exception exception)
         {
-            LoadError = exception;
-            OnPropertyChanged(nameof(ShownSource));
             var args = new CachedImageEvents.ErrorEventArgs(exception);
             if (ErrorCommand?.CanExecute(args) == true)
                 ErrorCommand.Execute(args);

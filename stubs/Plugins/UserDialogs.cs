@@ -86,7 +86,6 @@ namespace Acr.UserDialogs
 
         public bool IsLoading { get; private set; }
         public string LoadingTitle { get; private set; }
-        public IReadOnlyList<ToastConfig> Toasts { get { lock (_lock) return _toasts.ToList(); } }
         public ToastConfig LastToast { get { lock (_lock) return _toasts.LastOrDefault(); } }
         // The toast still on screen (its Duration has not run out), or null.
         public ToastConfig CurrentToast { get { var t = LastToast; return t != null && DateTime.UtcNow - _lastToastAt < t.Duration ? t : null; } }

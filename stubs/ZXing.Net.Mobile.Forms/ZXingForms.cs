@@ -59,23 +59,6 @@ namespace ZXing.Net.Mobile.Forms
             }
             OnPropertyChanged(nameof(Matrix));
         }
-
-        // Readable form: '#' for a dark module, ' ' for light, one line per distinct row (a 1D code is a single line).
-        public string ToText()
-        {
-            if (Matrix == null) return EncodeError ?? "";
-            var sb = new StringBuilder();
-            string last = null;
-            for (int y = 0; y < Matrix.Height; y++)
-            {
-                var row = new StringBuilder(Matrix.Width);
-                for (int x = 0; x < Matrix.Width; x++) row.Append(Matrix[x, y] ? '#' : ' ');
-                var line = row.ToString().TrimEnd();
-                if (line != last) sb.AppendLine(line);
-                last = line;
-            }
-            return sb.ToString();
-        }
     }
 
     public class ZXingScannerView : View
