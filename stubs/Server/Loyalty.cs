@@ -49,7 +49,6 @@ namespace TalsafenServer
                 await ctx.Response.WriteAsync(reply.ToJsonString());
             }
             app.MapPost("/rpc", Handle);
-            app.MapPost("/rpc/{*path}", Handle);
         }
 
         static JsonObject Reply(int status, string message, JsonNode data = null)
