@@ -63,12 +63,6 @@ namespace FFImageLoading.Forms
 
 namespace FFImageLoading.Work
 {
-    // OfferBase.cs and PopupKbPage.2.xaml.cs import this namespace without using a type from it.
-    internal static class NamespaceMarker { }
-}
-
-namespace FFImageLoading.Transformations
-{
-    // PopupKbPage.2.xaml.cs imports this namespace without using a type from it.
+    // OfferBase.cs imports this namespace without using a type from it.
     internal static class NamespaceMarker { }
 }
