@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Forms.Platform.Android: Forms.Init puts a headless Forms platform in place; renderers and effects are plain view holders.
+// Stand-in for Xamarin.Forms.Platform.Android: Forms.Init puts a headless Forms platform in place, which gives each element that shows its renderer (plain view holders) and effects.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -47,6 +47,7 @@ namespace Xamarin.Forms
             Ticker.SetDefault(new HeadlessTicker());
             DependencyService.Register<ISystemResourcesProvider, HeadlessSystemResources>();
             DependencyService.Register<IDeserializer, HeadlessDeserializer>();
+            Registrar.Registered.Register(typeof(VisualElement), typeof(DefaultRenderer));
             Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
             MessagingCenter.Subscribe<Page, AlertArguments>(s_dialogOwner, Page.AlertSignalName, (p, a) => AddDialog(a, a.Result.Task));
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(s_dialogOwner, Page.ActionSheetSignalName, (p, a) => AddDialog(a, a.Result.Task));
@@ -228,6 +229,12 @@ namespace Xamarin.Forms.Platform.Android
             application.NavigationProxy.Inner = nav;
             application.DescendantAdded += (s, e) => HeadlessNavigation.Enable(e.Element);
             application.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(Application.MainPage)) { nav.Modals.Clear(); HeadlessNavigation.Enable(application.MainPage); } };
+            // Popup pages show beside MainPage: they and what is added to them get renderers once they appear.
+            application.PageAppearing += (s, page) =>
+            {
+                if (!AndroidHost.Renderers.TryGetValue(page, out _)) page.DescendantAdded += (_, e) => HeadlessNavigation.Enable(e.Element);
+                HeadlessNavigation.Enable(page);
+            };
             HeadlessNavigation.Enable(application.MainPage);
             application.SendStart();
         }
@@ -248,10 +255,14 @@ namespace Xamarin.Forms.Platform.Android
     {
         internal readonly List<Page> Modals = new List<Page>();
 
+        // Each element that shows gets its renderer (the one exported for its type), children first, so
+        // the children's renderers are in place when a parent's effects attach.
         internal static void Enable(Element e)
         {
             if (e == null) return;
-            foreach (var ve in new[] { e }.Concat(e.Descendants()).OfType<VisualElement>()) ((IVisualElementController)ve).IsPlatformEnabled = true;
+            var all = new[] { e }.Concat(e.Descendants()).OfType<VisualElement>().ToList();
+            foreach (var ve in all) ((IVisualElementController)ve).IsPlatformEnabled = true;
+            for (int i = all.Count - 1; i >= 0; i--) AndroidHost.CreateRenderer(all[i]);
         }
 
         public IReadOnlyList<Page> ModalStack => Modals.ToList();
@@ -347,6 +358,18 @@ namespace Xamarin.Forms.Platform.Android
 
         protected virtual TNativeView CreateNativeControl() => (TNativeView)Activator.CreateInstance(typeof(TNativeView), Context);
         protected void SetNativeControl(TNativeView control) { Control = control; AddView(control); }
+    }
+
+    // The platform's renderer for elements 002 exports none for: a plain view group; images draw into an ImageView.
+    public class DefaultRenderer : VisualElementRenderer<VisualElement>
+    {
+        public DefaultRenderer(Context context) : base(context) { }
+        protected override AView EffectControl => GetChildAt(0) ?? this;
+
+        protected override void OnElementChanged(ElementChangedEventArgs<VisualElement> e)
+        {
+            if (ChildCount == 0 && (e.NewElement is Image || e.NewElement is ImageButton)) AddView(new global::Android.Widget.ImageView(Context));
+        }
     }
 
     public class EntryRenderer : ViewRenderer<Entry, global::Android.Widget.EditText> { public EntryRenderer(Context context) : base(context) { } }

@@ -2,10 +2,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using Android.App;
 using Android.Content;
 using Android.OS;
 using Android.Runtime;
+using Xamarin.Forms.Platform.Android;
 
 namespace Android.App
 {
@@ -133,10 +135,16 @@ namespace Android.App
             return true;
         }
 
-        public static Xamarin.Forms.Platform.Android.IVisualElementRenderer CreateRenderer(Xamarin.Forms.VisualElement element, Context context = null)
+        // Each element's renderer, created once (the one registered for its type, as ExportRenderer names it).
+        public static readonly ConditionalWeakTable<Xamarin.Forms.VisualElement, IVisualElementRenderer> Renderers = new ConditionalWeakTable<Xamarin.Forms.VisualElement, IVisualElementRenderer>();
+
+        public static IVisualElementRenderer CreateRenderer(Xamarin.Forms.VisualElement element, Context context = null)
         {
-            var r = Xamarin.Forms.Internals.Registrar.Registered.GetHandlerForObject<Xamarin.Forms.Platform.Android.IVisualElementRenderer>(element, Ctx(context ?? CurrentActivity));
-            r?.SetElement(element);
+            if (Renderers.TryGetValue(element, out var r)) return r;
+            r = Xamarin.Forms.Internals.Registrar.Registered.GetHandlerForObject<IVisualElementRenderer>(element, Ctx(context ?? CurrentActivity));
+            if (r == null) return null;
+            Renderers.Add(element, r);
+            r.SetElement(element);
             return r;
         }
     }

@@ -13,7 +13,7 @@ namespace Talsafen.Tests
     {
         public FloatingFieldTests()
         {
-            Xamarin.Forms.Forms.Init(null, null); // headless platform (stubs/Android)
+            Xamarin.Forms.Forms.Init(new Droid.MainActivity(), null); // headless platform (stubs/Android), with the app's renderers loaded
         }
 
         static T Bound<T>(T view, EnrollmentField field) where T : ValidatableElement

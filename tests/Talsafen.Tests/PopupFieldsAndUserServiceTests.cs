@@ -61,7 +61,7 @@ namespace Talsafen.Tests
     {
         static PopupFieldsAndUserServiceTests()
         {
-            Forms.Init(null, null);
+            Forms.Init(new Droid.MainActivity(), null); // the app's renderers loaded, whichever test starts the platform
             var app = new Application();
             app.Resources["FloatingPlaceholderElement"] = new Style(typeof(FloatingPlaceholderElement));
             app.Resources["PopupButton"] = new Style(typeof(Button));

@@ -3,7 +3,9 @@ using Talsafen.Extensions;
 using System.ComponentModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
+using Talsafen.Droid.CustomRenderers;
 
+[assembly: ExportRenderer(typeof(Button), typeof(ButtonDisabledTextColorRenderer))]
 namespace Talsafen.Droid.CustomRenderers
 {
     /// <summary>

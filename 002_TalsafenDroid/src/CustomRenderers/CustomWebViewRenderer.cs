@@ -6,7 +6,9 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Activity = Android.App.Activity;
 using WebView = Xamarin.Forms.WebView;
+using Talsafen.Droid.CustomRenderers;
 
+[assembly: ExportRenderer(typeof(WebView), typeof(CustomWebViewRenderer))]
 namespace Talsafen.Droid.CustomRenderers
 {
     /// <summary>

@@ -3,8 +3,11 @@ using Android.Widget;
 using Talsafen.Effects;
 using System;
 using System.Linq;
+using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ResolutionGroupName("com.calrivio")]
+[assembly: ExportEffect(typeof(Talsafen.Droid.Effects.ImageTintEffect), "ImageTintEffect")]
 namespace Talsafen.Droid.Effects
 {
     public class ImageTintEffect : PlatformEffect

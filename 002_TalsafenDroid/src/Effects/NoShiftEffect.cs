@@ -1,7 +1,9 @@
 using Android.Views;
 using Google.Android.Material.BottomNavigation;
+using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportEffect(typeof(Talsafen.Droid.Effects.NoShiftEffect), "NoShiftEffect")]
 namespace Talsafen.Droid.Effects
 {
     public class NoShiftEffect : PlatformEffect

@@ -3,8 +3,10 @@ using Android.Graphics.Drawables;
 using Android.Widget;
 using Talsafen.Controls;
 using Xamarin.Forms.Platform.Android;
+using Xamarin.Forms;
 using AView = Android.Views.View;
 
+[assembly: ExportEffect(typeof(Talsafen.Droid.Effects.ShowHidePasswordEffect), "ShowHidePasswordEffect")]
 namespace Talsafen.Droid.Effects
 {
     /// <summary>
