@@ -75,7 +75,11 @@ namespace Android.Gms.Location
 
 namespace Android.Gms.Maps
 {
-    public class MapView : Android.Views.View { public MapView(Context context) : base(context) { } }
+    public class MapView : Android.Views.View
+    {
+        public MapView(Context context) : base(context) { }
+        public GoogleMap Map { get; } = new GoogleMap();
+    }
 
     public static class CameraUpdateFactory
     {
@@ -84,8 +88,9 @@ namespace Android.Gms.Maps
 
     public class CameraUpdate : Java.Lang.Object
     {
-        internal CameraUpdate(LatLng target) { Target = target; }
+        internal CameraUpdate(LatLng target, LatLngBounds bounds = null) { Target = target; Bounds = bounds; }
         public LatLng Target { get; }
+        internal LatLngBounds Bounds { get; }
     }
 
     public class UiSettings : Java.Lang.Object
@@ -133,7 +138,7 @@ namespace Android.Gms.Maps
         public void MoveCamera(CameraUpdate update)
         {
             var c = Bounds.Center; var t = update.Target;
-            Bounds = new LatLngBounds(new LatLng(Bounds.Southwest.Latitude - c.Latitude + t.Latitude, Bounds.Southwest.Longitude - c.Longitude + t.Longitude),
+            Bounds = update.Bounds ?? new LatLngBounds(new LatLng(Bounds.Southwest.Latitude - c.Latitude + t.Latitude, Bounds.Southwest.Longitude - c.Longitude + t.Longitude),
                 new LatLng(Bounds.Northeast.Latitude - c.Latitude + t.Latitude, Bounds.Northeast.Longitude - c.Longitude + t.Longitude));
             CameraIdle?.Invoke(this, EventArgs.Empty);
         }
@@ -239,10 +244,29 @@ namespace Xamarin.Forms.Maps.Android
             base.OnElementChanged(e);
             if (e.OldElement != null) e.OldElement.Pins.CollectionChanged -= OnPinsChanged;
             if (e.NewElement == null) return;
-            NativeMap = new GoogleMap();
+            NativeMap = Control.Map;
             e.NewElement.Pins.CollectionChanged += OnPinsChanged;
             OnMapReady(NativeMap);
             OnPinsChanged(null, null);
+            if (e.NewElement.LastMoveToRegion != null) MoveToRegion(e.NewElement.LastMoveToRegion);
+        }
+
+        protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            base.OnElementPropertyChanged(sender, e);
+            if (e.PropertyName == nameof(Map.LastMoveToRegion)) MoveToRegion(Element.LastMoveToRegion);
+        }
+
+        // The camera shows the whole region, widened only as far as the map's shape asks (a portrait phone
+        // screen until the map has a size).
+        void MoveToRegion(MapSpan span)
+        {
+            var aspect = Element.Width > 0 && Element.Height > 0 ? Element.Height / Element.Width : 16.0 / 9.0;
+            var cos = Math.Cos(span.Center.Latitude * Math.PI / 180);
+            var lat = Math.Max(span.LatitudeDegrees, span.LongitudeDegrees * cos * aspect);
+            var lon = lat / aspect / cos;
+            var c = span.Center;
+            NativeMap.MoveCamera(new CameraUpdate(null, new LatLngBounds(new LatLng(c.Latitude - lat / 2, c.Longitude - lon / 2), new LatLng(c.Latitude + lat / 2, c.Longitude + lon / 2))));
         }
 
         void OnPinsChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)

@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Forms.Maps: Map (a plain view holding pins and its region), Pin, Position, MapSpan, Distance and GeographyUtils with real geometry.
+// Stand-in for Xamarin.Forms.Maps: Map (a plain view holding pins and the region it was last moved to), Pin, Position, MapSpan, Distance and GeographyUtils with real geometry.
 using System;
 using System.Collections.ObjectModel;
 
@@ -134,24 +134,13 @@ namespace Xamarin.Forms.Maps
 
         public ObservableCollection<Pin> Pins { get; } = new ObservableCollection<Pin>();
 
-        MapSpan _visibleRegion;
-        public MapSpan VisibleRegion
-        {
-            get => _visibleRegion;
-            private set { if (_visibleRegion == value) return; OnPropertyChanging(); _visibleRegion = value; OnPropertyChanged(); }
-        }
-
         public MapSpan LastMoveToRegion { get; private set; }
 
-        // No camera animates here: the region is shown at once, widened to the map's shape (a portrait
-        // phone screen until the map has a size), as a real map shows more than the span asked for.
+        // No camera here: the map's renderer moves its camera to the region.
         public void MoveToRegion(MapSpan mapSpan)
         {
             LastMoveToRegion = mapSpan ?? throw new ArgumentNullException(nameof(mapSpan));
-            var aspect = Width > 0 && Height > 0 ? Height / Width : 16.0 / 9.0;
-            VisibleRegion = aspect >= 1
-                ? new MapSpan(mapSpan.Center, mapSpan.LatitudeDegrees * aspect, mapSpan.LongitudeDegrees)
-                : new MapSpan(mapSpan.Center, mapSpan.LatitudeDegrees, mapSpan.LongitudeDegrees / aspect);
+            OnPropertyChanged(nameof(LastMoveToRegion));
         }
     }
 }

@@ -17,6 +17,7 @@ using Talsafen.ViewModels;
 using Talsafen.Views;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Xamarin.Forms.Maps;
 using Xunit;
 using static Talsafen.Tests.AppHost;
 
@@ -252,6 +253,24 @@ namespace Talsafen.Tests
             vm.SubmitCommand.Execute();
             await Until(() => Member(Sam).Get("City") == "Dallas");
             Assert.Equal("Rivera", Member(Sam).Get("LastName"));
+        });
+
+        // The map's renderer reports its region only when it changed by more than a tenth (issue 20).
+        [Fact]
+        public Task MapFetchesStoresOnlyWhenItsRegionChangesByMoreThanATenth() => _host.OnMain(async () =>
+        {
+            await _host.SignIn();
+            var vm = (LocationsViewModel)(await _host.Go("locations")).BindingContext;
+            await Until(() => vm.Locations.Any());
+            var map = Top.Descendants().OfType<Controls.KickbackMap>().Single();
+            var fetched = vm.Locations;
+            var r = vm.VisibleRegion;
+            map.MoveToRegion(new MapSpan(new Position(r.Center.Latitude + r.LatitudeDegrees / 20, r.Center.Longitude), r.LatitudeDegrees, r.LongitudeDegrees));
+            await Task.Delay(300);
+            Assert.Same(fetched, vm.Locations);
+            map.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(39.742, -104.989), Distance.FromMiles(5)));
+            await Until(() => vm.Locations != fetched);
+            Assert.Equal("Talsafen Denver", Assert.Single(vm.Locations).Name);
         });
     }
 }

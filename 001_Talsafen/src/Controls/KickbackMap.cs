@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using System.Runtime.CompilerServices;
 using System.Windows.Input;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
@@ -8,8 +7,8 @@ using Xamarin.Forms.Maps;
 namespace Talsafen.Controls
 {
     /// <summary>
-    /// Map that shows the bound KickbackPins, exposes the tapped pin as SelectedPin, and runs
-    /// UpdateLocationsCommand with the visible MapSpan each time the region changes.
+    /// Map that shows the bound KickbackPins, exposes the tapped pin as SelectedPin, and holds the
+    /// UpdateLocationsCommand that its renderer runs when the visible region changes enough.
     /// </summary>
     public class KickbackMap : Map
     {
@@ -38,13 +37,6 @@ namespace Talsafen.Controls
             Pins.Clear();
             foreach (var pin in KickbackPins ?? new Pin[0])
                 Pins.Add(pin);
-        }
-
-        protected override void OnPropertyChanged([CallerMemberName] string propertyName = null)
-        {
-            base.OnPropertyChanged(propertyName);
-            if (propertyName == nameof(VisibleRegion) && VisibleRegion != null && UpdateLocationsCommand?.CanExecute(VisibleRegion) == true)
-                UpdateLocationsCommand.Execute(VisibleRegion);
         }
     }
 }
