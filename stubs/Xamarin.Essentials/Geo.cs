@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Essentials location types (Location, GeolocationRequest, Permissions) and a small US gazetteer for geocoding.
+// Stand-in for Xamarin.Essentials location types (Location, GeolocationRequest, Permissions) and a small gazetteer for geocoding.
 using System;
 using System.Collections.Generic;
 using System.IO;
