@@ -108,6 +108,12 @@ namespace Device
             {
                 case "screen": break;
                 case "tap" when arg == "menu" && Application.Current?.MainPage is MasterDetailPage md: md.IsPresented = !md.IsPresented; break;
+                case "tap" when arg == "info window":
+                    {
+                        var w = Markers().FirstOrDefault(m => m.marker.IsInfoWindowShown);
+                        (w.native ?? throw new InvalidOperationException("no info window is open")).ClickInfoWindow(w.marker);
+                        break;
+                    }
                 case "tap": Tap(Find(arg)); break;
                 case "type": { var (el, text) = FindWithRest(arg); SetText(el, text); break; }
                 case "pick": { var (el, value) = FindWithRest(arg); Pick(el, value); break; }
@@ -169,6 +175,7 @@ namespace Device
                     return ((ITemplatedItemsView<Cell>)lv).TemplatedItems.Cast<Cell>().Select(c => c is ViewCell vc ? (Element)vc.View : c).Where(x => x != null);
                 case ItemsView iv: return ItemViews(iv);
                 case ViewCell vc: return vc.View == null ? Enumerable.Empty<Element>() : new[] { vc.View };
+                case Xamarin.Forms.Maps.Map m: return m.Pins;
             }
             return ((IElementController)e).LogicalChildren;
         }
@@ -215,11 +222,12 @@ namespace Device
 
         static string TextOf(Element e)
         {
+            if (e is Xamarin.Forms.Maps.Pin pin) return pin.Label;
             if (e is Label l && l.FormattedText != null) return string.Concat(l.FormattedText.Spans.Select(s => s.Text));
             return Prop(e, "Text") as string ?? Prop(e, "HtmlText") as string;
         }
 
-        static bool Tappable(Element e) => e is Button || e is ImageButton || (e is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any());
+        static bool Tappable(Element e) => e is Button || e is ImageButton || e is Xamarin.Forms.Maps.Pin || (e is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any());
 
         // One line for an element worth showing, or null for plain layout.
         static string Describe(Element e)
@@ -235,6 +243,11 @@ namespace Device
             else if (Prop(e, "IsChecked") is bool b) parts.Add(b ? "checked" : "unchecked");
             if (e is Cell cell && cell is TextCell tc && !string.IsNullOrEmpty(tc.Detail)) parts.Add("detail=\"" + tc.Detail + "\"");
             if (e is WebView wv) parts.Add("url=" + (wv.Source as UrlWebViewSource)?.Url);
+            if (e is Xamarin.Forms.Maps.Pin pin && Markers().FirstOrDefault(m => m.pin == pin) is var pm && pm.marker != null)
+            {
+                if (Prop(pm.map, "SelectedPin") == pin) parts.Add("selected");
+                if (pm.marker.IsInfoWindowShown) parts.Add("info window=\"" + pm.marker.Snippet?.Replace("\n", " ") + "\"");
+            }
             if (Prop(e, "ErrorText") is string err && err.Length > 0) parts.Add("error=\"" + err + "\"");
             var id = e.AutomationId;
             if (parts.Count == 0 && id == null && !Tappable(e) && !(e is Entry || e is Editor)) return null;
@@ -317,6 +330,14 @@ namespace Device
             return el;
         }
 
+        // The markers that the renderers of the maps on screen placed on their (stand-in) GoogleMaps, with their pins.
+        static IEnumerable<(Xamarin.Forms.Maps.Map map, Android.Gms.Maps.GoogleMap native, Android.Gms.Maps.Model.Marker marker, Xamarin.Forms.Maps.Pin pin)> Markers() =>
+            from map in Roots().SelectMany(r => Walk(r)).Select(x => x.el).OfType<Xamarin.Forms.Maps.Map>()
+            let native = AndroidHost.Renderers.TryGetValue(map, out var r) ? (Prop(r, "Control") as Android.Gms.Maps.MapView)?.Map : null
+            where native != null
+            from marker in native.Markers
+            select (map, native, marker, map.Pins.FirstOrDefault(p => p.Label == marker.Title && p.Position.Latitude == marker.Position.Latitude && p.Position.Longitude == marker.Position.Longitude));
+
         static bool Inside(Element e) { for (var p = e.Parent; p != null; p = p.Parent) if (Composite(p)) return true; return false; }
 
         static bool Same(string a, string b) => a != null && string.Equals(a.Trim(), b.Trim(), StringComparison.OrdinalIgnoreCase);
@@ -342,6 +363,7 @@ namespace Device
                 if (e is VisualElement ve && !ve.IsEnabled) { Console.WriteLine("! disabled"); return; }
                 switch (e)
                 {
+                    case Xamarin.Forms.Maps.Pin pin: var pm = Markers().First(m => m.pin == pin); pm.native.ClickMarker(pm.marker); return;
                     case Button b: b.SendClicked(); return;
                     case ImageButton ib: ib.SendClicked(); return;
                     case MenuItem mi: ((IMenuItemController)mi).Activate(); return;
