@@ -42,6 +42,27 @@ namespace Talsafen.Tests
             return a.Message;
         }
 
+        // In a unique-phone program, Sam (phone unconfirmed) signs in and meets the code popup; the flag goes back after.
+        protected async Task VerifyingSamsPhone(Func<PopUpArgs, EnrollmentField<string>, Task> steps)
+        {
+            lock (Store.Lock) { Store.Program["unique_phone_numbers"] = "true"; Store.ByCard(Sam).Info["phone_confirmed_at"] = ""; }
+            try
+            {
+                await _host.Launch();
+                await Until(() => _host.Resolve<IProgramPropertiesService>().IsUniquePhone);
+                var login = (LoginViewModel)(await _host.Go("login")).BindingContext;
+                (login.CardNumber, login.LastName, login.Password) = (Sam, "Rivera", "4321");
+                login.SubmitCommand.Execute();
+                await Until(() => Top is PopupKbPage);
+                var args = ((PopupViewModel)Top.BindingContext).Args;
+                await steps(args, (EnrollmentField<string>)args.InputFields.Single());
+            }
+            finally
+            {
+                lock (Store.Lock) Store.Program["unique_phone_numbers"] = "false";
+            }
+        }
+
         protected static T[] Open<T>() { lock (AndroidHost.Dialogs) return AndroidHost.Dialogs.OfType<T>().ToArray(); }
 
         protected static T Find<T>(Element root, Func<T, bool> match) where T : Element => root.Descendants().OfType<T>().First(match);
@@ -88,34 +109,73 @@ namespace Talsafen.Tests
         });
 
         [Fact]
-        public Task PhoneVerificationRefusesAWrongCodeAndSignsInWithTheRightOne() => _host.OnMain(async () =>
+        public Task PhoneVerificationRefusesAWrongCodeAndSignsInWithTheRightOne() => _host.OnMain(() => VerifyingSamsPhone(async (args, code) =>
         {
-            lock (Store.Lock) Store.Program["unique_phone_numbers"] = "true";
-            try
-            {
-                await _host.Launch();
-                await Until(() => _host.Resolve<IProgramPropertiesService>().IsUniquePhone);
-                var login = (LoginViewModel)(await _host.Go("login")).BindingContext;
-                (login.CardNumber, login.LastName, login.Password) = (Sam, "Rivera", "4321");
-                login.SubmitCommand.Execute();
-                await Until(() => Top is PopupKbPage);
-                var args = ((PopupViewModel)Top.BindingContext).Args;
-                var code = (EnrollmentField<string>)args.InputFields.Single();
-                var right = Member(Sam).PhoneCode;
-                code.Value = right == "111111" ? "222222" : "111111";
-                args.SubmitCommand.Execute(null);
-                await Until(() => !string.IsNullOrEmpty(code.ErrorText));
-                Assert.IsType<PopupKbPage>(Top);
-                code.Value = right;
-                args.SubmitCommand.Execute(null);
-                await Until(() => Top is TutorialPopupPage or DashboardPage);
-                Assert.True(_host.Resolve<IUserService>().IsLoggedIn);
-            }
-            finally
-            {
-                lock (Store.Lock) Store.Program["unique_phone_numbers"] = "false";
-            }
+            var right = Member(Sam).PhoneCode;
+            code.Value = right == "111111" ? "222222" : "111111";
+            args.SubmitCommand.Execute(null);
+            await Until(() => !string.IsNullOrEmpty(code.ErrorText));
+            Assert.IsType<PopupKbPage>(Top);
+            code.Value = right;
+            args.SubmitCommand.Execute(null);
+            await Until(() => Top is TutorialPopupPage or DashboardPage);
+            Assert.True(_host.Resolve<IUserService>().IsLoggedIn);
+        }));
+
+        // Rules: what is taken for a phone, and what is refused.
+        async Task<LoginViewModel> LoginWith(string cardOrPhone)
+        {
+            await _host.Launch();
+            var vm = (LoginViewModel)(await _host.Go("login")).BindingContext;
+            (vm.CardNumber, vm.LastName, vm.Password) = (cardOrPhone, "Tester", "1234");
+            return vm;
+        }
+
+        [Fact]
+        public Task APhoneTypedAsShownSignsInByPhone() => _host.OnMain(async () =>
+        {
+            (await LoginWith("(555) 555-0101")).SubmitCommand.Execute();
+            await Until(() => Top is TutorialPopupPage or DashboardPage);
+            Assert.Equal(Pat, _host.Resolve<IUserService>().CardNumber);
         });
+
+        [Fact]
+        public Task AnUnenrolledCardIsRefusedOnItsField() => _host.OnMain(async () =>
+        {
+            var vm = await LoginWith("7000000000000555");
+            vm.SubmitCommand.Execute();
+            await Until(() => vm.CardNumberError != null);
+            Assert.False(vm.SubmitCommand.CanExecute());
+            Assert.False(_host.Resolve<IUserService>().IsLoggedIn);
+        });
+
+        [Fact]
+        public Task ForgotPinSendsNothingForABadEntryAnUnknownPhoneOrAnUnenrolledCard() => _host.OnMain(async () =>
+        {
+            var vm = await LoginWith("12345");
+            var mark = Sent();
+            vm.ForgotPasswordCommand.Execute();
+            Assert.True(vm.HasErrors);
+            vm.CardNumber = "5555559999";
+            vm.ForgotPasswordCommand.Execute();
+            Assert.Equal("Unable to send reset password link using that phone number.", await Alert(Strings.GlobalErrorTitle));
+            vm.CardNumber = "7000000000000555";
+            vm.ForgotPasswordCommand.Execute();
+            Assert.Equal("Card is not registered.", await Alert("Unable to send reset PIN link."));
+            Assert.Equal(mark, Sent());
+        });
+
+        [Fact]
+        public Task AShortCodeIsNotSentAndDismissLeavesTheMemberSignedOut() => _host.OnMain(() => VerifyingSamsPhone(async (args, code) =>
+        {
+            code.Value = "12345";
+            args.SubmitCommand.Execute(null);
+            Assert.Equal("Code must be a 6 digit number.", code.ErrorText);
+            args.CancelCommand.Execute(null);
+            await Until(() => Top is LoginPage);
+            Assert.False(_host.Resolve<IUserService>().IsLoggedIn);
+            Assert.NotNull(Member(Sam).PhoneCode);
+        }));
     }
 
     // The side menu, the dashboard's tabs, the web pages and the back button.
@@ -212,16 +272,23 @@ namespace Talsafen.Tests
             await Until(() => Member(Pat).Clips.Contains("102") == was);
         });
 
-        bool Tracked(int mark, string status, Func<string, bool> ids)
+        bool Tracked(int mark, string status, Func<string, bool> ids, string field = "offerIds")
         {
-            lock (Store.Lock) return Store.Tracking.Skip(mark).Any(t => (string)t["cardnumber"] == Pat && (string)t["status"] == status && ids((string)t["offerIds"]));
+            lock (Store.Lock) return Store.Tracking.Skip(mark).Any(t => (string)t["cardnumber"] == Pat && (string)t["status"] == status && ids((string)t[field] ?? ""));
+        }
+
+        int TrackedCount() { lock (Store.Lock) return Store.Tracking.Count; }
+
+        async Task ShowRestrictedOffers()
+        {
+            ((IButtonController)Top.Descendants().OfType<ClubsOffersToggleLayout>().Single().FindByName<Button>("RestrictedOffersToggleButton")).SendClicked();
+            await Until(() => Home.Offers.Any(o => o is Models.Bybe.BybeOffer) && Home.Offers.Any(o => o.Id == "103"));
         }
 
         [Fact]
         public Task SleepReportsTheOffersDeliveredAndTheOneClicked() => _host.OnMain(async () =>
         {
-            int mark;
-            lock (Store.Lock) mark = Store.Tracking.Count;
+            var mark = TrackedCount();
             await _host.SignIn();
             var offers = (await _host.HomeOffers()).Where(o => !string.IsNullOrEmpty(o.Id)).ToList();
             Home.SelectedOffer = offers[0];
@@ -231,17 +298,19 @@ namespace Talsafen.Tests
             Assert.True(Tracked(mark, "Delivered", ids => offers.All(o => ids.Contains(o.Id + ","))));
         });
 
-        [Fact]
-        public Task FiveMinutesAsleepEndsTheOffersSession() => _host.OnMain(async () =>
+        [Theory]
+        [InlineData(5, true)]
+        [InlineData(4, false)]
+        public Task FiveMinutesAsleepEndsTheOffersSession(int minutes, bool ended) => _host.OnMain(async () =>
         {
             await _host.SignIn();
             var id = (await _host.HomeOffers()).First().Id;
             var offers = _host.Resolve<IOffersService>();
             AndroidHost.Sleep();
-            _host.App.Properties["lastOnSleepTime"] = DateTime.Now.AddMinutes(-5);
+            _host.App.Properties["lastOnSleepTime"] = DateTime.Now.AddMinutes(-minutes);
             AndroidHost.Resume();
-            Assert.Null(offers.FindOffer(id));
-            Assert.Equal(DateTime.MinValue, offers.LastOffersUpdate);
+            Assert.Equal(ended, offers.FindOffer(id) == null);
+            Assert.Equal(ended, offers.LastOffersUpdate == DateTime.MinValue);
         });
 
         [Fact]
@@ -274,6 +343,48 @@ namespace Talsafen.Tests
             AndroidHost.DeliverLocation(lat, lon);
             await Until(() => SentSince(mark, "push", "phone-token", "offers at Talsafen Springfield"));
         });
+
+        // Rules: Bybe offers clip with Bybe, vendors' offers are reported by the vendor's id, geofences need notifications on.
+        [Fact]
+        public Task ABybeOfferIsClippedWithBybeForTheMember() => _host.OnMain(async () =>
+        {
+            await _host.SignIn();
+            await ShowRestrictedOffers();
+            var offer = Home.Offers.OfType<Models.Bybe.BybeOffer>().First(o => !o.Clipped);
+            var vm = (OfferDetailsViewModel)(await _host.Go("offerDetails", new NavigationParameters { { "offer", offer } })).BindingContext;
+            vm.FlipClipCommand.Execute();
+            await Until(() => offer.Clipped);
+            var member = _host.Resolve<IUserService>().HashedUserToken;
+            lock (Store.Lock) Assert.Contains(Store.BybeClips, c => c["offer_id"].ToString() == offer.Id && (string)c["loyalty_id"] == member);
+        });
+
+        [Fact]
+        public Task AVendorsOfferIsReportedByTheVendorsId() => _host.OnMain(async () =>
+        {
+            var mark = TrackedCount();
+            await _host.SignIn();
+            await ShowRestrictedOffers();
+            AndroidHost.Sleep();
+            await Until(() => Tracked(mark, "Delivered", ids => ids.Contains("B-77,"), "externalIds"), 3000);
+            Assert.False(Tracked(mark, "Delivered", ids => ids.Contains("103,")));
+        });
+
+        [Fact]
+        public Task WithNotificationsOffNoGeofencesStart() => _host.OnMain(async () =>
+        {
+            await _host.SignIn();
+            AndroidHost.NotificationsEnabled = false;
+            try
+            {
+                var geofences = _host.Resolve<IGeofencingService>();
+                await geofences.ToggleGeoFences(true, null);
+                Assert.False(geofences.BackgroundLocationIsStarted);
+            }
+            finally
+            {
+                AndroidHost.NotificationsEnabled = true;
+            }
+        });
     }
 
     // The member's own jobs: wallet pass, promo codes and the QR scanner.
@@ -283,16 +394,16 @@ namespace Talsafen.Tests
         public MemberJobTests(AppHost host) : base(host) { }
 
         [Fact]
-        public Task WalletPopupOpensTheMembersPassLink() => _host.OnMain(async () =>
+        public Task MenuWalletButtonOpensTheMembersPassLink() => _host.OnMain(async () =>
         {
             await _host.SignIn();
-            var vm = (WalletViewModel)(await _host.Go("wallet")).BindingContext;
-            vm.AddCardCommand.Execute();
+            var button = Find<WalletButton>(((MasterDetailPage)_host.App.MainPage).Master, _ => true);
+            Assert.True(button.IsVisible);
+            ((IButtonController)button).SendClicked();
             await Until(() => AndroidHost.ExternalIntents.Count > 0);
             var link = Assert.Single(AndroidHost.ExternalIntents).Data.ToString();
             Assert.StartsWith("https://pay.google.com/gp/v/save/", link);
             Assert.Contains(Pat, link);
-            Assert.Empty(PopupNavigation.Instance.PopupStack);
         });
 
         [Fact]
