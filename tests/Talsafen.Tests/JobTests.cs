@@ -281,6 +281,7 @@ namespace Talsafen.Tests
 
         async Task ShowRestrictedOffers()
         {
+            await _host.HomeOffers(); // OffersViewModel.UpdateOffers drops a call made while the first load runs
             ((IButtonController)Top.Descendants().OfType<ClubsOffersToggleLayout>().Single().FindByName<Button>("RestrictedOffersToggleButton")).SendClicked();
             await Until(() => Home.Offers.Any(o => o is Models.Bybe.BybeOffer) && Home.Offers.Any(o => o.Id == "103"));
         }
@@ -355,7 +356,8 @@ namespace Talsafen.Tests
             vm.FlipClipCommand.Execute();
             await Until(() => offer.Clipped);
             var member = _host.Resolve<IUserService>().HashedUserToken;
-            lock (Store.Lock) Assert.Contains(Store.BybeClips, c => c["offer_id"].ToString() == offer.Id && (string)c["loyalty_id"] == member);
+            lock (Store.Lock) // Bybe has no unclip: the clip leaves the shared server once seen
+                Assert.Equal(1, Store.BybeClips.RemoveAll(c => c["offer_id"].ToString() == offer.Id && (string)c["loyalty_id"] == member));
         });
 
         [Fact]
