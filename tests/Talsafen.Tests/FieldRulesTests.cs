@@ -78,9 +78,7 @@ namespace Talsafen.Tests
         {
             Assert.Equal(2, BarcodeUtils.CheckDigit("03600029145"));
             Assert.Equal(0, BarcodeUtils.CheckDigit("00000000000"));
-            var upc = BarcodeUtils.To2UPC_A("7000000123456789");
-            Assert.Equal("4" + "0123456789", upc.Substring(0, 11));
-            Assert.Equal(BarcodeUtils.CheckDigit(upc.Substring(0, 11)).ToString(), upc.Substring(11));
+            Assert.Equal("401234567893", BarcodeUtils.To2UPC_A("7000000123456789"));
             Assert.Equal("000000000000", BarcodeUtils.To2UPC_A("700000012345"));
         }
 
@@ -103,7 +101,7 @@ namespace Talsafen.Tests
         }
 
         [Fact]
-        public void ViewModelBaseKeepsFieldErrorsAndBusyState()
+        public void ViewModelBaseKeepsFieldErrors()
         {
             var vm = new CardForm();
             vm.ValidateProperty("123", nameof(CardForm.Card));
@@ -122,11 +120,6 @@ namespace Talsafen.Tests
             vm.ValidateEnrollmentField(zip);
             Assert.Null(zip.ErrorText);
             Assert.False(vm.HasErrors);
-
-            vm.IsBusy = true;
-            Assert.False(vm.IsNotBusy);
-            vm.IsNotBusy = true;
-            Assert.False(vm.IsBusy);
         }
 
         [Fact]

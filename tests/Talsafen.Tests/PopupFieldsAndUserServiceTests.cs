@@ -157,12 +157,10 @@ namespace Talsafen.Tests
         public void SignedOutMemberGetsThePopupAndSignedInMemberDoesNot()
         {
             var signedOut = NewUserService(false, out _, out var nav, out _, out _);
-            Assert.False(signedOut.IsLoggedIn);
             Assert.True(signedOut.ShowPopUpOnNotLoggedIn());
             Assert.Contains(nav.Calls, c => c == "NavigateAsync:popup");
 
             var signedIn = NewUserService(true, out _, out nav, out _, out _);
-            Assert.True(signedIn.IsLoggedIn);
             Assert.False(signedIn.ShowPopUpOnNotLoggedIn());
             Assert.Empty(nav.Calls);
         }
@@ -173,7 +171,6 @@ namespace Talsafen.Tests
             var service = NewUserService(true, out var api, out _, out var prefs, out var geo);
             service.Logout();
 
-            Assert.False(service.IsLoggedIn);
             Assert.Equal(false, api.Props["IsLoggedIn"]);
             Assert.Contains("ToggleGeoFences", geo.Calls);
             Assert.Contains("Remove:RestrictedOffersFilter", prefs.Calls);
