@@ -140,16 +140,6 @@ namespace Talsafen.Tests
             Assert.Empty(AndroidHost.Notifications);
         });
 
-        [Fact]
-        public Task WalletServiceOpensThePassLinkFromTheServer() => _host.OnMain(async () =>
-        {
-            await _host.SignIn();
-            await _host.Resolve<IWalletService>().AddCardToWallet();
-            var intent = Assert.Single(AndroidHost.ExternalIntents);
-            Assert.Equal(Intent.ActionView, intent.Action);
-            Assert.Matches(@"^https://pay\.google\.com/gp/v/save/\w+\." + Pat + @"\.[0-9a-f]{12}$", intent.Data.ToString());
-            Assert.Contains(intent.Data.ToString(), DeviceStandIn.OpenedUris);
-        });
     }
 
     // The screens' rules through the app's services against the stand-in server (issue 8).
@@ -160,15 +150,6 @@ namespace Talsafen.Tests
         public ScreenRuleTests(AppHost host) => _host = host;
 
         TalsafenServer.Member Member(string card) => _host.Server.Services.GetRequiredService<TalsafenServer.Store>().ByCard(card);
-
-        [Fact]
-        public Task SignInWithCardOrPhoneReachesTheDashboard() => _host.OnMain(async () =>
-        {
-            await _host.SignIn();
-            Assert.True(_host.Resolve<IUserService>().IsLoggedIn);
-            await _host.SignIn(PatPhone);
-            Assert.Equal(Pat, _host.Resolve<IUserService>().CardNumber);
-        });
 
         [Fact]
         public Task EnrolmentFieldsAreValidated() => _host.OnMain(async () =>

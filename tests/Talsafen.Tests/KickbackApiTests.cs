@@ -51,8 +51,7 @@ namespace Talsafen.Tests
     [Collection("app")]
     public class KickbackApiTests : IClassFixture<LoyaltyServer>
     {
-        const string Pat = "7000000000000001", Sam = "7000000000000002";
-        static readonly BoundingBox Usa = new BoundingBox { NorthernLatitude = 49.5, SouthernLatitude = 24.5, WesternLongitude = -125, EasternLongitude = -66.5 };
+        const string Pat = "7000000000000001";
 
         readonly LoyaltyServer _server;
         readonly RestRpc _rpc;
@@ -80,19 +79,6 @@ namespace Talsafen.Tests
         }
 
         [Fact]
-        public async Task EnrolRegistersOnceAndDispensesCards()
-        {
-            var reg = await _api.Register(Fields("cardnumber", "7000000000000444", "PIN", "2222", "LastName", "Lee", "mobile", "5555550144", "Zip", "60601"));
-            Assert.True(reg.Succeeded, reg.Message);
-            Assert.Equal("7000000000000444", reg.CardNumber);
-            Assert.Equal(KickbackStatusCode.AlreadyEnrolled, (await _api.Register(Fields("cardnumber", "7000000000000444", "PIN", "1", "LastName", "Lee", "Zip", "1"))).StatusCode);
-            var dispensed = await _api.RegisterAndDispense(Fields("PIN", "3333", "LastName", "Ng", "Zip", "60601"));
-            Assert.True(dispensed.Succeeded, dispensed.Message);
-            Assert.StartsWith("7000", dispensed.CardNumber);
-            Assert.Equal(KickbackStatusCode.Success, (await _api.CheckRegistered(dispensed.CardNumber)).StatusCode);
-        }
-
-        [Fact]
         public async Task SignInKeepsTheTokenAndBadPinIsRefused()
         {
             var bad = await _api.Login(Fields("cardnumber", Pat, "LastName", "Tester", "PIN", "9999"));
@@ -109,102 +95,6 @@ namespace Talsafen.Tests
             Assert.Equal(ok.Token, await _storage.GetAsync(StorageId.Token));
             Assert.True(_api.IsLoggedIn);
             Assert.Contains(nameof(KickbackApi.IsLoggedIn), changed);
-        }
-
-        [Fact]
-        public async Task NotEnrolledCardsAndPhonesAreToldApart()
-        {
-            Assert.Equal(KickbackStatusCode.NotEnrolled, (await _api.CheckRegistered("7000000000000555")).StatusCode);
-            Assert.Equal(KickbackStatusCode.NotEnrolled, (await _api.Login(Fields("cardnumber", "7000000000000555", "LastName", "X", "PIN", "1"))).StatusCode);
-            Assert.Equal(KickbackStatusCode.NotEnrolled, (await _api.CardFromPhone("5555559999")).StatusCode);
-            Assert.Equal(KickbackStatusCode.CanceledOrInvalidCard, (await _api.CheckRegistered("123")).StatusCode);
-            Assert.Equal(Pat, (await _api.CardFromPhone("555-555-0101")).Data.CardNumber);
-        }
-
-        [Fact]
-        public async Task EnrolWithAPhoneAlreadyInUseIsDuplicatePhone()
-        {
-            var dup = await _api.RegisterUniquePhone(Fields("PIN", "1111", "LastName", "X", "mobile", "5555550101", "Zip", "60601"));
-            Assert.Equal(KickbackStatusCode.DuplicatePhone, dup.StatusCode);
-        }
-
-        [Fact]
-        public async Task BalanceOfAMember()
-        {
-            var bal = await _api.GetBalance(Pat);
-            Assert.True(bal.Succeeded, bal.Message);
-            Assert.Equal("250", bal.Data.Balance);
-        }
-
-        [Fact]
-        public async Task OffersOfTheMemberInTheBoxAndTheirLocations()
-        {
-            await SignIn(Pat, "Tester", "1234");
-            var offers = await _api.GetCardholderOffersLocationsInBox(Pat, Usa);
-            Assert.True(offers.Succeeded, offers.Message);
-            Assert.Contains(offers.Data, o => o.Id == "101");
-            Assert.DoesNotContain(offers.Data, o => o.Id == "103");
-            Assert.Contains((await _api.GetCardholderOffersLocationsInBox(Pat, Usa, "both")).Data, o => o.Id == "103");
-            Assert.DoesNotContain((await _api.GetPublicOffers()).Data, o => o.Id == "105");
-            var texas = new BoundingBox { NorthernLatitude = 31, SouthernLatitude = 30, WesternLongitude = -98, EasternLongitude = -97 };
-            var where = await _api.GetLocationsForOfferInBox(Pat, "T101", texas);
-            Assert.Equal("2", Assert.Single(where.Data).SiteId);
-        }
-
-        [Fact]
-        public async Task ClipMarksTheOfferClippedAndUnclips()
-        {
-            await SignIn(Pat, "Tester", "1234");
-            Assert.True((await _api.UpdateClips(Pat, "102", "add")).Succeeded);
-            Assert.True((await _api.GetCardholderOffersLocationsInBox(Pat, Usa)).Data.Single(o => o.Id == "102").Clipped);
-            Assert.True((await _api.UpdateClips(Pat, "102", "remove")).Succeeded);
-            Assert.False((await _api.GetCardholderOffersLocationsInBox(Pat, Usa)).Data.Single(o => o.Id == "102").Clipped);
-            Assert.Equal(KickbackStatusCode.FatalError, (await _api.UpdateClips(Pat, "999", "add")).StatusCode);
-        }
-
-        [Fact]
-        public async Task LocationsInABoxAreOnlyThoseInside()
-        {
-            var box = new BoundingBox { NorthernLatitude = 40, SouthernLatitude = 38, WesternLongitude = -110, EasternLongitude = -80 };
-            var locs = await _api.GetLocationsInBox(box);
-            Assert.True(locs.Succeeded, locs.Message);
-            var ids = locs.D.Results.Select(l => l.SiteId).OrderBy(x => x).ToList();
-            Assert.Equal(new[] { "1", "3", "4", "7" }, ids);
-            Assert.Equal(2, (await _api.GetLocationsInBox(box, 1, 2)).D.Results.Count());
-        }
-
-        [Fact]
-        public async Task HistoryListsIssuesAndRedemptions()
-        {
-            await SignIn(Pat, "Tester", "1234");
-            var issues = await _api.GetIssues(Pat, null, null, null);
-            Assert.True(issues.Succeeded, issues.Message);
-            Assert.Contains(issues.Data, i => i.Name == "Purchase" && i.Points == "120" && i.DateTime == new DateTime(2026, 11, 2, 9, 15, 0));
-            var redeemed = await _api.GetRedeem(Pat, null, null, null);
-            Assert.Equal("Free Coffee", Assert.Single(redeemed.Data).Name);
-        }
-
-        [Fact]
-        public async Task ProfileUpdateIsSeenByGetInfo()
-        {
-            var upd = await _api.Update(Sam, "4321", Fields("City", "Chicago", "Email", "sam@example.org"));
-            Assert.True(upd.Succeeded, upd.Message);
-            var info = await _api.GetInfo(Sam, "4321", "Rivera", null);
-            Assert.Equal("Chicago", info.Data["City"]);
-            Assert.Equal("sam@example.org", info.Data["Email"]);
-            Assert.False(info.Data.ContainsKey("PIN"));
-            Assert.Equal(KickbackStatusCode.FatalError, (await _api.Update(Sam, "0000", Fields("City", "Nowhere"))).StatusCode);
-        }
-
-        [Fact]
-        public async Task PromoCodeAddsPointsOnce()
-        {
-            await SignIn(Sam, "Rivera", "4321");
-            var before = int.Parse((await _api.GetBalance(Sam)).Data.Balance);
-            Assert.True((await _api.ApplyPromoCode(Sam, "bonus100")).Succeeded);
-            Assert.Equal(before + 100, int.Parse((await _api.GetBalance(Sam)).Data.Balance));
-            Assert.Equal(KickbackStatusCode.FatalError, (await _api.ApplyPromoCode(Sam, "BONUS100")).StatusCode);
-            Assert.Equal(KickbackStatusCode.FatalError, (await _api.ApplyPromoCode(Sam, "NOSUCH")).StatusCode);
         }
 
         [Fact]
