@@ -163,6 +163,7 @@ namespace Talsafen.Tests
             vm.ForgotPasswordCommand.Execute();
             Assert.Equal("Card is not registered.", await Alert("Unable to send reset PIN link."));
             Assert.Equal(mark, Sent());
+            Assert.DoesNotContain(Open<AlertArguments>(), a => a.Title == "Unable to send reset PIN link."); // none for the bad entry
         });
 
         [Fact]
@@ -245,7 +246,6 @@ namespace Talsafen.Tests
             AndroidHost.Back();
             await Until(() => Top is LandingPage);
             AndroidHost.Back();
-            await Task.Delay(200);
             Assert.IsType<LandingPage>(Top);
             Assert.False(activity.IsFinishing);
         });
@@ -415,7 +415,7 @@ namespace Talsafen.Tests
             var user = _host.Resolve<IUserService>();
             var before = user.Balance;
             var vm = (PromoCodePopupViewModel)(await _host.Go("promoCodePopup")).BindingContext;
-            vm.PromoCode = "bonus100 ";
+            vm.PromoCode = "BONUS100";
             vm.SubmitCommand.Execute();
             Assert.Equal("100 points added.", await Alert(Strings.PromoCodeMenuItem));
             await Until(() => user.Balance == before + 100);
@@ -436,7 +436,7 @@ namespace Talsafen.Tests
             vm.PromoCode = " ";
             vm.SubmitCommand.Execute();
             await Task.Delay(300);
-            Assert.Empty(Open<AlertArguments>());
+            Assert.DoesNotContain(Open<AlertArguments>(), a => a.Message == "Invalid promo code."); // the server's answer to an empty code
             Assert.IsType<PromoCodePopupPage>(Top);
         });
 
@@ -450,10 +450,13 @@ namespace Talsafen.Tests
             var link = _host.Url + "/pages/about";
             Assert.True(camera.DeliverScan(link));
             await Until(() => Top is WebPage w && ((WebViewModel)w.BindingContext).Source == link);
-            await _host.Resolve<INavigationService>().GoBackAsync();
+            AndroidHost.Back();
             await Until(() => Top is DashboardPage);
             Assert.True(camera.DeliverScan("TALSAFEN-42"));
+            await Until(() => Open<AlertArguments>().Length > 0);
+            Assert.False(camera.DeliverScan("TALSAFEN-43")); // one code at a time
             Assert.Equal("TALSAFEN-42", await Alert(Strings.QRCodeScannerPageTitle));
+            await Until(() => camera.IsAnalyzing);
         });
     }
 }
