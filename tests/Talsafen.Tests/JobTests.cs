@@ -150,6 +150,16 @@ namespace Talsafen.Tests
         });
 
         [Fact]
+        public Task AWrongPinIsShownOnThePinField() => _host.OnMain(async () =>
+        {
+            var vm = await LoginWith(Pat);
+            vm.Password = "9999";
+            vm.SubmitCommand.Execute();
+            await Until(() => vm.PasswordError == "Invalid Credentials.");
+            Assert.Empty(_host.Resolve<IUserService>().Password);
+        });
+
+        [Fact]
         public Task ForgotPinSendsNothingForABadEntryAnUnknownPhoneOrAnUnenrolledCard() => _host.OnMain(async () =>
         {
             var vm = await LoginWith("12345");

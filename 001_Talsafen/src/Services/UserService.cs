@@ -614,7 +614,7 @@ namespace Talsafen.Services
             // Only status 4 with this exact message counts as bad credentials. Every other failure
             // is reported as a server error.
             if (loginResponse.Status == 4 && loginResponse.Message == "Invalid Credentials.")
-                return new UserServiceResponse(UserServiceUIResponse.LoginFailed, ErrorMessage: loginResponse?.Message ?? loginResponse?.HttpException?.Message ?? "");
+                return new UserServiceResponse(UserServiceUIResponse.ValidateCredentialsFailed, ErrorMessage: loginResponse?.Message ?? loginResponse?.HttpException?.Message ?? "");
             else
                 return new UserServiceResponse(UserServiceUIResponse.LoginFailedServerError, ErrorMessage: loginResponse?.Message ?? loginResponse?.HttpException?.InnerException?.Message ?? loginResponse?.HttpException?.Message ?? "");
         }
