@@ -27,15 +27,17 @@ namespace Talsafen.Tests
             await _host.SignIn();
             var home = (HomeViewModel)((DashboardViewModel)Top.BindingContext).CurrentTabViewModel;
             var layout = Top.Descendants().OfType<ClubsOffersToggleLayout>().Single();
-            var coffee = (await _host.HomeOffers()).Single(o => o.Id == "101");
 
-            Tap(layout, "RestrictedOffersToggleButton");
-            await Until(() => home.Offers.Any(o => o is BybeOffer) && home.Offers.Any(o => o.Id == "103"));
+            Tap(layout, "RestrictedOffersToggleButton"); // while the first offers still load
+            await Until(() => home.Offers?.Any(o => o is BybeOffer) == true && home.Offers.Any(o => o.Id == "103"));
             Assert.All(home.Offers, o => Assert.True(o.AlcoholOffer));
             Tap(layout, "ClubsToggleButton");
             Assert.True(layout.FindByName<StackLayout>("ClubsStack").IsVisible);
             Assert.False(layout.OffersWithHeader.IsVisible);
             Assert.Equal(new[] { "Coffee Club", "Car Wash Club" }, home.Clubs.Select(c => c.Name));
+            Tap(layout, "OffersToggleButton");
+            await Until(() => home.Offers.Any(o => o.Id == "101"));
+            var coffee = home.Offers.Single(o => o.Id == "101");
 
             home.ClipOfferCommand.Execute(coffee);
             var pat = _host.Server.Services.GetRequiredService<TalsafenServer.Store>().ByCard(Pat);

@@ -190,6 +190,7 @@ namespace Talsafen.ViewModels
             if (_updating)
                 return;
             _updating = true;
+            var restricted = ShowingRestrictedOffers;
             IsRefreshing = !showProgressHud && !fromBackground;
             try
             {
@@ -209,7 +210,7 @@ namespace Talsafen.ViewModels
                     }
                 }
 
-                var label = await OffersService.UpdateOffers(ShowingRestrictedOffers, position, bounds);
+                var label = await OffersService.UpdateOffers(restricted, position, bounds);
                 OffersTitle = ShowingClipped ? Strings.ClippedOffersTitle : ShowingRestrictedOffers ? Strings.RestrictedOffersTitle : label;
                 Offers = await OffersService.FilterOffersForView(ShowingRestrictedOffers, ShowingClipped, UserService.AlcoholTobaccoOptIns);
                 RaisePropertyChanged(nameof(ShowDistancePicker));
@@ -221,6 +222,9 @@ namespace Talsafen.ViewModels
                 IsRefreshing = false;
                 _updating = false;
             }
+            // The list was switched (21+ or back) while this update ran: it is fetched again for the new choice.
+            if (restricted != ShowingRestrictedOffers)
+                await UpdateOffers(showProgressHud, fromBackground);
         }
 
         static BoundingBox BoundsAround(Position p, int miles)
