@@ -100,6 +100,12 @@ namespace Talsafen.Tests
         // freshPhone false starts the app again on the same phone, and waits for the landing or the dashboard.
         public async Task Launch(bool freshPhone = true)
         {
+            var before = Xamarin.Forms.Application.Current;
+            // The landing page tries the saved sign-in first (its loading spinner); a test goes on once that is over.
+            var dialogs = (Acr.UserDialogs.UserDialogsStandIn)Acr.UserDialogs.UserDialogs.Instance;
+            var tried = false;
+            Action seen = () => tried |= dialogs.LoadingTitle == Resx.Strings.CardEntryProgressMessage;
+            dialogs.Changed += seen;
             foreach (var a in AndroidHost.Activities.ToList()) a.Finish();
             AndroidHost.Notifications.Clear();
             AndroidHost.ExternalIntents.Clear();
@@ -111,7 +117,10 @@ namespace Talsafen.Tests
             AndroidHost.StartApplication(typeof(Droid.KickbackApplication));
             var launcher = typeof(Droid.MainActivity).Assembly.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
             AndroidHost.StartActivity(new Intent(AndroidHost.AppContext, launcher));
-            await Until(() => Top is Views.LandingPage || Top is Views.TutorialPopupPage || !freshPhone && Top is Views.DashboardPage);
+            // The new app's pages, not those the last app left.
+            await Until(() => Xamarin.Forms.Application.Current != before
+                && (Top is Views.LandingPage && tried && !dialogs.IsLoading || Top is Views.TutorialPopupPage || !freshPhone && Top is Views.DashboardPage));
+            dialogs.Changed -= seen;
         }
 
         // Signs in through the login screen, as a member types it, and waits for the dashboard.
