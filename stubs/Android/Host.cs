@@ -287,8 +287,8 @@ namespace Android.App
 
     public class AlarmManager : Java.Lang.Object
     {
-        public readonly List<PendingIntent> Alarms = new List<PendingIntent>();
-        public void Cancel(PendingIntent operation) => Alarms.RemoveAll(p => p.Equals(operation));
+        // No alarm is ever set here, so there is none to cancel.
+        public void Cancel(PendingIntent operation) { }
     }
 
     [Flags]
@@ -331,7 +331,6 @@ namespace Android.Content
     {
         public const string NotificationService = "notification";
         public const string AlarmService = "alarm";
-        public const string InputMethodService = "input_method";
         public const string LayoutInflaterService = "layout_inflater";
         public const string LocationService = "location";
         static readonly Dictionary<string, object> s_services = new Dictionary<string, object>();
@@ -342,7 +341,7 @@ namespace Android.Content
         public Context ApplicationContext => AndroidHost.Ctx(null);
 
         public virtual void StartActivity(Intent intent) => AndroidHost.StartActivity(intent);
-        public virtual ComponentName StartService(Intent service) { AndroidHost.StartService(service); return new ComponentName(service.ComponentType?.FullName); }
+        public virtual void StartService(Intent service) => AndroidHost.StartService(service);
         public virtual bool StopService(Intent service) => AndroidHost.StopService(service);
 
         public virtual object GetSystemService(string name)
@@ -354,7 +353,6 @@ namespace Android.Content
                     {
                         NotificationService => new Android.App.NotificationManager(),
                         AlarmService => new Android.App.AlarmManager(),
-                        InputMethodService => new Android.Views.InputMethods.InputMethodManager(),
                         LayoutInflaterService => new Android.Views.LayoutInflater(this),
                         _ => null,
                     };
@@ -370,12 +368,6 @@ namespace Android.Content
             c._resources = new Android.Content.Res.Resources(overrideConfiguration, (_resources ??= new Android.Content.Res.Resources()).DisplayMetrics);
             return c;
         }
-    }
-
-    public class ComponentName : Java.Lang.Object
-    {
-        public ComponentName(string className) { ClassName = className; }
-        public string ClassName { get; }
     }
 
     [Flags]
@@ -417,11 +409,7 @@ namespace Android.Content
         public Intent PutExtras(Bundle extras) { foreach (var k in extras.KeySet()) Put(k, extras.Get(k)); return this; }
         internal Intent Put(string name, object value) { (_extras ??= new Bundle()).Put(name, value); return this; }
 
-        public bool HasExtra(string name) => _extras?.ContainsKey(name) == true;
         public string GetStringExtra(string name) => _extras?.GetString(name);
-        public string[] GetStringArrayExtra(string name) => _extras?.Get(name) as string[];
-        public bool GetBooleanExtra(string name, bool defaultValue) => _extras?.Get(name) is bool b ? b : defaultValue;
-        public int GetIntExtra(string name, int defaultValue) => _extras?.Get(name) is int i ? i : defaultValue;
 
         public Intent Clone()
         {

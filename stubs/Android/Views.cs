@@ -37,7 +37,6 @@ namespace Android.Views
 
         public void SetPadding(int left, int top, int right, int bottom) { PaddingLeft = left; PaddingTop = top; PaddingRight = right; PaddingBottom = bottom; }
         public void SetOnTouchListener(IOnTouchListener l) => TouchListener = l;
-        public bool DispatchTouchEvent(MotionEvent e) => TouchListener?.OnTouch(this, e) ?? false;
 
         // The visible frame is the screen minus the soft keyboard (AndroidHost.KeyboardHeight).
         public void GetWindowVisibleDisplayFrame(Rect outRect) => outRect.Set(0, 0, RootView.Width, RootView.Height - ViewTreeObserver.KeyboardHeight);
@@ -93,11 +92,6 @@ namespace Android.Views
         public LayoutInflater(Context context) { _context = context; }
         public View Inflate(int resource, ViewGroup root) { var v = new ViewGroup(_context) { Id = resource }; root?.AddView(v); return v; }
     }
-}
-
-namespace Android.Views.InputMethods
-{
-    public class InputMethodManager : Java.Lang.Object { }
 }
 
 namespace Android.Widget
@@ -252,8 +246,6 @@ namespace Android.Webkit
     public interface IWebResourceRequest
     {
         Android.Net.Uri Url { get; }
-        bool IsForMainFrame { get; }
-        string Method { get; }
     }
 
     public class WebResourceError : Java.Lang.Object { public string Description { get; set; } public int ErrorCode { get; set; } }
@@ -267,33 +259,15 @@ namespace Android.Webkit
         public virtual bool ShouldOverrideUrlLoading(WebView view, IWebResourceRequest request) => false;
     }
 
-    // No page is rendered: LoadUrl runs the client's callbacks and keeps a history.
+    // No page is rendered and none is loaded: there is no history to go back or forward in.
     public class WebView : Android.Views.View
     {
-        readonly List<string> _history = new List<string>();
         public WebView(Context context) : base(context) { }
         public WebSettings Settings { get; } = new WebSettings();
         public WebViewClient Client { get; private set; } = new WebViewClient();
-        public string Url => _history.Count > 0 ? _history[^1] : null;
         public void SetWebViewClient(WebViewClient client) => Client = client;
-        public bool CanGoBack() => _history.Count > 1;
+        public bool CanGoBack() => false;
         public bool CanGoForward() => false;
-        public void GoBack() { if (CanGoBack()) _history.RemoveAt(_history.Count - 1); }
-
-        public void LoadUrl(string url)
-        {
-            if (_history.Count > 0 && Client.ShouldOverrideUrlLoading(this, new Request(url))) return;
-            _history.Add(url);
-            Client.OnPageFinished(this, url);
-        }
-
-        sealed class Request : IWebResourceRequest
-        {
-            public Request(string url) { Url = Android.Net.Uri.Parse(url); }
-            public Android.Net.Uri Url { get; }
-            public bool IsForMainFrame => true;
-            public string Method => "GET";
-        }
     }
 }
 
