@@ -37,10 +37,7 @@ namespace Xamarin.Forms.Maps
 
         public double Meters { get; }
         public double Kilometers => Meters / 1000;
-        public double Miles => Meters / MetersPerMile;
 
-        public static Distance FromMeters(double meters) => new Distance(meters);
-        public static Distance FromKilometers(double kilometers) => new Distance(kilometers * 1000);
         public static Distance FromMiles(double miles) => new Distance(miles * MetersPerMile);
     }
 
@@ -59,17 +56,6 @@ namespace Xamarin.Forms.Maps
         public double LatitudeDegrees { get; }
         public double LongitudeDegrees { get; }
 
-        // Half the smaller side of the span, in metres.
-        public Distance Radius
-        {
-            get
-            {
-                var latKm = LatitudeDegrees * KmPerDegree;
-                var lonKm = LongitudeDegrees * KmPerDegree * Math.Cos(GeographyUtils.ToRadians(Center.Latitude));
-                return Distance.FromKilometers(Math.Min(latKm, lonKm) / 2);
-            }
-        }
-
         public static MapSpan FromCenterAndRadius(Position center, Distance radius)
         {
             var latDeg = 2 * radius.Kilometers / KmPerDegree;
@@ -77,9 +63,6 @@ namespace Xamarin.Forms.Maps
             var lonDeg = cos < 1e-9 ? 360 : 2 * radius.Kilometers / (KmPerDegree * cos);
             return new MapSpan(center, latDeg, lonDeg);
         }
-
-        public MapSpan WithZoom(double zoomFactor) =>
-            new MapSpan(Center, LatitudeDegrees / zoomFactor, LongitudeDegrees / zoomFactor);
 
         public bool Equals(MapSpan other) => other is object && Center == other.Center && LatitudeDegrees == other.LatitudeDegrees && LongitudeDegrees == other.LongitudeDegrees;
         public override bool Equals(object obj) => Equals(obj as MapSpan);
@@ -92,10 +75,7 @@ namespace Xamarin.Forms.Maps
 
     public enum MapType { Street, Satellite, Hybrid }
 
-    public class PinClickedEventArgs : EventArgs
-    {
-        public bool HideInfoWindow { get; set; }
-    }
+    public class PinClickedEventArgs : EventArgs { }
 
     public class Pin : Element
     {
@@ -110,14 +90,6 @@ namespace Xamarin.Forms.Maps
         public PinType Type { get => (PinType)GetValue(TypeProperty); set => SetValue(TypeProperty, value); }
 
         public event EventHandler<PinClickedEventArgs> MarkerClicked;
-
-        // The user tapped this pin's marker; returns whether the info window should stay hidden.
-        public bool SendMarkerClick()
-        {
-            var args = new PinClickedEventArgs();
-            MarkerClicked?.Invoke(this, args);
-            return args.HideInfoWindow;
-        }
     }
 
     public class Map : View
