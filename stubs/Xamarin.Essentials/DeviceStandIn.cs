@@ -12,17 +12,11 @@ namespace Xamarin.Essentials
 {
     public static class DeviceStandIn
     {
-        static SynchronizationContext _main;
-        static Thread _mainThread;
         static string _dataFolder;
         static Location _fix;
         static readonly object _gate = new object();
 
-        public static SynchronizationContext MainContext
-        {
-            get => _main;
-            set { _main = value; _mainThread = value == null ? null : Thread.CurrentThread; }
-        }
+        public static SynchronizationContext MainContext { get; set; }
 
         public static NetworkAccess Network { get; set; } = NetworkAccess.Internet;
 
@@ -56,13 +50,9 @@ namespace Xamarin.Essentials
 
         public static List<string> OpenedUris { get; } = new List<string>();
 
-        public static event Action<Location> LocationChanged;
-
         public static void SetLocation(double lat, double lon)
         {
             lock (_gate) _fix = new Location(lat, lon);
-            var handler = LocationChanged;
-            if (handler != null) RunOnMain(() => handler(new Location(lat, lon)));
         }
 
         internal static Location CurrentFix
@@ -86,13 +76,6 @@ namespace Xamarin.Essentials
                 return new Location(lat, lon);
             var home = Gazetteer.Places[0];
             return new Location(home.Lat, home.Lon);
-        }
-
-        internal static void RunOnMain(Action action)
-        {
-            var ctx = _main;
-            if (ctx == null || Thread.CurrentThread == _mainThread) action();
-            else ctx.Post(_ => action(), null);
         }
 
         internal static bool Open(string uri)
