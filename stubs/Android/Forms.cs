@@ -26,7 +26,6 @@ namespace Xamarin.Forms
     public sealed class ExportRendererAttribute : HandlerAttribute
     {
         public ExportRendererAttribute(Type handler, Type target) : base(handler, target) { }
-        public ExportRendererAttribute(Type handler, Type target, Type[] supportedVisuals) : base(handler, target, supportedVisuals) { }
     }
 
     public static class Forms
@@ -219,7 +218,6 @@ namespace Xamarin.Forms.Platform.Android
         Application _application;
         bool _paused;
         public static int TabLayoutResource { get; set; }
-        public static int ToolbarResource { get; set; }
 
         protected void LoadApplication(Application application)
         {
@@ -313,7 +311,6 @@ namespace Xamarin.Forms.Platform.Android
     public interface IVisualElementRenderer : IRegisterable
     {
         VisualElement Element { get; }
-        AView View { get; }
         void SetElement(VisualElement element);
     }
 
@@ -322,7 +319,6 @@ namespace Xamarin.Forms.Platform.Android
         protected VisualElementRenderer(Context context) : base(context) { }
         public TElement Element { get; private set; }
         VisualElement IVisualElementRenderer.Element => Element;
-        public virtual AView View => this;
         protected virtual AView EffectControl => this;
 
         public void SetElement(VisualElement element)

@@ -124,18 +124,12 @@ namespace Android.App
             {
                 s = Create<Service>(intent.ComponentType);
                 Services[intent.ComponentType] = s;
-                s.OnCreate();
             }
             s.OnStartCommand(intent, 0, 1);
             return s;
         }
 
-        public static bool StopService(Intent intent)
-        {
-            if (!Services.Remove(intent.ComponentType, out var s)) return false;
-            s.OnDestroy();
-            return true;
-        }
+        public static bool StopService(Intent intent) => Services.Remove(intent.ComponentType);
 
         // Each element's renderer, created once (the one registered for its type, as ExportRenderer names it).
         public static readonly ConditionalWeakTable<Xamarin.Forms.VisualElement, IVisualElementRenderer> Renderers = new ConditionalWeakTable<Xamarin.Forms.VisualElement, IVisualElementRenderer>();
@@ -156,35 +150,25 @@ namespace Android.App
     {
         public bool MainLauncher { get; set; }
         public string Theme { get; set; }
-        public string Label { get; set; }
-        public string Icon { get; set; }
-        public bool NoHistory { get; set; }
-        public bool Exported { get; set; }
         public Android.Content.PM.ScreenOrientation ScreenOrientation { get; set; }
         public Android.Content.PM.ConfigChanges ConfigurationChanges { get; set; }
-        public LaunchMode LaunchMode { get; set; }
     }
 
-    public enum LaunchMode { Multiple, SingleTop, SingleTask, SingleInstance }
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ServiceAttribute : Attribute { public bool Exported { get; set; } }
 
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class ServiceAttribute : Attribute { public bool Exported { get; set; } public string Name { get; set; } }
-
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class BroadcastReceiverAttribute : Attribute { public bool Exported { get; set; } public bool Enabled { get; set; } public string Name { get; set; } }
+    public sealed class BroadcastReceiverAttribute : Attribute { public bool Exported { get; set; } }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class IntentFilterAttribute : Attribute
     {
         public IntentFilterAttribute(string[] actions) { Actions = actions; }
         public string[] Actions { get; }
-        public string[] Categories { get; set; }
-        public string DataScheme { get; set; }
-        public string DataHost { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class ApplicationAttribute : Attribute { public string Label { get; set; } public string Icon { get; set; } public bool Debuggable { get; set; } }
+    public sealed class ApplicationAttribute : Attribute { }
 
     public class Application : Context
     {
@@ -203,13 +187,10 @@ namespace Android.App
 
         protected virtual void OnCreate(Bundle savedInstanceState) { }
         internal void Create(Bundle b) => OnCreate(b);
-        protected virtual void OnStart() { }
         protected virtual void OnResume() { }
         protected virtual void OnPause() { }
-        protected virtual void OnStop() { }
-        protected virtual void OnDestroy() { }
-        internal void Resume() { if (_resumed || IsFinishing) return; _resumed = true; OnStart(); OnResume(); }
-        internal void Pause() { if (!_resumed) return; _resumed = false; OnPause(); OnStop(); }
+        internal void Resume() { if (_resumed || IsFinishing) return; _resumed = true; OnResume(); }
+        internal void Pause() { if (!_resumed) return; _resumed = false; OnPause(); }
 
         public virtual void OnBackPressed() => Finish();
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Android.Content.PM.Permission[] grantResults) { }
@@ -220,29 +201,23 @@ namespace Android.App
             Pause();
             IsFinishing = true;
             AndroidHost.Activities.Remove(this);
-            OnDestroy();
             AndroidHost.CurrentActivity?.Resume();
         }
 
-        public void SetContentView(Android.Views.View view) => Content.AddView(view);
         public Android.Views.ViewGroup Content => _content ??= new Android.Views.ViewGroup(this) { Id = Android.Resource.Id.Content };
         public Android.Views.View FindViewById(int id) => Content.FindViewById(id);
-        public T FindViewById<T>(int id) where T : Android.Views.View => Content.FindViewById(id) as T;
     }
 
     public class Service : Context
     {
-        public virtual void OnCreate() { }
         public virtual StartCommandResult OnStartCommand(Intent intent, StartCommandFlags flags, int startId) => StartCommandResult.Sticky;
         public virtual IBinder OnBind(Intent intent) => null;
-        public virtual void OnDestroy() { }
-        public void StopSelf() => AndroidHost.StopService(new Intent(this, GetType()));
     }
 
-    public enum StartCommandResult { NotSticky = 2, Sticky = 1, RedeliverIntent = 3 }
-    [Flags] public enum StartCommandFlags { Redelivery = 1, Retry = 2 }
+    public enum StartCommandResult { Sticky = 1 }
+    [Flags] public enum StartCommandFlags { }
 
-    public enum NotificationImportance { None = 0, Min = 1, Low = 2, Default = 3, High = 4, Max = 5 }
+    public enum NotificationImportance { Default = 3 }
 
     public class NotificationChannel : Java.Lang.Object
     {
@@ -281,7 +256,6 @@ namespace Android.App
             Android.Util.Log.Info("Notification", notification.ToString());
         }
 
-        public void Cancel(int id) => AndroidHost.Notifications.RemoveAll(n => n.Id == id);
         public bool AreNotificationsEnabled() => AndroidHost.NotificationsEnabled;
     }
 
@@ -292,7 +266,7 @@ namespace Android.App
     }
 
     [Flags]
-    public enum PendingIntentFlags { OneShot = 0x40000000, NoCreate = 0x20000000, CancelCurrent = 0x10000000, UpdateCurrent = 0x8000000, Immutable = 0x4000000, Mutable = 0x2000000 }
+    public enum PendingIntentFlags { UpdateCurrent = 0x8000000, Immutable = 0x4000000, Mutable = 0x2000000 }
 
     public class PendingIntent : Java.Lang.Object
     {
@@ -332,13 +306,11 @@ namespace Android.Content
         public const string NotificationService = "notification";
         public const string AlarmService = "alarm";
         public const string LayoutInflaterService = "layout_inflater";
-        public const string LocationService = "location";
         static readonly Dictionary<string, object> s_services = new Dictionary<string, object>();
         Android.Content.Res.Resources _resources;
 
         public virtual Android.Content.Res.Resources Resources => _resources ??= new Android.Content.Res.Resources();
         public string PackageName => "com.talsafen.android";
-        public Context ApplicationContext => AndroidHost.Ctx(null);
 
         public virtual void StartActivity(Intent intent) => AndroidHost.StartActivity(intent);
         public virtual void StartService(Intent service) => AndroidHost.StartService(service);
@@ -371,7 +343,7 @@ namespace Android.Content
     }
 
     [Flags]
-    public enum ActivityFlags { NewTask = 0x10000000, ClearTop = 0x4000000, SingleTop = 0x20000000, ClearTask = 0x8000, NoHistory = 0x40000000 }
+    public enum ActivityFlags { NewTask = 0x10000000, ClearTop = 0x4000000 }
 
     public class Intent : Java.Lang.Object
     {
@@ -398,15 +370,11 @@ namespace Android.Content
         public Bundle Extras => _extras == null || _extras.IsEmpty ? null : new Bundle(_extras);
 
         public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
-        public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
         public Intent SetAction(string action) { Action = action; return this; }
         public Intent SetData(Android.Net.Uri data) { Data = data; return this; }
         public Intent SetType(string type) { Type = type; return this; }
         public Intent PutExtra(string name, string value) => Put(name, value);
         public Intent PutExtra(string name, string[] value) => Put(name, value);
-        public Intent PutExtra(string name, bool value) => Put(name, value);
-        public Intent PutExtra(string name, int value) => Put(name, value);
-        public Intent PutExtras(Bundle extras) { foreach (var k in extras.KeySet()) Put(k, extras.Get(k)); return this; }
         internal Intent Put(string name, object value) { (_extras ??= new Bundle()).Put(name, value); return this; }
 
         public string GetStringExtra(string name) => _extras?.GetString(name);
@@ -431,9 +399,9 @@ namespace Android.Content
 
 namespace Android.Content.PM
 {
-    public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1 }
-    [Flags] public enum ConfigChanges { Keyboard = 16, KeyboardHidden = 32, Orientation = 128, ScreenSize = 1024, UiMode = 512 }
-    public enum Permission { Denied = -1, Granted = 0 }
+    public enum ScreenOrientation { Portrait = 1 }
+    [Flags] public enum ConfigChanges { Keyboard = 16, Orientation = 128 }
+    public enum Permission { }
 }
 
 namespace Android.Content.Res
@@ -477,9 +445,7 @@ namespace Android.OS
         public Bundle() { _map = new Dictionary<string, object>(); }
         public Bundle(Bundle b) { _map = new Dictionary<string, object>(b._map); }
         public bool IsEmpty => _map.Count == 0;
-        public int Size() => _map.Count;
         public bool ContainsKey(string key) => _map.ContainsKey(key);
-        public ICollection<string> KeySet() => _map.Keys;
         public object Get(string key) => _map.TryGetValue(key, out var v) ? v : null;
         public string GetString(string key) => Get(key)?.ToString();
         public void PutString(string key, string value) => _map[key] = value;
@@ -489,34 +455,27 @@ namespace Android.OS
 
     public interface IBinder { }
 
-    public enum BuildVersionCodes { Kitkat = 19, Lollipop = 21, M = 23, N = 24, NMr1 = 25, O = 26, P = 28, Q = 29, R = 30, S = 31, Tiramisu = 33 }
+    public enum BuildVersionCodes { NMr1 = 25, Tiramisu = 33 }
 
     public static class Build
     {
-        public static string Manufacturer => "Headless";
-        public static string Model => "Stand-in phone";
         public static class VERSION
         {
             public static BuildVersionCodes SdkInt => BuildVersionCodes.Tiramisu;
-            public static string Release => "13";
         }
     }
 }
 
 namespace Android.Runtime
 {
-    public enum JniHandleOwnership { DoNotTransfer = 0, TransferLocalRef = 1, TransferGlobalRef = 2 }
+    public enum JniHandleOwnership { DoNotTransfer = 0 }
 
     [AttributeUsage(AttributeTargets.All)]
     public sealed class RegisterAttribute : Attribute
     {
         public RegisterAttribute(string name) { Name = name; }
         public string Name { get; }
-        public bool DoNotGenerateAcw { get; set; }
     }
-
-    [AttributeUsage(AttributeTargets.All)]
-    public sealed class PreserveAttribute : Attribute { public bool AllMembers { get; set; } public bool Conditional { get; set; } }
 
     [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue)]
     public sealed class GeneratedEnumAttribute : Attribute { }
@@ -530,8 +489,6 @@ namespace Android.Util
         public static int Debug(string tag, string msg) => Write("D", tag, msg);
         public static int Info(string tag, string msg) => Write("I", tag, msg);
         public static int Warn(string tag, string msg) => Write("W", tag, msg);
-        public static int Error(string tag, string msg) => Write("E", tag, msg);
-        public static int Verbose(string tag, string msg) => Write("V", tag, msg);
     }
 
     public class DisplayMetrics : Java.Lang.Object
@@ -549,7 +506,6 @@ namespace Android.Net
         readonly string _s;
         Uri(string s) { _s = s; }
         public static Uri Parse(string uriString) => new Uri(uriString);
-        public string Scheme => _s.Contains(':') ? _s.Substring(0, _s.IndexOf(':')) : null;
         public override string ToString() => _s;
     }
 }
@@ -560,19 +516,14 @@ namespace Android.Locations
     {
         public double Latitude { get; set; }
         public double Longitude { get; set; }
-        public float Accuracy { get; set; }
-        public long Time { get; set; } = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
     }
 }
 
 namespace Java.Lang
 {
-    public class Object : IDisposable
+    public class Object
     {
         public Object() { }
         public Object(IntPtr handle, JniHandleOwnership transfer) { }
-        public IntPtr Handle => IntPtr.Zero;
-        public void Dispose() => Dispose(true);
-        protected virtual void Dispose(bool disposing) { }
     }
 }

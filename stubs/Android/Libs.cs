@@ -27,7 +27,6 @@ namespace Android.Gms.Location
 {
     public class LocationRequest : Java.Lang.Object
     {
-        public const int PriorityHighAccuracy = 100;
         public const int PriorityBalancedPowerAccuracy = 102;
         public int Priority { get; private set; }
         public long Interval { get; private set; }
@@ -302,7 +301,6 @@ namespace Xamarin.Essentials
         public static Activity CurrentActivity => AndroidHost.CurrentActivity;
         public static Context AppContext => AndroidHost.AppContext;
         public static void Init(Activity activity, Bundle bundle) { }
-        public static void Init(Application application) { AndroidHost.App ??= application; }
         public static void OnRequestPermissionsResult(int requestCode, string[] permissions, APermission[] grantResults) { }
     }
 }
@@ -398,7 +396,6 @@ namespace Plugin.CurrentActivity
 {
     public interface ICurrentActivity
     {
-        Activity Activity { get; set; }
         Context AppContext { get; }
         void Init(Activity activity, Bundle bundle);
     }
@@ -409,10 +406,8 @@ namespace Plugin.CurrentActivity
 
         sealed class Impl : ICurrentActivity
         {
-            Activity _set;
-            public Activity Activity { get => _set is { IsFinishing: false } ? _set : AndroidHost.CurrentActivity; set => _set = value; }
             public Context AppContext => AndroidHost.AppContext;
-            public void Init(Activity activity, Bundle bundle) => _set = activity;
+            public void Init(Activity activity, Bundle bundle) { }
         }
     }
 }

@@ -38,7 +38,7 @@ namespace Android.Views
         public void SetPadding(int left, int top, int right, int bottom) { PaddingLeft = left; PaddingTop = top; PaddingRight = right; PaddingBottom = bottom; }
         public void SetOnTouchListener(IOnTouchListener l) => TouchListener = l;
 
-        // The visible frame is the screen minus the soft keyboard (AndroidHost.KeyboardHeight).
+        // The visible frame is the screen minus the soft keyboard (ViewTreeObserver.KeyboardHeight).
         public void GetWindowVisibleDisplayFrame(Rect outRect) => outRect.Set(0, 0, RootView.Width, RootView.Height - ViewTreeObserver.KeyboardHeight);
 
         public virtual View FindViewById(int id) => Id == id ? this : null;
@@ -54,7 +54,6 @@ namespace Android.Views
         public int ChildCount => _children.Count;
         public View GetChildAt(int index) => index >= 0 && index < _children.Count ? _children[index] : null;
         public void AddView(View child) { _children.Add(child); child.Parent = this; }
-        public void RemoveView(View child) { if (_children.Remove(child)) child.Parent = null; }
 
         public override View FindViewById(int id)
         {
@@ -70,21 +69,19 @@ namespace Android.Views
         public int KeyboardHeight { get; set; }
         public void AddOnGlobalLayoutListener(IOnGlobalLayoutListener l) => _listeners.Add(l);
         public void RemoveOnGlobalLayoutListener(IOnGlobalLayoutListener l) => _listeners.Remove(l);
-        public void DispatchOnGlobalLayout() { foreach (var l in _listeners.ToArray()) l.OnGlobalLayout(); }
         public interface IOnGlobalLayoutListener { void OnGlobalLayout(); }
     }
 
-    public enum MotionEventActions { Down = 0, Up = 1, Move = 2, Cancel = 3 }
+    public enum MotionEventActions { Up = 1 }
 
+    // No touch reaches a view here: the device taps Forms elements, not native views.
     public class MotionEvent : Java.Lang.Object
     {
-        public MotionEvent(MotionEventActions action, float rawX, float rawY) { Action = action; RawX = rawX; RawY = rawY; }
         public MotionEventActions Action { get; }
         public float RawX { get; }
-        public float RawY { get; }
     }
 
-    [Flags] public enum GravityFlags { NoGravity = 0, Left = 3, Right = 5, Top = 48, Bottom = 80, Center = 17 }
+    [Flags] public enum GravityFlags { Right = 5 }
 
     public class LayoutInflater : Java.Lang.Object
     {
@@ -147,24 +144,16 @@ namespace Android.Graphics
         readonly int _argb;
         public Color(int argb) { _argb = argb; }
         public Color(byte r, byte g, byte b, byte a) { _argb = (a << 24) | (r << 16) | (g << 8) | b; }
-        public byte A => (byte)(_argb >> 24);
-        public byte R => (byte)(_argb >> 16);
-        public byte G => (byte)(_argb >> 8);
-        public byte B => (byte)_argb;
         public int ToArgb() => _argb;
         public static implicit operator int(Color c) => c._argb;
         public static Color Transparent => new Color(0);
-        public override string ToString() => $"#{(uint)_argb:X8}";
     }
 
     public class Rect : Java.Lang.Object
     {
-        public Rect() { }
-        public Rect(int left, int top, int right, int bottom) { Set(left, top, right, bottom); }
         public int Left, Top, Right, Bottom;
         public void Set(int left, int top, int right, int bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
         public int Width() => Right - Left;
-        public int Height() => Bottom - Top;
     }
 
     public class Bitmap : Java.Lang.Object
@@ -185,7 +174,7 @@ namespace Android.Graphics
 
     public class PorterDuff : Java.Lang.Object
     {
-        public enum Mode { Clear, Src, Dst, SrcOver, DstOver, SrcIn, DstIn, SrcOut, DstOut, SrcAtop, DstAtop, Xor, Multiply, Screen }
+        public enum Mode { SrcIn = 5 }
     }
 }
 
@@ -248,8 +237,8 @@ namespace Android.Webkit
         Android.Net.Uri Url { get; }
     }
 
-    public class WebResourceError : Java.Lang.Object { public string Description { get; set; } public int ErrorCode { get; set; } }
-    public class WebResourceResponse : Java.Lang.Object { public int StatusCode { get; set; } public string ReasonPhrase { get; set; } }
+    public class WebResourceError : Java.Lang.Object { }
+    public class WebResourceResponse : Java.Lang.Object { }
 
     public class WebViewClient : Java.Lang.Object
     {
@@ -312,14 +301,13 @@ namespace AndroidX.Core.App
         NotificationManagerCompat(NotificationManager m) { _m = m; }
         public static NotificationManagerCompat From(Context context) => new NotificationManagerCompat((NotificationManager)AndroidHost.Ctx(context).GetSystemService(Context.NotificationService));
         public void Notify(int id, Notification notification) => _m.Notify(id, notification);
-        public void Cancel(int id) => _m.Cancel(id);
         public bool AreNotificationsEnabled() => _m.AreNotificationsEnabled();
     }
 }
 
 namespace Google.Android.Material.BottomNavigation
 {
-    public enum LabelVisibilityMode { LabelVisibilityAuto = -1, LabelVisibilitySelected = 0, LabelVisibilityLabeled = 1, LabelVisibilityUnlabeled = 2 }
+    public enum LabelVisibilityMode { LabelVisibilityAuto = -1, LabelVisibilityLabeled = 1 }
 
     public class BottomNavigationView : global::Android.Views.ViewGroup
     {
