@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 
 namespace Xamarin.Essentials
 {
-    public enum NetworkAccess { Unknown, None, Local, ConstrainedInternet, Internet }
+    public enum NetworkAccess { None = 1, Internet = 4 }
 
     public static class Connectivity
     {
@@ -48,20 +48,18 @@ namespace Xamarin.Essentials
 
     public readonly struct DisplayInfo
     {
-        public DisplayInfo(double width, double height, double density)
+        public DisplayInfo(double width, double density)
         {
             Width = width;
-            Height = height;
             Density = density;
         }
 
         public double Width { get; }
-        public double Height { get; }
         public double Density { get; }
     }
 
     public static class DeviceDisplay
     {
-        public static DisplayInfo MainDisplayInfo { get; } = new DisplayInfo(1080, 1920, 3);
+        public static DisplayInfo MainDisplayInfo { get; } = new DisplayInfo(1080, 3);
     }
 }

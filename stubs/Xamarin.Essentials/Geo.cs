@@ -10,7 +10,7 @@ namespace Xamarin.Essentials
 {
     public enum DistanceUnits { Kilometers, Miles }
 
-    public enum GeolocationAccuracy { Default, Lowest, Low, Medium, High, Best }
+    public enum GeolocationAccuracy { Default }
 
     public class GeolocationRequest
     {
@@ -26,8 +26,6 @@ namespace Xamarin.Essentials
 
     public class Location
     {
-        public Location() { }
-
         public Location(double latitude, double longitude)
         {
             Latitude = latitude;
@@ -52,7 +50,6 @@ namespace Xamarin.Essentials
     internal sealed class Place
     {
         public string City { get; set; }
-        public string State { get; set; }
         public string Zip { get; set; }
         public double Lat { get; set; }
         public double Lon { get; set; }
@@ -84,7 +81,7 @@ namespace Xamarin.Essentials
         }
     }
 
-    public enum PermissionStatus { Unknown, Denied, Disabled, Granted, Restricted }
+    public enum PermissionStatus { Disabled = 2, Granted = 3, Restricted = 4 }
 
     public static class Permissions
     {
