@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace Plugin.Geofence
 {
-    public enum GeofenceTransition { Entered, Exited, Stayed, Unknown }
+    public enum GeofenceTransition { Entered, Exited }
 
     public class GeofenceCircularRegion
     {
@@ -36,33 +36,25 @@ namespace Plugin.Geofence
     {
         public double Latitude { get; set; }
         public double Longitude { get; set; }
-        public DateTime Date { get; set; }
     }
 
     public class GeofenceResult
     {
         public string RegionId { get; set; }
         public GeofenceTransition Transition { get; set; }
-        public double Latitude { get; set; }
-        public double Longitude { get; set; }
-        public DateTime? LastEnterTime { get; set; }
-        public DateTime? LastExitTime { get; set; }
     }
 
     public interface IGeofenceListener
     {
         void OnAppStarted();
-        void OnError(string error);
         void OnLocationChanged(GeofenceLocation location);
         void OnMonitoringStarted(string identifier);
         void OnMonitoringStopped();
-        void OnMonitoringStopped(string identifier);
         void OnRegionStateChanged(GeofenceResult result);
     }
 
     public interface IGeofence
     {
-        IReadOnlyDictionary<string, GeofenceCircularRegion> Regions { get; }
         bool IsMonitoring { get; }
         void StartMonitoring(IList<GeofenceCircularRegion> regions);
         void StopMonitoringAllRegions();
@@ -88,9 +80,7 @@ namespace Plugin.Geofence
         readonly Dictionary<string, GeofenceResult> _states = new Dictionary<string, GeofenceResult>();
         GeofenceLocation _last;
 
-        public IReadOnlyDictionary<string, GeofenceCircularRegion> Regions { get { lock (_lock) return new Dictionary<string, GeofenceCircularRegion>(_regions); } }
         public bool IsMonitoring { get { lock (_lock) return _regions.Count > 0; } }
-        public GeofenceLocation LastLocation => _last;
 
         // A newly added region is judged against the last known location at once, as the OS does on registration.
         public void StartMonitoring(IList<GeofenceCircularRegion> regions)
@@ -109,7 +99,7 @@ namespace Plugin.Geofence
         // The device's GPS fix: reports each monitored region the fix has entered or left.
         public void ProcessLocation(double latitude, double longitude)
         {
-            _last = new GeofenceLocation { Latitude = latitude, Longitude = longitude, Date = DateTime.Now };
+            _last = new GeofenceLocation { Latitude = latitude, Longitude = longitude };
             CrossGeofence.GeofenceListener?.OnLocationChanged(_last);
             List<GeofenceCircularRegion> regions;
             lock (_lock) regions = _regions.Values.ToList();
@@ -129,12 +119,9 @@ namespace Plugin.Geofence
                     if (inside == wasInside || (!inside && state == null)) continue;
                     state = state ?? new GeofenceResult { RegionId = r.Id };
                     state.Transition = inside ? GeofenceTransition.Entered : GeofenceTransition.Exited;
-                    state.Latitude = at.Latitude;
-                    state.Longitude = at.Longitude;
-                    if (inside) state.LastEnterTime = at.Date; else state.LastExitTime = at.Date;
                     _states[r.Id] = state;
                     if (inside ? r.NotifyOnEntry : r.NotifyOnExit)
-                        changes.Add(new GeofenceResult { RegionId = r.Id, Transition = state.Transition, Latitude = at.Latitude, Longitude = at.Longitude, LastEnterTime = state.LastEnterTime, LastExitTime = state.LastExitTime });
+                        changes.Add(new GeofenceResult { RegionId = r.Id, Transition = state.Transition });
                 }
             }
             foreach (var c in changes) CrossGeofence.GeofenceListener?.OnRegionStateChanged(c);

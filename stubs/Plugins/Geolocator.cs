@@ -3,7 +3,6 @@ namespace Plugin.Geolocator.Abstractions
 {
     public class Position
     {
-        public Position() { }
         public Position(double latitude, double longitude) { Latitude = latitude; Longitude = longitude; }
         public double Latitude { get; set; }
         public double Longitude { get; set; }

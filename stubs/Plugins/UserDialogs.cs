@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace Acr.UserDialogs
 {
-    public enum ToastPosition { Bottom, Top }
+    public enum ToastPosition { Bottom }
 
     public class ToastConfig
     {
@@ -82,8 +82,6 @@ namespace Acr.UserDialogs
         readonly List<ToastConfig> _toasts = new List<ToastConfig>();
         DateTime _lastToastAt;
 
-        public event Action Changed;
-
         public bool IsLoading { get; private set; }
         public string LoadingTitle { get; private set; }
         public ToastConfig LastToast { get { lock (_lock) return _toasts.LastOrDefault(); } }
@@ -92,13 +90,12 @@ namespace Acr.UserDialogs
         public IReadOnlyList<PendingDialog> PendingDialogs { get { lock (_lock) return _pending.ToList(); } }
         public PendingDialog Pending { get { lock (_lock) return _pending.FirstOrDefault(); } }
 
-        public void ShowLoading(string title = null) { IsLoading = true; LoadingTitle = title; Changed?.Invoke(); }
-        public void HideLoading() { IsLoading = false; LoadingTitle = null; Changed?.Invoke(); }
+        public void ShowLoading(string title = null) { IsLoading = true; LoadingTitle = title; }
+        public void HideLoading() { IsLoading = false; LoadingTitle = null; }
 
         public void Toast(ToastConfig config)
         {
             lock (_lock) { _toasts.Add(config); _lastToastAt = DateTime.UtcNow; }
-            Changed?.Invoke();
         }
 
         public void Toast(string message) => Toast(new ToastConfig(message));
@@ -119,7 +116,6 @@ namespace Acr.UserDialogs
         void Open(PendingDialog dialog)
         {
             lock (_lock) _pending.Add(dialog);
-            Changed?.Invoke();
         }
 
         // Answers the oldest open dialog by its button text (OkText or CancelText); a prompt also takes the typed text.
@@ -136,7 +132,6 @@ namespace Acr.UserDialogs
                 _pending.Remove(dialog);
             }
             if (dialog.MaxLength > 0 && text?.Length > dialog.MaxLength) text = text.Substring(0, dialog.MaxLength.Value);
-            Changed?.Invoke();
             dialog.Callback(ok, text ?? "");
             return true;
         }
