@@ -199,9 +199,9 @@ namespace Prism.Events
 
 namespace Prism.Logging
 {
-    public enum Category { Debug, Exception, Info, Warn }
+    public enum Category { Debug, Exception, Warn }
 
-    public enum Priority { None, High, Medium, Low }
+    public enum Priority { High = 1, Medium, Low }
 
     public interface ILoggerFacade
     {

@@ -19,7 +19,6 @@ namespace Prism.Ioc
         IContainerRegistry Register(Type from, Type to);
         IContainerRegistry RegisterSingleton(Type from, Type to);
         IContainerRegistry RegisterInstance(Type type, object instance);
-        bool IsRegistered(Type type);
     }
 
     public interface IPlatformInitializer
@@ -30,7 +29,6 @@ namespace Prism.Ioc
     public static class ContainerExtensions
     {
         public static T Resolve<T>(this IContainerProvider provider) => (T)provider.Resolve(typeof(T));
-        public static IContainerRegistry Register<TFrom, TTo>(this IContainerRegistry r) where TTo : TFrom => r.Register(typeof(TFrom), typeof(TTo));
         public static IContainerRegistry RegisterSingleton<TFrom, TTo>(this IContainerRegistry r) where TTo : TFrom => r.RegisterSingleton(typeof(TFrom), typeof(TTo));
         public static IContainerRegistry RegisterInstance<T>(this IContainerRegistry r, T instance) => r.RegisterInstance(typeof(T), instance);
 

@@ -204,7 +204,7 @@ namespace Prism.Navigation
                 var fromPage = absolute ? PageUtilities.GetTopPage() : (Page != null && PageUtilities.IsAlive(Page) ? Page : PageUtilities.GetTopPage());
                 var fromLeaf = PageUtilities.GetCurrentPage(fromPage);
                 if (fromLeaf != null && !await PageUtilities.CanNavigate(fromLeaf, parameters ?? new NavigationParameters()))
-                    return new NavigationResult { Exception = new NavigationException("The page did not allow navigating away", fromLeaf) };
+                    return new NavigationResult { Exception = new NavigationException("The page did not allow navigating away") };
 
                 var created = new List<(Page Page, INavigationParameters Parameters)>();
                 foreach (var (segName, query) in segments)
@@ -320,14 +320,14 @@ namespace Prism.Navigation
                 {
                     var leaf = PageUtilities.GetCurrentPage(Page != null && PageUtilities.IsAlive(Page) ? Page : app.MainPage);
                     if (!(leaf?.Parent is NavigationPage n) || n.Navigation.NavigationStack.Count < 2)
-                        return new NavigationResult { Exception = new NavigationException("There is no page to go back to", leaf) };
+                        return new NavigationResult { Exception = new NavigationException("There is no page to go back to") };
                     leaving = n.CurrentPage;
                     pop = () => n.PopAsync(animated);
                 }
 
                 var leavingLeaf = PageUtilities.GetCurrentPage(leaving);
                 if (!await PageUtilities.CanNavigate(leavingLeaf, parameters))
-                    return new NavigationResult { Exception = new NavigationException("The page did not allow going back", leavingLeaf) };
+                    return new NavigationResult { Exception = new NavigationException("The page did not allow going back") };
 
                 var before = PageUtilities.Snapshot();
                 await pop();
@@ -347,8 +347,7 @@ namespace Prism.Navigation
 
     public class NavigationException : Exception
     {
-        public Page Page { get; }
-        public NavigationException(string message, Page page = null) : base(message) { Page = page; }
+        public NavigationException(string message) : base(message) { }
     }
 }
 
