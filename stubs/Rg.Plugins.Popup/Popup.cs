@@ -12,7 +12,7 @@ using Xamarin.Forms;
 
 namespace Rg.Plugins.Popup.Enums
 {
-    public enum MoveAnimationOptions { Center, Left, Right, Top, Bottom }
+    public enum MoveAnimationOptions { Center }
 }
 
 namespace Rg.Plugins.Popup.Interfaces.Animations
@@ -74,12 +74,9 @@ namespace Rg.Plugins.Popup.Pages
 
         public IPopupAnimation Animation { get; set; }
 
-        public event EventHandler BackgroundClicked;
-
         // A tap outside the popup's content (the device calls this).
         public async Task SendBackgroundClick()
         {
-            BackgroundClicked?.Invoke(this, EventArgs.Empty);
             if (BackgroundClickedCommand?.CanExecute(null) == true)
                 BackgroundClickedCommand.Execute(null);
             if (CloseWhenBackgroundIsClicked && System.Linq.Enumerable.Contains(PopupNavigation.Instance.PopupStack, this))
@@ -94,7 +91,6 @@ namespace Rg.Plugins.Popup.Interfaces
     {
         IReadOnlyList<PopupPage> PopupStack { get; }
         Task PushAsync(PopupPage page, bool animate = true);
-        Task PopAsync(bool animate = true);
         Task PopAllAsync(bool animate = true);
         Task RemovePageAsync(PopupPage page, bool animate = true);
     }
@@ -123,15 +119,9 @@ namespace Rg.Plugins.Popup.Services
                 return Task.CompletedTask;
             }
 
-            public Task PopAsync(bool animate = true)
-            {
-                if (_stack.Count == 0) throw new IndexOutOfRangeException("No popup page in the stack");
-                return RemovePageAsync(_stack[_stack.Count - 1], animate);
-            }
-
             public async Task PopAllAsync(bool animate = true)
             {
-                while (_stack.Count > 0) await PopAsync(animate);
+                while (_stack.Count > 0) await RemovePageAsync(_stack[_stack.Count - 1], animate);
             }
 
             public Task RemovePageAsync(PopupPage page, bool animate = true)
@@ -147,9 +137,6 @@ namespace Rg.Plugins.Popup.Services
 
 namespace Rg.Plugins.Popup.Extensions
 {
-    public static class NavigationExtensions
-    {
-        public static Task PushPopupAsync(this INavigation navigation, PopupPage page, bool animate = true) => PopupNavigation.Instance.PushAsync(page, animate);
-        public static Task PopPopupAsync(this INavigation navigation, bool animate = true) => PopupNavigation.Instance.PopAsync(animate);
-    }
+    // LocationsView.xaml.cs and BarcodePage.xaml.cs import this namespace without using a type from it.
+    internal static class NamespaceMarker { }
 }
