@@ -6,7 +6,7 @@ using Xamarin.Forms;
 
 namespace Forms9Patch
 {
-    public enum AutoFit { None, Width, Lines }
+    public enum AutoFit { None, Width }
 
     public class Label : Xamarin.Forms.Label
     {

@@ -71,9 +71,9 @@ namespace Xamarin.Forms.Maps
         public static bool operator !=(MapSpan a, MapSpan b) => !(a == b);
     }
 
-    public enum PinType { Generic, Place, SavedPin, SearchResult }
+    public enum PinType { Generic, SearchResult = 3 }
 
-    public enum MapType { Street, Satellite, Hybrid }
+    public enum MapType { Street }
 
     public class PinClickedEventArgs : EventArgs { }
 

@@ -77,15 +77,12 @@ namespace ZXing.Net.Mobile.Forms
         public bool HasTorch { get => (bool)GetValue(HasTorchProperty); set => SetValue(HasTorchProperty, value); }
         public ICommand ScanResultCommand { get => (ICommand)GetValue(ScanResultCommandProperty); set => SetValue(ScanResultCommandProperty, value); }
 
-        public event Action<Result> OnScanResult;
-
         // The camera saw a code: ignored unless scanning and analyzing, as a real camera would be.
         public bool DeliverScan(string text, BarcodeFormat format = BarcodeFormat.QR_CODE)
         {
             if (!IsScanning || !IsAnalyzing) return false;
             var result = new Result(text, Encoding.UTF8.GetBytes(text), null, format);
             Result = result;
-            OnScanResult?.Invoke(result);
             if (ScanResultCommand?.CanExecute(result) == true)
                 ScanResultCommand.Execute(result);
             return true;
