@@ -74,9 +74,12 @@ namespace Rg.Plugins.Popup.Pages
 
         public IPopupAnimation Animation { get; set; }
 
+        public event EventHandler BackgroundClicked;
+
         // A tap outside the popup's content (the device calls this).
         public async Task SendBackgroundClick()
         {
+            BackgroundClicked?.Invoke(this, EventArgs.Empty);
             if (BackgroundClickedCommand?.CanExecute(null) == true)
                 BackgroundClickedCommand.Execute(null);
             if (CloseWhenBackgroundIsClicked && System.Linq.Enumerable.Contains(PopupNavigation.Instance.PopupStack, this))
