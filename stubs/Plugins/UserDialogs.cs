@@ -82,6 +82,8 @@ namespace Acr.UserDialogs
         readonly List<ToastConfig> _toasts = new List<ToastConfig>();
         DateTime _lastToastAt;
 
+        public event Action Changed;
+
         public bool IsLoading { get; private set; }
         public string LoadingTitle { get; private set; }
         public ToastConfig LastToast { get { lock (_lock) return _toasts.LastOrDefault(); } }
@@ -90,8 +92,8 @@ namespace Acr.UserDialogs
         public IReadOnlyList<PendingDialog> PendingDialogs { get { lock (_lock) return _pending.ToList(); } }
         public PendingDialog Pending { get { lock (_lock) return _pending.FirstOrDefault(); } }
 
-        public void ShowLoading(string title = null) { IsLoading = true; LoadingTitle = title; }
-        public void HideLoading() { IsLoading = false; LoadingTitle = null; }
+        public void ShowLoading(string title = null) { IsLoading = true; LoadingTitle = title; Changed?.Invoke(); }
+        public void HideLoading() { IsLoading = false; LoadingTitle = null; Changed?.Invoke(); }
 
         public void Toast(ToastConfig config)
         {
