@@ -294,5 +294,18 @@ namespace Talsafen.Tests
             await Until(() => vm.Locations != fetched);
             Assert.Equal("Talsafen Denver", Assert.Single(vm.Locations).Name);
         });
+
+        [Fact]
+        public Task LocationSearchFindsTheTownsStoreOrSaysNoneWasFound() => _host.OnMain(async () =>
+        {
+            await _host.SignIn();
+            var vm = (LocationsViewModel)(await _host.Go("locations")).BindingContext;
+            vm.LocationSearch = "Austin";
+            vm.SearchCommand.Execute();
+            await Until(() => vm.Locations.Count == 1 && vm.Locations[0].Name == "Talsafen Austin");
+            vm.LocationSearch = "Gotham";
+            vm.SearchCommand.Execute();
+            await Until(() => ((Acr.UserDialogs.UserDialogsStandIn)Acr.UserDialogs.UserDialogs.Instance).LastToast?.Message == Strings.LocationsNotFound.Replace("{searchText}", "Gotham"));
+        });
     }
 }
