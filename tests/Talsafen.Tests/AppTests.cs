@@ -277,9 +277,9 @@ namespace Talsafen.Tests
             Assert.Equal(("Dallas", "OK", "none", "Elm St"), (Member(Sam).Get("City"), Member(Sam).Get("State"), Member(Sam).Get("flag1"), Member(Sam).Get("FavoriteStore")));
         });
 
-        // The map's renderer reports its region only when it changed by more than a tenth (issue 20).
+        // The map's renderer reports its region only when it changed by more than a tenth (issue 20); the search (issue 21).
         [Fact]
-        public Task MapFetchesStoresOnlyWhenItsRegionChangesByMoreThanATenth() => _host.OnMain(async () =>
+        public Task MapFetchesStoresOnlyWhenItsRegionChangesByMoreThanATenthAndSearchFindsATownsStore() => _host.OnMain(async () =>
         {
             await _host.SignIn();
             var vm = (LocationsViewModel)(await _host.Go("locations")).BindingContext;
@@ -293,19 +293,14 @@ namespace Talsafen.Tests
             map.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(39.742, -104.989), Distance.FromMiles(5)));
             await Until(() => vm.Locations != fetched);
             Assert.Equal("Talsafen Denver", Assert.Single(vm.Locations).Name);
-        });
 
-        [Fact]
-        public Task LocationSearchFindsTheTownsStoreOrSaysNoneWasFound() => _host.OnMain(async () =>
-        {
-            await _host.SignIn();
-            var vm = (LocationsViewModel)(await _host.Go("locations")).BindingContext;
-            vm.LocationSearch = "Austin";
-            vm.SearchCommand.Execute();
-            await Until(() => vm.Locations.Count == 1 && vm.Locations[0].Name == "Talsafen Austin");
+            // The search: an unknown town gives the not-found toast, a known one its store.
             vm.LocationSearch = "Gotham";
             vm.SearchCommand.Execute();
             await Until(() => ((Acr.UserDialogs.UserDialogsStandIn)Acr.UserDialogs.UserDialogs.Instance).LastToast?.Message == Strings.LocationsNotFound.Replace("{searchText}", "Gotham"));
+            vm.LocationSearch = "Austin";
+            vm.SearchCommand.Execute();
+            await Until(() => vm.Locations.Count == 1 && vm.Locations[0].Name == "Talsafen Austin");
         });
     }
 }
