@@ -45,6 +45,25 @@ namespace Talsafen.Tests
         }
 
         [Fact]
+        public void ACardTypedThroughTheCardConverterShowsFormattedAndSettles()
+        {
+            var field = new EnrollmentField<string>("cardnumber", "Card Number");
+            var entry = new FloatingPlaceholderEntry();
+            entry.SetBinding(FloatingPlaceholderEntry.TextProperty, new Binding("Value", converter: new Converters.CardEntryConverter()));
+            Bound(entry, field);
+
+            // Typed as on the main thread (bindings apply at once), on a thread of its own so a loop fails the test, not the run.
+            var typing = System.Threading.Tasks.Task.Run(() =>
+            {
+                System.Threading.SynchronizationContext.SetSynchronizationContext(Xamarin.Essentials.DeviceStandIn.MainContext);
+                entry.Text = "7000000000000123";
+            });
+            Assert.True(typing.Wait(5000), "the card number did not settle");
+            Assert.Equal("7000000000000123", field.Value);
+            Assert.Equal("7000-0000-0000-0123", entry.EntryField.Text);
+        }
+
+        [Fact]
         public void PickersKeepTheFieldValueUntilTheUserPicks()
         {
             var state = new EnrollmentField<object>("State", "State", value: "AK");

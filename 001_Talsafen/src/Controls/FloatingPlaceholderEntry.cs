@@ -19,7 +19,10 @@ namespace Talsafen.Controls
 
         public FloatingPlaceholderEntry()
         {
-            Bind(EntryField, Entry.TextProperty, nameof(Text), BindingMode.TwoWay);
+            // The user's text goes up only when it differs from Text, so a value that a converter
+            // reformats (Text set again while it is being set) settles instead of echoing back.
+            Bind(EntryField, Entry.TextProperty, nameof(Text));
+            EntryField.TextChanged += (s, e) => { if (Text != e.NewTextValue) Text = e.NewTextValue; };
             Bind(EntryField, Entry.PlaceholderProperty, nameof(Placeholder));
             Bind(EntryField, Entry.PlaceholderColorProperty, nameof(PlaceholderColor));
             Bind(EntryField, Entry.TextColorProperty, nameof(TextColor));
