@@ -160,13 +160,15 @@ namespace Talsafen.Tests
         });
 
         [Fact]
-        public Task ForgotPinSendsNothingForABadEntryAnUnknownPhoneOrAnUnenrolledCard() => _host.OnMain(async () =>
+        public Task ForgotPinSendsNothingForAnEmptyFieldAnUnknownPhoneOrAnUnenrolledCard() => _host.OnMain(async () =>
         {
-            var vm = await LoginWith("12345");
+            var vm = await LoginWith("");
+            var field = Find<FloatingPlaceholderEntry>(Top, e => e.AutomationId == "CardNumberEntry");
             var mark = Sent();
             vm.ForgotPasswordCommand.Execute();
-            Assert.True(vm.HasErrors);
+            Assert.Equal("Card or Phone Number is required.", field.ErrorText);
             vm.CardNumber = "5555559999";
+            Assert.Null(field.ErrorText);
             vm.ForgotPasswordCommand.Execute();
             Assert.Equal("Unable to send reset password link using that phone number.", await Alert(Strings.GlobalErrorTitle));
             vm.CardNumber = "7000000000000555";

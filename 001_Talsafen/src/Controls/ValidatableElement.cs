@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using Talsafen.Extensions;
@@ -13,7 +14,8 @@ namespace Talsafen.Controls
     /// A field that validates what the user enters: the bound EnrollmentField, or else the view
     /// model property named by ValidationPropertyName. It validates on every change when
     /// InstantValidation is set or once it has been validated (focus left or an error shown), and
-    /// shows ErrorText under the input with the border in ErrorColor.
+    /// shows ErrorText under the input with the border in ErrorColor. An error that the binding
+    /// context reports for ValidationPropertyName (ErrorsChanged) shows too.
     /// </summary>
     public class ValidatableElement : ContentView, IFocusable
     {
@@ -28,6 +30,7 @@ namespace Talsafen.Controls
         protected readonly Label ErrorLabel = new Label { FontSize = 12, IsVisible = false };
         protected VisualElement Input;
         bool _validated;
+        INotifyDataErrorInfo _errorSource;
 
         public ValidatableElement()
         {
@@ -96,6 +99,23 @@ namespace Talsafen.Controls
                 vm.ValidateProperty(value, ValidationPropertyName);
                 ErrorText = vm.GetErrors(ValidationPropertyName).Cast<string>().FirstOrDefault();
             }
+        }
+
+        protected override void OnBindingContextChanged()
+        {
+            base.OnBindingContextChanged();
+            if (_errorSource != null)
+                _errorSource.ErrorsChanged -= OnErrorsChanged;
+            _errorSource = BindingContext as INotifyDataErrorInfo;
+            if (_errorSource != null)
+                _errorSource.ErrorsChanged += OnErrorsChanged;
+        }
+
+        // A validation that the view model runs on demand (e.g. before a request) shows on its field.
+        void OnErrorsChanged(object sender, DataErrorsChangedEventArgs e)
+        {
+            if (!string.IsNullOrEmpty(ValidationPropertyName) && e.PropertyName == ValidationPropertyName)
+                ErrorText = _errorSource.GetErrors(ValidationPropertyName)?.Cast<string>().FirstOrDefault();
         }
 
         ViewModelBase FindViewModel()
