@@ -104,6 +104,8 @@ namespace Device
                 Run(cmd, () => Do(cmd, arg));
                 Screen();
             }
+            // Left by its user (quit, or the end of input), the app goes to sleep before its process ends, as on a phone.
+            Run("sleep", AndroidHost.Sleep);
         }
 
         static void Run(string what, Action action)

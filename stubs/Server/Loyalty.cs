@@ -335,15 +335,17 @@ namespace TalsafenServer
         static IEnumerable<JsonObject> OfferLocations(Store s, JsonNode offer) =>
             offer["locations"].AsArray().Select(id => s.Location((string)id)).Where(l => l != null);
 
-        // Offers shown to member (null: public ones), inside box when given; restricted ones need
-        // includeRestricted and the member's opt-in.
+        // Offers shown to member (null: public ones, those running today), inside box when given;
+        // restricted ones need includeRestricted and the member's opt-in.
         static JsonArray Offers(Store s, Member m, double[] box, bool includeRestricted)
         {
             var list = new JsonArray();
+            var today = DateTime.Today.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
             foreach (var o in s.Data["offers"].AsArray())
             {
                 bool alcohol = (bool?)o["alcohol_offer"] == true, tobacco = (bool?)o["tobacco_offer"] == true;
-                if (m == null && (alcohol || tobacco || (bool?)o["members_only"] == true)) continue;
+                bool running = string.CompareOrdinal((string)o["start_date"], today) <= 0 && string.CompareOrdinal(today, (string)o["end_date"]) <= 0;
+                if (m == null && (alcohol || tobacco || (bool?)o["members_only"] == true || !running)) continue;
                 if (m != null && (alcohol && (!includeRestricted || m.Get("alcohol_offers") != "1") || tobacco && (!includeRestricted || m.Get("tobacco_offers") != "1"))) continue;
                 var locations = OfferLocations(s, o).ToList();
                 if (box != null && locations.Count > 0 && !locations.Any(l => In(box, l))) continue;
