@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
+using System.Threading;
+using System.Threading.Tasks;
 using Talsafen.Controls;
 using Talsafen.Models;
 using Xamarin.Forms;
@@ -8,13 +10,19 @@ using Xunit;
 namespace Talsafen.Tests
 {
     // What the sign-up and popup fields rest on: typing reaches the EnrollmentField and its rules.
+    // On the phone's main thread, where Forms applies the bindings at once (from another thread it posts them there).
     [Collection("app")]
     public class FloatingFieldTests
     {
-        public FloatingFieldTests()
+        readonly AppHost _host;
+
+        public FloatingFieldTests(AppHost host)
         {
-            Xamarin.Forms.Forms.Init(new Droid.MainActivity(), null); // headless platform (stubs/Android), with the app's renderers loaded
+            _host = host;
+            OnMain(() => Xamarin.Forms.Forms.Init(new Droid.MainActivity(), null)).Wait(); // headless platform (stubs/Android), with the app's renderers loaded
         }
+
+        Task OnMain(System.Action steps) => _host.OnMain(() => { steps(); return Task.CompletedTask; });
 
         static T Bound<T>(T view, EnrollmentField field) where T : ValidatableElement
         {
@@ -25,7 +33,7 @@ namespace Talsafen.Tests
         }
 
         [Fact]
-        public void TypingUpdatesTheFieldAndRunsItsValidators()
+        public Task TypingUpdatesTheFieldAndRunsItsValidators() => OnMain(() =>
         {
             var field = new EnrollmentField<string>("FirstName", "First name", isRequired: true, validations: new ValidationAttribute[] { new MinLengthAttribute(3) { ErrorMessage = "too short" } });
             var entry = new FloatingPlaceholderEntry { InstantValidation = true };
@@ -42,29 +50,32 @@ namespace Talsafen.Tests
 
             entry.EntryField.Text = "abcd";
             Assert.Null(field.ErrorText);
-        }
+        });
 
         [Fact]
-        public void ACardTypedThroughTheCardConverterShowsFormattedAndSettles()
+        public Task ACardTypedThroughTheCardConverterShowsFormattedAndSettles() => OnMain(() =>
         {
             var field = new EnrollmentField<string>("cardnumber", "Card Number");
             var entry = new FloatingPlaceholderEntry();
             entry.SetBinding(FloatingPlaceholderEntry.TextProperty, new Binding("Value", converter: new Converters.CardEntryConverter()));
             Bound(entry, field);
 
-            // Typed as on the main thread (bindings apply at once), on a thread of its own so a loop fails the test, not the run.
-            var typing = System.Threading.Tasks.Task.Run(() =>
+            // Typed as the device does, on a thread of its own that Forms takes for the main one (the main loop waits),
+            // so a value that never settles fails the test by a timeout instead of holding up the run.
+            var main = SynchronizationContext.Current;
+            var typing = new Thread(() =>
             {
-                System.Threading.SynchronizationContext.SetSynchronizationContext(Xamarin.Essentials.DeviceStandIn.MainContext);
+                SynchronizationContext.SetSynchronizationContext(main);
                 entry.Text = "7000000000000123";
-            });
-            Assert.True(typing.Wait(5000), "the card number did not settle");
+            }) { IsBackground = true };
+            typing.Start();
+            Assert.True(typing.Join(5000), "the card number did not settle");
             Assert.Equal("7000000000000123", field.Value);
             Assert.Equal("7000-0000-0000-0123", entry.EntryField.Text);
-        }
+        });
 
         [Fact]
-        public void PickersKeepTheFieldValueUntilTheUserPicks()
+        public Task PickersKeepTheFieldValueUntilTheUserPicks() => OnMain(() =>
         {
             var state = new EnrollmentField<object>("State", "State", value: "AK");
             var picker = new FloatingTitlePicker();
@@ -79,6 +90,6 @@ namespace Talsafen.Tests
             Bound(date, birthDate);
             date.MaximumDate = new System.DateTime(2000, 12, 31);
             Assert.Null(birthDate.Value);
-        }
+        });
     }
 }
