@@ -170,7 +170,8 @@ namespace Talsafen.ViewModels
 
             Cookies.Add(uri, new Cookie("cardnumber", _userService.CardNumber, "/", host));
             Cookies.Add(uri, new Cookie("lastname", _userService.LastName, "/", host));
-            Cookies.Add(uri, new Cookie("pin", _userService.Password, "/", host));
+            // The PIN goes only over HTTPS and is kept from the page's scripts.
+            Cookies.Add(uri, new Cookie("pin", _userService.Password, "/", host) { Secure = true, HttpOnly = true });
             Cookies.Add(uri, new Cookie("loggedin", "true", "/", host));
         }
 
