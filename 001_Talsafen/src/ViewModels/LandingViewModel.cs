@@ -121,17 +121,15 @@ namespace Talsafen.ViewModels
                 bool success = await _api.LogInWithSavedParams(false);
                 _userDialogs.HideLoading();
 
-                if (!success)
+                if (success)
                 {
-                    return;
-                }
-
-                // The absolute URI resets the navigation stack, so after an automatic login the
-                // user cannot go back to this page.
-                INavigationResult result = await NavigationService.NavigateAsync("/splash");
-                if (!result.Success)
-                {
-                    throw result.Exception;
+                    // The absolute URI resets the navigation stack, so after an automatic login the
+                    // user cannot go back to this page.
+                    INavigationResult result = await NavigationService.NavigateAsync("/splash");
+                    if (!result.Success)
+                    {
+                        throw result.Exception;
+                    }
                 }
             }
 
@@ -184,9 +182,9 @@ namespace Talsafen.ViewModels
 
                 switch (checkCardResult.Response)
                 {
-                    // A failed lookup is dropped without a message and the page stays as it is.
-                    // Unlike the no-match path, StartSwipe is not called here.
+                    // The API has already shown the failure; swiping restarts as after a no-match.
                     case UserServiceUIResponse.HttpException:
+                        _kioskService.StartSwipe();
                         break;
                     case UserServiceUIResponse.InvalidCard:
                         // Only an invalid card sets LoginError. Any earlier error stays in place
@@ -217,10 +215,8 @@ namespace Talsafen.ViewModels
 		{
 			base.OnDisappearing();
 
-			// Uses || where OnAppearing uses &&, so on non-iOS devices this unregisters observers
-			// that were never registered.
-			if (Device.Idiom == TargetIdiom.Tablet ||
-               Device.RuntimePlatform != Device.iOS)
+			if (Device.Idiom == TargetIdiom.Tablet &&
+               Device.RuntimePlatform == Device.iOS)
 			{
                 _kioskService.UnregisterGuidedAccessDidChangeObserver();
 
