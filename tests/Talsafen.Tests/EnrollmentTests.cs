@@ -84,5 +84,22 @@ namespace Talsafen.Tests
             }
             finally { SettingsSwitched.Clear(); }
         });
+
+        [Fact]
+        public Task LightSignUpHoldsAnOwnCardToTheConfiguredLength() => _host.OnMain(async () =>
+        {
+            SettingsSwitched["CardLengths"] = "19";
+            try
+            {
+                await _host.Launch();
+                var popup = (LightInfoPopUpViewModel)(await _host.Go(NavigationId.LIGHT_POPUP, new Prism.Navigation.NavigationParameters { { "destination", Strings.EnrollSubmitButton } })).BindingContext;
+                await Until(() => popup.CustomFields?.Count > 0);
+                popup.HaveCardSegmentSelected = true;
+                popup.CardNumberField.Value = Pat;
+                popup.SubmitCommand.Execute(null);
+                Assert.Equal(Strings.CardEntryNumberLengthsError.Replace("{num}", "19"), popup.CardNumberField.ErrorText);
+            }
+            finally { SettingsSwitched.Clear(); }
+        });
     }
 }

@@ -187,9 +187,9 @@ namespace Talsafen.ViewModels
                 var enrollFields = await _userService.GetCustomEnrollmentFields();
                 CustomFields = new ObservableCollection<EnrollmentField>(enrollFields.Where(e => e.IsLight));
                 // The card field is inserted at index 0 before the loop, so the switch also visits
-                // it. Its MinLength comes from MinCardLength, which this enroll path never updates
-                // from settings, so it stays at its initial value unless set elsewhere. IsEnroll
-                // is always true here, so the initial value is always empty.
+                // it. Card lengths are read first so its MinLength uses the configured minimum.
+                // IsEnroll is always true here, so the initial value is always empty.
+                UpdateCardLengthsFromSettings();
                 CustomFields.Insert(0, CardNumberField = new EnrollmentField<string>("cardnumber", Strings.EnrollCardNumberLabel, true, false, new[] { new MinLengthAttribute(MinCardLength) { ErrorMessage = Strings.CardEntryNumberLengthsError.Replace("{num}", Resx.Settings.CardLengths) } }, null, (!IsEnroll) ? _userService.CardNumber : ""));
                 for (int i = 0; i < CustomFields.Count; i++)
                 {
