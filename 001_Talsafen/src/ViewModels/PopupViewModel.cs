@@ -17,18 +17,18 @@ namespace Talsafen.ViewModels
     {
 
         /// <summary>
-        /// Static fields are set only by the first instance, so every later popup shares that first
-        /// user service and navigation service.
+        /// The user service is static for ReplaceTags; each popup's back command uses its own
+        /// navigation service.
         /// </summary>
         private static IUserService _userService;
-        private static Command<object> _defaultGoBackCommand;
+        private Command<object> _defaultGoBackCommand;
         private PopUpArgs _args;
         public PopupViewModel(IUserService userService, INavigationService navigationService, IPageDialogService pageDialogService, IDeviceService deviceService, IAnalyticsService analyticsService)
             : base(navigationService, pageDialogService, deviceService, analyticsService)
         {
 
-            // The static back command is created once and captures the navigation service of the
-            // first popup; ReplaceTags also depends on this having run.
+            // The back command captures this popup's navigation service; ReplaceTags also depends
+            // on this having run.
             if (_defaultGoBackCommand == null)
             {
                 _defaultGoBackCommand = new Command<object>((obj) =>
