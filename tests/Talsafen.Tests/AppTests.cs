@@ -188,6 +188,31 @@ namespace Talsafen.Tests
             Assert.Null(vm.Zip.ErrorText);
         });
 
+        // The restricted offers' banner: a frame whose slide behavior was removed shows and hides as any other.
+        [Fact]
+        public void ARemovedSlideBehaviorLeavesItsFrameBe()
+        {
+            var (thrown, before) = (new Thrown(), System.Threading.SynchronizationContext.Current);
+            System.Threading.SynchronizationContext.SetSynchronizationContext(thrown);
+            try
+            {
+                var frame = new Frame { IsVisible = false };
+                var slide = new Behaviors.SlideInOutBehavior();
+                frame.Behaviors.Add(slide);
+                frame.Behaviors.Remove(slide);
+                frame.IsVisible = true;
+                Assert.Null(thrown.Error);
+            }
+            finally { System.Threading.SynchronizationContext.SetSynchronizationContext(before); }
+        }
+
+        // Runs what is posted at once, and keeps what it throws (an async void handler's fault).
+        class Thrown : System.Threading.SynchronizationContext
+        {
+            public Exception Error;
+            public override void Post(System.Threading.SendOrPostCallback d, object state) { try { d(state); } catch (Exception e) { Error = e; } }
+        }
+
         [Fact]
         public Task OffersFilterKeepsClippedAndRestrictedApart() => _host.OnMain(async () =>
         {
@@ -275,6 +300,19 @@ namespace Talsafen.Tests
             vm.SubmitCommand.Execute();
             await Until(() => Member(Sam).Get("Zip") == "74101");
             Assert.Equal(("Dallas", "OK", "none", "Elm St"), (Member(Sam).Get("City"), Member(Sam).Get("State"), Member(Sam).Get("flag1"), Member(Sam).Get("FavoriteStore")));
+
+            // A hidden custom field before the visible one: the profile's entry still holds the visible one.
+            var fields = _host.Server.Services.GetRequiredService<TalsafenServer.Store>().Data["enrollment_fields"].AsArray();
+            var hidden = fields[2];
+            fields.RemoveAt(2);
+            fields.Insert(0, hidden);
+            try
+            {
+                await _host.SignIn(Sam, "Rivera", "4321");
+                await _host.Go("profile");
+                await Until(() => Top.Descendants().OfType<Controls.FloatingPlaceholderEntry>().Any(e => e.Text == "Elm St" && e.IsVisible));
+            }
+            finally { fields.RemoveAt(0); fields.Add(hidden); }
         });
 
         // The map's renderer reports its region only when it changed by more than a tenth (issue 20); the search (issue 21).
@@ -294,13 +332,16 @@ namespace Talsafen.Tests
             await Until(() => vm.Locations != fetched);
             Assert.Equal("Talsafen Denver", Assert.Single(vm.Locations).Name);
 
-            // The search: an unknown town gives the not-found toast, a known one its store.
+            // The search: an unknown town gives the not-found toast, a known one its store and the map's new region.
+            var moved = false;
+            vm.PropertyChanged += (s, e) => moved |= e.PropertyName == nameof(vm.VisibleRegion);
             vm.LocationSearch = "Gotham";
             vm.SearchCommand.Execute();
             await Until(() => ((Acr.UserDialogs.UserDialogsStandIn)Acr.UserDialogs.UserDialogs.Instance).LastToast?.Message == Strings.LocationsNotFound.Replace("{searchText}", "Gotham"));
             vm.LocationSearch = "Austin";
             vm.SearchCommand.Execute();
             await Until(() => vm.Locations.Count == 1 && vm.Locations[0].Name == "Talsafen Austin");
+            Assert.True(moved);
         });
     }
 }

@@ -52,6 +52,8 @@ namespace Talsafen.Behaviors {
     }
 
     protected override void OnDetachingFrom(Frame bindable) {
+      _frame.PropertyChanging -= OnPropertyChanging;
+      _frame.PropertyChanged -= OnPropertyChanged;
       _frame = null;
       base.OnDetachingFrom(bindable);
     }

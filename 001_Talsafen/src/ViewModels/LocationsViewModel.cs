@@ -62,7 +62,6 @@ namespace Talsafen.ViewModels
                 // fall back to where the user last was.
                 LocationService.LastMapRegion = value;
 
-                _visibleRegionForProperty = value;
                 SetProperty(ref _visibleRegionForProperty, value);
                 // The map control listens for this message to move itself; the span is not pushed
                 // through binding alone.

@@ -49,12 +49,13 @@ namespace Talsafen.Views
             for(int i = 0; i < visibleEnrollmentFields.Count(); i++)
             {
                 var floatingEntry = new FloatingPlaceholderEntry();
-                // Binds by index into the full CustomEnrollmentFields list, so index i matches the
-                // i-th visible field only while no hidden field comes before it.
-                floatingEntry.SetBinding(FloatingPlaceholderEntry.TextProperty, $"{nameof(vm.CustomEnrollmentFields)} [{i}].Value");
-                floatingEntry.SetBinding(FloatingPlaceholderEntry.PlaceholderProperty, $"{nameof(vm.CustomEnrollmentFields)} [{i}].Label");
-                floatingEntry.SetBinding(FloatingPlaceholderEntry.IsVisibleProperty, $"{nameof(vm.CustomEnrollmentFields)} [{i}].IsVisible");
-                floatingEntry.SetBinding(FloatingPlaceholderEntry.EnrollmentFieldProperty, $"{nameof(vm.CustomEnrollmentFields)} [{i}]");
+                // Binds by the i-th visible field's index in the full CustomEnrollmentFields list,
+                // so hidden fields before it are passed over.
+                var index = vm.CustomEnrollmentFields.IndexOf(visibleEnrollmentFields.ElementAt(i));
+                floatingEntry.SetBinding(FloatingPlaceholderEntry.TextProperty, $"{nameof(vm.CustomEnrollmentFields)} [{index}].Value");
+                floatingEntry.SetBinding(FloatingPlaceholderEntry.PlaceholderProperty, $"{nameof(vm.CustomEnrollmentFields)} [{index}].Label");
+                floatingEntry.SetBinding(FloatingPlaceholderEntry.IsVisibleProperty, $"{nameof(vm.CustomEnrollmentFields)} [{index}].IsVisible");
+                floatingEntry.SetBinding(FloatingPlaceholderEntry.EnrollmentFieldProperty, $"{nameof(vm.CustomEnrollmentFields)} [{index}]");
                 // SubmitButton.Parent is the horizontal button row, a direct child of StackLayout,
                 // so its index is the insertion point.
                 StackLayout.Children.Insert(StackLayout.Children.IndexOf((View)SubmitButton.Parent), floatingEntry);
