@@ -54,9 +54,9 @@ namespace Talsafen.Api {
     }
 
     internal async Task WarnNoInternetThenOtherExeption(Exception e, string postData, string callName, bool doGoHome) {
-      // Without internet only the toast is shown, and the call always navigates home here
-      // regardless of doGoHome.
-      if (ToastIfNoInternet(true)) {
+      // Without internet only the toast is shown, and the call navigates home only when doGoHome
+      // asks for it.
+      if (ToastIfNoInternet(doGoHome)) {
         return;
       }
       Dictionary<string, string> analyticsParameters = new Dictionary<string, string> {
