@@ -69,8 +69,8 @@ namespace Talsafen.Exceptions
             {
                 Directory.CreateDirectory(_crashLogPath);
                 var filenames = Directory.GetFiles(_crashLogPath);
-                // Keeps about five files by deleting the first name returned. GetFiles order is
-                // not guaranteed, so this may not be the oldest file.
+                // Keeps about five files by deleting the oldest one.
+                Array.Sort(filenames, (a, b) => File.GetLastWriteTimeUtc(a).CompareTo(File.GetLastWriteTimeUtc(b)));
                 if (filenames.Length >= 5)
                 {
                     File.Delete(filenames[0]);
