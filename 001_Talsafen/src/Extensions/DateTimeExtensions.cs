@@ -9,11 +9,10 @@ namespace Talsafen.Extensions
             var today = DateTime.Now;
 
             // Whole years from the calendar year difference, less one if this year's birthday is
-            // still ahead by day of year.
+            // still ahead by month and day.
             var age = today.Year - birthDate.Year;
-            // True converts to 1, false to 0. Comparing by day of year can be off by one day
-            // around leap years.
-            var dayOfYear = Convert.ToInt32(today.DayOfYear < birthDate.DayOfYear);
+            // True converts to 1, false to 0.
+            var dayOfYear = Convert.ToInt32(today.Month < birthDate.Month || (today.Month == birthDate.Month && today.Day < birthDate.Day));
             age = age - dayOfYear;
 
             return age;
