@@ -494,7 +494,7 @@ namespace Talsafen.ViewModels
         public override void OnDisappearing()
         {
             base.OnDisappearing();
-            if (!(Device.Idiom == TargetIdiom.Tablet || Device.RuntimePlatform != "iOS"))
+            if (!(Device.Idiom == TargetIdiom.Tablet && Device.RuntimePlatform == "iOS"))
             {
                 return;
             }
