@@ -20,12 +20,6 @@ namespace Talsafen.Views
             InitializeComponent();
 
             _event = _eventAggregator.GetEvent<CustomFieldEvent>();
-
-            _event.Subscribe(CreateCustomFields);
-
-
-			MessagingCenter.Subscribe<object>(this, "ScrollToError", (sender) => ScrollToError(sender));
-
 		}
 
 		private void CreateCustomFields(UserInfoViewModel vm)
@@ -101,6 +95,11 @@ namespace Talsafen.Views
 		protected override void OnAppearing()
 		{
 			base.OnAppearing();
+
+			// Made here, as OnDisappearing drops them, so they hold again when the page reappears.
+			_event.Subscribe(CreateCustomFields);
+
+			MessagingCenter.Subscribe<object>(this, "ScrollToError", (sender) => ScrollToError(sender));
 
 			// Done on the email entry makes its return key submit the form.
 			UserInfoFields.EmailAddressEntry.ReturnType = ReturnType.Done;
