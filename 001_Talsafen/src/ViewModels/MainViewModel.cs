@@ -251,6 +251,7 @@ namespace Talsafen.ViewModels
             }
 
             // save the menu item so that it does not get reset
+            var previousMenuItem = SelectedMenuItem;
             SelectedMenuItem = menuItem;
 
             // Only QR code entries close the menu here. Other entries leave IsPresented as it is.
@@ -270,8 +271,11 @@ namespace Talsafen.ViewModels
             // and it is passed as useModalNavigation.
             bool useAbsolutePath = menuItem.Title == Resx.Strings.PromoCodeMenuItem;
 
-            await NavigationService.NavigateAsync(menuItem.NavigationId, menuItem.NavigationParameters
+            var result = await NavigationService.NavigateAsync(menuItem.NavigationId, menuItem.NavigationParameters
                                                   , useModalNavigation:useAbsolutePath);
+            // A failed navigation selects the previous entry again, so tapping this one retries.
+            if (!result.Success)
+                SelectedMenuItem = previousMenuItem;
 
         }
 
