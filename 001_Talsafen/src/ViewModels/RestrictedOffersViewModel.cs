@@ -151,7 +151,11 @@ namespace Talsafen.ViewModels
                     details.Add(new NameValue("tobacco_offers", "1"));
                 }
 
-                await UserService.VerifyAge(true);
+                var userVerified = await UserService.VerifyAge(true);
+                if (!string.IsNullOrWhiteSpace(userVerified))
+                {
+                    await PageDialogService.DisplayAlertAsync(Resx.Strings.AgeVerificationExceptionTitle, userVerified, Resx.Strings.GlobalOkButton);
+                }
                 // The banner closes after the verification attempt whatever its result, and the
                 // offers reload so newly unlocked ones appear.
                 CloseBanner();
