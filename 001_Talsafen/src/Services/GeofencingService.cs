@@ -208,9 +208,9 @@ namespace Talsafen.Services
                 "Reminder", 
                 "'"+Resx.Strings.PersonalInfoNotifyNearbyOffersOptIn+"' is enabled, but inactive. \nPlease go to 'Profile' to activate or disable it.", 
                 "Go to 'Profile'",
-                (_) => {
-                    _navigationService.GoBackAsync();
-                    _navigationService.NavigateAsync("profile");
+                async (_) => {
+                    await _navigationService.GoBackAsync();
+                    await _navigationService.NavigateAsync("profile");
                 },
                 Resx.Strings.GlobalCancelButton
                 );
