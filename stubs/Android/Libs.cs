@@ -152,6 +152,9 @@ namespace Android.Gms.Maps
 
         public void ClickInfoWindow(Marker marker) => InfoWindowClick?.Invoke(this, new InfoWindowClickEventArgs(marker));
 
+        // A tap on the map away from the markers closes the open info window.
+        public void ClickMap() { foreach (var m in Markers) m.IsInfoWindowShown = false; }
+
         public interface IInfoWindowAdapter
         {
             Android.Views.View GetInfoContents(Marker marker);
@@ -217,7 +220,7 @@ namespace Android.Gms.Maps.Model
         public string Title { get; set; }
         public string Snippet { get; set; }
         public BitmapDescriptor Icon { get; }
-        public bool IsInfoWindowShown { get; private set; }
+        public bool IsInfoWindowShown { get; internal set; }
         public Android.Views.View InfoWindow { get; private set; }
         public void Remove() => _map.Markers.Remove(this);
 

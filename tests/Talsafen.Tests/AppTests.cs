@@ -294,6 +294,15 @@ namespace Talsafen.Tests
             await Until(() => vm.Locations != fetched);
             Assert.Equal("Talsafen Denver", Assert.Single(vm.Locations).Name);
 
+            // A pin tapped again after a tap on the map closed its popup opens it again (issue 32).
+            AndroidHost.Renderers.TryGetValue(map, out var renderer);
+            var native = ((Xamarin.Forms.Maps.Android.MapRenderer)renderer).Control.Map;
+            var denver = native.Markers.Single(m => m.Title == "Talsafen Denver");
+            native.ClickMarker(denver);
+            native.ClickMap();
+            native.ClickMarker(denver);
+            Assert.True(denver.IsInfoWindowShown);
+
             // The search: an unknown town gives the not-found toast, a known one its store.
             vm.LocationSearch = "Gotham";
             vm.SearchCommand.Execute();

@@ -223,9 +223,9 @@ namespace Talsafen.Droid.CustomRenderers
             // Marking the event handled suppresses the map's default tap behaviour, so the popup
             // and camera move happen only here.
             e.Handled = true;
-            // Tapping the same marker again does nothing, which keeps the camera from shifting a
-            // second time.
-            if (_lastMarker == e.Marker)
+            // Tapping the same marker again while its popup is open does nothing, which keeps the
+            // camera from shifting a second time; once a map tap has closed the popup, it reopens.
+            if (_lastMarker == e.Marker && (e.Marker == null || e.Marker.IsInfoWindowShown))
             {
                 return;
             }
