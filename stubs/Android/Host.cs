@@ -277,9 +277,24 @@ namespace Android.App
         public Intent Intent { get; }
         PendingIntent(Kind kind, Context c, int code, Intent i) { _kind = kind; _context = c; RequestCode = code; Intent = i; }
 
-        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(Kind.Activity, context, requestCode, intent);
-        public static PendingIntent GetService(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(Kind.Service, context, requestCode, intent);
-        public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(Kind.Broadcast, context, requestCode, intent);
+        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => Get(Kind.Activity, context, requestCode, intent, flags);
+        public static PendingIntent GetService(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => Get(Kind.Service, context, requestCode, intent, flags);
+        public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => Get(Kind.Broadcast, context, requestCode, intent, flags);
+
+        // One pending intent lives per kind, request code and intent (extras aside): asking again gives the
+        // existing one, which takes the new intent's extras only with UpdateCurrent.
+        static readonly List<PendingIntent> s_live = new List<PendingIntent>();
+        static PendingIntent Get(Kind kind, Context context, int requestCode, Intent intent, PendingIntentFlags flags)
+        {
+            var p = new PendingIntent(kind, context, requestCode, intent);
+            lock (s_live)
+            {
+                var old = s_live.FirstOrDefault(p.Equals);
+                if (old == null) { s_live.Add(p); return p; }
+                if ((flags & PendingIntentFlags.UpdateCurrent) != 0) old.Intent.ReplaceExtras(intent);
+                return old;
+            }
+        }
 
         public void Send() => Send(Intent);
 
@@ -378,6 +393,7 @@ namespace Android.Content
         internal Intent Put(string name, object value) { (_extras ??= new Bundle()).Put(name, value); return this; }
 
         public string GetStringExtra(string name) => _extras?.GetString(name);
+        internal void ReplaceExtras(Intent src) => _extras = src._extras == null ? null : new Bundle(src._extras);
 
         public Intent Clone()
         {

@@ -139,6 +139,12 @@ namespace Talsafen.Tests
             var dl = _host.Resolve<IDeepLinkService>();
             Assert.Equal(("BONUS100", "102"), (dl.PromoCode, dl.OfferId));
             Assert.Empty(AndroidHost.Notifications);
+
+            // Of two messages, the notification shown opens with the later one's data; a data-only message shows one too (issue 32).
+            AndroidHost.DeliverMessage(new Firebase.Messaging.RemoteMessage(new Dictionary<string, string> { ["offer_id"] = "103" }, "Offer", "A new offer"));
+            AndroidHost.DeliverMessage(new Firebase.Messaging.RemoteMessage(new Dictionary<string, string> { ["offer_id"] = "104" }));
+            AndroidHost.Tap(Assert.Single(AndroidHost.Notifications));
+            await Until(() => Top is LandingPage && _host.Resolve<IDeepLinkService>().OfferId == "104");
         });
 
         [Fact]

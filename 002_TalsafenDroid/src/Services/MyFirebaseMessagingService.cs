@@ -31,7 +31,7 @@ namespace Talsafen.Droid.Services
         public override void OnMessageReceived(RemoteMessage message)
         {
             Log.Debug(TAG, "From: " + message.From);
-            Log.Debug(TAG, "Message: " + message.GetNotification().Body);
+            Log.Debug(TAG, "Message: " + message.GetNotification()?.Body);
             base.OnMessageReceived(message);
             // Every data pair becomes an intent extra, so the same keys are available when the
             // notification is tapped.
@@ -99,13 +99,14 @@ namespace Talsafen.Droid.Services
                 intent.PutExtra(key, data[key]);
             }
 
-            // Android 12 and later require pending intents to declare mutability.
-            var pendingIntent = PendingIntent.GetActivity(this, MainActivity.NOTIFICATION_ID, intent, PendingIntentFlags.Immutable);
+            // Android 12 and later require pending intents to declare mutability. The request code
+            // is fixed, so UpdateCurrent puts this message's extras into the existing pending intent.
+            var pendingIntent = PendingIntent.GetActivity(this, MainActivity.NOTIFICATION_ID, intent, PendingIntentFlags.UpdateCurrent | PendingIntentFlags.Immutable);
 
             var notificationBuilder = new NotificationCompat.Builder(this, MainActivity.CHANNEL_ID)
                                                             .SetSmallIcon(Resource.Mipmap.ic_launcher_round)
-                                                            .SetContentTitle(message.Title)
-                                                            .SetContentText(message.Body)
+                                                            .SetContentTitle(message?.Title)
+                                                            .SetContentText(message?.Body)
                                                             .SetAutoCancel(true)
                                                             .SetContentIntent(pendingIntent);
 
