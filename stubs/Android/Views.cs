@@ -79,6 +79,7 @@ namespace Android.Views
     {
         public MotionEventActions Action { get; }
         public float RawX { get; }
+        public float GetX() => 0;
     }
 
     [Flags] public enum GravityFlags { Right = 5 }
@@ -209,6 +210,7 @@ namespace Android.Graphics.Drawables
     {
         public LayerDrawable(Drawable[] layers) { Layers = layers; }
         public Drawable[] Layers { get; }
+        public Drawable GetDrawable(int index) => Layers[index];
     }
 
     public class BitmapDrawable : Drawable

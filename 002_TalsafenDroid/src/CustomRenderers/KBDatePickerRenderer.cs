@@ -16,6 +16,8 @@ namespace Talsafen.Droid.CustomRenderers
     /// </summary>
     public class KBDatePickerRenderer : DatePickerRenderer
     {
+        EventHandler<DateChangedEventArgs> _dateSelected;
+
         public KBDatePickerRenderer(Context context) : base(context)
         {
 
@@ -24,6 +26,8 @@ namespace Talsafen.Droid.CustomRenderers
         protected override void OnElementChanged(ElementChangedEventArgs<DatePicker> e)
         {
             base.OnElementChanged(e);
+            // The handler set below leaves the old element when the renderer moves on.
+            if (e.OldElement != null) e.OldElement.DateSelected -= _dateSelected;
             if (Control is null || !(Element is KBDatePicker picker)) return;
 
             var gradientDrawable = new GradientDrawable();
@@ -39,7 +43,7 @@ namespace Talsafen.Droid.CustomRenderers
 
             // DateTime.MinValue counts as "no date", so the title text replaces the formatted
             // date.
-            Element.DateSelected += (sender, ea) =>
+            Element.DateSelected += _dateSelected = (sender, ea) =>
             {
                 if (ea.NewDate == DateTime.MinValue)
                 {

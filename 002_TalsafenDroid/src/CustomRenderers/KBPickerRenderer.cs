@@ -60,9 +60,9 @@ namespace Talsafen.Droid.CustomRenderers
             base.OnElementPropertyChanged(sender, e);
             if (Control is null || !(Element is KBPicker element)) return;
            
-            // When an icon is present, the background is a LayerDrawable, so this cast yields
-            // null. The null-conditional calls then leave the stroke and corner unchanged.
-            var gradientDrawable = (Control.Background as GradientDrawable);
+            // When an icon is present, the background is a LayerDrawable whose first layer is the
+            // border drawable.
+            var gradientDrawable = Control.Background as GradientDrawable ?? (Control.Background as LayerDrawable)?.GetDrawable(0) as GradientDrawable;
             switch (e.PropertyName)
             {
                 case nameof(element.BorderColor):

@@ -65,11 +65,9 @@ namespace Talsafen.Droid.Effects
             {
                 if (motionEvent.Action == Android.Views.MotionEventActions.Up)
                 {
-                    // Bounds are in Forms units, so multiplying by density gives pixels; the hit
-                    // area is the icon width back from the right edge. E.g. right 300 at density 2
-                    // with a 48 px icon accepts RawX >= 552.
-                    if (motionEvent.RawX >= (_entry.Bounds.Right * editText.Context.Resources.DisplayMetrics.Density -
-                        editText.GetCompoundDrawables()[2].Bounds.Width()))
+                    // X and Width are the field's own pixels; the hit area is the icon width back
+                    // from its right edge. E.g. a 600 px wide field with a 48 px icon accepts X >= 552.
+                    if (motionEvent.GetX() >= editText.Width - editText.GetCompoundDrawables()[2].Bounds.Width())
                     {
                         Drawable icon;
 
