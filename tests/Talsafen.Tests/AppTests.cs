@@ -139,6 +139,12 @@ namespace Talsafen.Tests
             var dl = _host.Resolve<IDeepLinkService>();
             Assert.Equal(("BONUS100", "102"), (dl.PromoCode, dl.OfferId));
             Assert.Empty(AndroidHost.Notifications);
+
+            // Of two messages, the notification shown opens with the later one's data; a data-only message shows one too (issue 32).
+            AndroidHost.DeliverMessage(new Firebase.Messaging.RemoteMessage(new Dictionary<string, string> { ["offer_id"] = "103" }, "Offer", "A new offer"));
+            AndroidHost.DeliverMessage(new Firebase.Messaging.RemoteMessage(new Dictionary<string, string> { ["offer_id"] = "104" }));
+            AndroidHost.Tap(Assert.Single(AndroidHost.Notifications));
+            await Until(() => Top is LandingPage && _host.Resolve<IDeepLinkService>().OfferId == "104");
         });
 
         [Fact]
@@ -331,6 +337,15 @@ namespace Talsafen.Tests
             map.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(39.742, -104.989), Distance.FromMiles(5)));
             await Until(() => vm.Locations != fetched);
             Assert.Equal("Talsafen Denver", Assert.Single(vm.Locations).Name);
+
+            // A pin tapped again after a tap on the map closed its popup opens it again (issue 32).
+            AndroidHost.Renderers.TryGetValue(map, out var renderer);
+            var native = ((Xamarin.Forms.Maps.Android.MapRenderer)renderer).Control.Map;
+            var denver = native.Markers.Single(m => m.Title == "Talsafen Denver");
+            native.ClickMarker(denver);
+            native.ClickMap();
+            native.ClickMarker(denver);
+            Assert.True(denver.IsInfoWindowShown);
 
             // The search: an unknown town gives the not-found toast, a known one its store and the map's new region.
             var moved = false;
