@@ -256,7 +256,7 @@ namespace Talsafen
         }
         DateTime displayDate;
 
-        [Newtonsoft.Json.JsonProperty("enabled", ItemConverterType = typeof(Converters.BoolConverter))]
+        [Newtonsoft.Json.JsonProperty("enabled"), Newtonsoft.Json.JsonConverter(typeof(Converters.BoolConverter))]
         public bool Enabled
         {
             get => enabled;
@@ -302,7 +302,7 @@ namespace Talsafen
             }
         }
 
-        [Newtonsoft.Json.JsonProperty("image_url", ItemConverterType = typeof(Converters.ImageUrlConverter))]
+        [Newtonsoft.Json.JsonProperty("image_url"), Newtonsoft.Json.JsonConverter(typeof(Converters.ImageUrlConverter))]
         public string ImageUrl
         {
             get => imageUrl;
@@ -319,7 +319,7 @@ namespace Talsafen
         }
         string imageUrl;
 
-        [Newtonsoft.Json.JsonProperty("image_url2", ItemConverterType = typeof(Converters.ImageUrlConverter))]
+        [Newtonsoft.Json.JsonProperty("image_url2"), Newtonsoft.Json.JsonConverter(typeof(Converters.ImageUrlConverter))]
         public string ImageUrl2 //alternate image URL
         {
             // Empty or whitespace alternate URLs fall back to ImageUrl, so views bound to
@@ -393,7 +393,7 @@ namespace Talsafen
         }
         string offerUrl;
 
-        [Newtonsoft.Json.JsonProperty("alcohol_offer", ItemConverterType = typeof(Converters.BoolConverter))]
+        [Newtonsoft.Json.JsonProperty("alcohol_offer"), Newtonsoft.Json.JsonConverter(typeof(Converters.BoolConverter))]
         public bool AlcoholOffer
         {
             get => alcoholOffer;
@@ -407,7 +407,7 @@ namespace Talsafen
         }
         bool alcoholOffer;
 
-		[Newtonsoft.Json.JsonProperty("tobacco_offer", ItemConverterType = typeof(Converters.BoolConverter))]
+		[Newtonsoft.Json.JsonProperty("tobacco_offer"), Newtonsoft.Json.JsonConverter(typeof(Converters.BoolConverter))]
 		public bool TobaccoOffer
         {
             get => tobaccoOffer;

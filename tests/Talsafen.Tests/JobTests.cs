@@ -399,6 +399,16 @@ namespace Talsafen.Tests
                 AndroidHost.NotificationsEnabled = true;
             }
         });
+
+        // Rules: an offer's flags may come as 0/1 and its images as paths.
+        [Fact]
+        public void AnOffersFlagsAndImagesReadThroughTheirConverters()
+        {
+            var offer = Newtonsoft.Json.JsonConvert.DeserializeObject<Offer>(
+                "{\"id\":\"101\",\"enabled\":\"1\",\"alcohol_offer\":\"1\",\"tobacco_offer\":\"0\",\"image_url\":\"img/a.png\",\"image_url2\":\"img/b.png\"}");
+            Assert.True(offer.Enabled && offer.AlcoholOffer && !offer.TobaccoOffer);
+            Assert.Equal(("https://media.example/img/a.png", "https://media.example/img/b.png"), (offer.ImageUrl, offer.ImageUrl2));
+        }
     }
 
     // The member's own jobs: wallet pass, promo codes and the QR scanner.
