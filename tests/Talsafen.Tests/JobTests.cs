@@ -400,7 +400,7 @@ namespace Talsafen.Tests
             }
         });
 
-        // Rules: an offer's flags may come as 0/1 and its images as paths.
+        // Rules: an offer's flags may come as 0/1 and its images as paths; a comma-decimal phone finds the same stores.
         [Fact]
         public void AnOffersFlagsAndImagesReadThroughTheirConverters()
         {
@@ -409,6 +409,22 @@ namespace Talsafen.Tests
             Assert.True(offer.Enabled && offer.AlcoholOffer && !offer.TobaccoOffer);
             Assert.Equal(("https://media.example/img/a.png", "https://media.example/img/b.png"), (offer.ImageUrl, offer.ImageUrl2));
         }
+
+        [Fact]
+        public Task OnACommaDecimalPhoneTheBybeOffersFindTheirStores() => _host.OnMain(async () =>
+        {
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                await _host.SignIn();
+                await ShowRestrictedOffers();
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        });
     }
 
     // The member's own jobs: wallet pass, promo codes and the QR scanner.

@@ -7,6 +7,7 @@ using Prism.Services;
 using Prism.Navigation;
 using Newtonsoft.Json;
 using System.Diagnostics;
+using System.Globalization;
 using System.Threading.Tasks;
 using Talsafen.Helpers;
 using Xamarin.Forms.Maps;
@@ -84,19 +85,19 @@ namespace Talsafen.Services
             if (region?.Length == 4)
             {
 
-                if (float.TryParse(region[0]?.Trim(), out float north))
+                if (float.TryParse(region[0]?.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out float north))
                 {
                     BOUNDS_ALL.NorthernLatitude = north;
                 }
-                if (float.TryParse(region[1]?.Trim(), out float south))
+                if (float.TryParse(region[1]?.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out float south))
                 {
                     BOUNDS_ALL.SouthernLatitude = south;
                 }
-                if (float.TryParse(region[2]?.Trim(), out float east))
+                if (float.TryParse(region[2]?.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out float east))
                 {
                     BOUNDS_ALL.EasternLongitude = east;
                 }
-                if (float.TryParse(region[3]?.Trim(), out float west))
+                if (float.TryParse(region[3]?.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out float west))
                 {
                     BOUNDS_ALL.WesternLongitude = west;
                 }
