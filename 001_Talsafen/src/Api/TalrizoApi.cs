@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Threading.Tasks;
 using Talsafen.Exceptions;
 using Talsafen.Resx;
@@ -76,7 +77,7 @@ namespace Talsafen.Api {
       var result = await _locationService.TryGetGpsPosition(new Permissions.LocationWhenInUse());
       if (result.Succeeded) {
         Position position = result.Data;
-        url += string.Format("&lat={0}&lon={1}",
+        url += string.Format(CultureInfo.InvariantCulture, "&lat={0}&lon={1}",
           position.Latitude,
           position.Longitude);
       }

@@ -42,9 +42,8 @@ namespace Talsafen.Resx {
 			}
 
 			double d;
-			// TryParse without a culture argument uses the current culture, so the decimal
-			// separator in stored values must match the device's culture.
-			if (!Double.TryParse(v, out d)) {
+			// Stored values are read with a decimal point, whatever the device's culture.
+			if (!Double.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out d)) {
 				// Unparsable text yields null, unlike a missing key, which throws.
 				return null;
 			}
