@@ -400,7 +400,8 @@ namespace Talsafen.Tests
             }
         });
 
-        // Rules: an offer's flags may come as 0/1 and its images as paths; a comma-decimal phone finds the same stores.
+        // Rules: an offer's flags may come as 0/1 and its images as paths; a comma-decimal phone finds the same stores;
+        // a second Bybe fetch while one runs leaves its thread free.
         [Fact]
         public void AnOffersFlagsAndImagesReadThroughTheirConverters()
         {
@@ -424,6 +425,19 @@ namespace Talsafen.Tests
             {
                 System.Globalization.CultureInfo.CurrentCulture = culture;
             }
+        });
+
+        [Fact]
+        public Task ASecondBybeFetchWhileOneRunsDoesNotHoldItsThread() => _host.OnMain(async () =>
+        {
+            await _host.SignIn();
+            var offers = _host.Resolve<IOffersService>();
+            var first = offers.UpdateAllBybeOffers(null, false); // its continuations come back to this thread
+            Task<bool> second = null;
+            var other = new System.Threading.Thread(() => second = offers.UpdateAllBybeOffers(null, false));
+            other.Start();
+            Assert.True(other.Join(2000));
+            Assert.True(await first && await second);
         });
     }
 

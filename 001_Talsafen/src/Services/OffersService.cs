@@ -217,7 +217,7 @@ namespace Talsafen.Services
                 return false;
             }
 
-            while (_allBybeOffers == null && inprogress_UpdateAllBybeOffers) Thread.Sleep(200);
+            while (_allBybeOffers == null && inprogress_UpdateAllBybeOffers) await Task.Delay(200);
 
             // Cached rebate offers are reused for one hour after the last fetch.
             if (_allBybeOffers != null && ((DateTime.Now - LastBybeOffersUpdate).TotalHours < 1.00))
