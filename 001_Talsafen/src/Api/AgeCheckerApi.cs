@@ -35,6 +35,10 @@ namespace Talsafen.Api {
     private static Uri AgeCheckerUrl = new Uri(Settings.AgeCheckerApiBase);
     private const string StatusEndpoint = "status";
     private const string CreateEndpoint = "create";
+    /// <summary>
+    /// An error body that is empty or not JSON reads as null, and the HTTP status is reported instead.
+    /// </summary>
+    private static readonly JsonSerializerSettings ErrorBodySettings = new JsonSerializerSettings { Error = (sender, e) => e.ErrorContext.Handled = true };
 
 
     private HttpClient _client;
@@ -57,9 +61,9 @@ namespace Talsafen.Api {
       var responseMessage = await _client.GetAsync(uri);
       if (!responseMessage.IsSuccessStatusCode) {
         // A failed call is expected to return an error body; its code and message become the
-        // HttpRequestException text.
-        var error = JsonConvert.DeserializeObject<AgeVerificationErrorResponse>(await responseMessage.Content?.ReadAsStringAsync());
-        throw new HttpRequestException(error.Error.Code + ": " + error.Error.Message);
+        // HttpRequestException text, else the HTTP status does.
+        var error = JsonConvert.DeserializeObject<AgeVerificationErrorResponse>(await responseMessage.Content?.ReadAsStringAsync(), ErrorBodySettings);
+        throw new HttpRequestException(error?.Error == null ? (int)responseMessage.StatusCode + ": " + responseMessage.ReasonPhrase : error.Error.Code + ": " + error.Error.Message);
       }
 
       return JsonConvert.DeserializeObject<AgeVerificationStatus>(await responseMessage.Content.ReadAsStringAsync());
@@ -102,8 +106,8 @@ namespace Talsafen.Api {
       var responseMessage = await _client.PostAsync(CreateEndpoint, new StringContent(JsonConvert.SerializeObject(request), Encoding.UTF8, "application/json"));
 
       if (!responseMessage.IsSuccessStatusCode) {
-        var error = JsonConvert.DeserializeObject<AgeVerificationErrorResponse>(await responseMessage.Content?.ReadAsStringAsync());
-        throw new HttpRequestException(error.Error.Code + ": " + error.Error.Message);
+        var error = JsonConvert.DeserializeObject<AgeVerificationErrorResponse>(await responseMessage.Content?.ReadAsStringAsync(), ErrorBodySettings);
+        throw new HttpRequestException(error?.Error == null ? (int)responseMessage.StatusCode + ": " + responseMessage.ReasonPhrase : error.Error.Code + ": " + error.Error.Message);
       }
 
       return JsonConvert.DeserializeObject<CreateVerificationResponse>(await responseMessage.Content.ReadAsStringAsync());
@@ -119,8 +123,8 @@ namespace Talsafen.Api {
       var responseMessage = await _client.PostAsync(CreateEndpoint, new StringContent(JsonConvert.SerializeObject(request), Encoding.UTF8, "application/json"));
 
       if (!responseMessage.IsSuccessStatusCode) {
-        var error = JsonConvert.DeserializeObject<AgeVerificationErrorResponse>(await responseMessage.Content?.ReadAsStringAsync());
-        throw new HttpRequestException(error.Error.Code + ": " + error.Error.Message);
+        var error = JsonConvert.DeserializeObject<AgeVerificationErrorResponse>(await responseMessage.Content?.ReadAsStringAsync(), ErrorBodySettings);
+        throw new HttpRequestException(error?.Error == null ? (int)responseMessage.StatusCode + ": " + responseMessage.ReasonPhrase : error.Error.Code + ": " + error.Error.Message);
       }
 
       return JsonConvert.DeserializeObject<CreateVerificationResponse>(await responseMessage.Content.ReadAsStringAsync());

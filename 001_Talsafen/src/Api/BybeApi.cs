@@ -109,7 +109,9 @@ namespace Talsafen.Api {
 
         var response = await _restClient.PostAsync<ClipResponse>(request);
         return response.Clip;
-      } catch (Exception) {
+      } catch (Exception e) {
+        // Offline only the toast shows, so the member stays on the offer.
+        if (!ToastIfNoInternet(false)) WarnNoInternetThenOtherExeption(e, "", "Bybe ClipOfferAsync", _kickbackApi.IsLoggedIn);
         return null;
       }
     }

@@ -51,6 +51,7 @@ namespace Talsafen.Services
         private int _lastUpdateRadius;
         private List<IOffer> _offersScheduledToTrack;
         private volatile bool _trackOffersIsInProgress;
+        private readonly object _trackOffersLock = new object();
 
         private List<IOffer> _allOffers = new List<IOffer>();
         private List<IOffer> _old_allOffers = new List<IOffer>();
@@ -278,7 +279,7 @@ namespace Talsafen.Services
                                 allLocations.FirstOrDefault(l => l.StoreNumber == store.RetailerIdentifier);
                             if (findLocation != null)
                             {
-                                sb.Append(findLocation.CustomerId);
+                                sb.Append(findLocation.CustomerId).Append(',');
                                 offer.AllOfferLocations.Add(findLocation);
                             }
                         }
@@ -519,12 +520,10 @@ namespace Talsafen.Services
 
         public void ClearTrackingSession()
         {
-            // While the sets are cleared, the flag makes any tracking pass return early.
-            _trackOffersIsInProgress = true;
-            _sessionDeliveredOffers.Clear();
-            _sessionShownOffers.Clear();
-            _sessionClickedOffers.Clear();
-            _trackOffersIsInProgress = false;
+            // New sets, so a tracking pass still running adds to none that is being cleared.
+            _sessionDeliveredOffers = new HashSet<string>();
+            _sessionShownOffers = new HashSet<string>();
+            _sessionClickedOffers = new HashSet<string>();
             _allOffers = new List<IOffer>();
             LastOffersUpdate = DateTime.MinValue;
             _offersScheduledToTrack = null;
@@ -555,11 +554,15 @@ namespace Talsafen.Services
 
         private void TrackAllOffersNow(List<IOffer> copyOf_allOffers_toTrack, string cardNumberIn)
         {
-            try
+            // Only one pass runs at a time. An overlapping call returns without reporting, and
+            // leaves the running pass its flag.
+            lock (_trackOffersLock)
             {
-                // Only one pass runs at a time. An overlapping call returns without reporting.
                 if (_trackOffersIsInProgress || string.IsNullOrEmpty(cardNumberIn)) return;
                 _trackOffersIsInProgress = true;
+            }
+            try
+            {
                 // Offers from the replaced list are added to this pass, then cleared so they are
                 // reported only once.
                 if (_old_allOffers?.Count > 0) copyOf_allOffers_toTrack.AddRange(_old_allOffers);

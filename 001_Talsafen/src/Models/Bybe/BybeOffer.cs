@@ -175,13 +175,12 @@ namespace Talsafen.Models.Bybe
                 // clip; null or empty gives false.
                 Clipped = _clips?.Any() ?? false;
                 // The handler is attached to each collection assigned and is never removed from a
-                // replaced one, so an old collection can still set Clipped.
+                // replaced one, so a change to an old collection still recomputes Clipped.
                 if (_clips != null)
                     _clips.CollectionChanged += (sender, e) =>
                     {
-                        // Only the latest change decides: an add sets true, while a remove or
-                        // reset has no NewItems and sets false even if clips remain.
-                        Clipped = (e.NewItems?.Count > 0);
+                        // Clipped stays true while the current collection holds any clip.
+                        Clipped = _clips?.Any() ?? false;
                     };
                 OnPropertyChanged(nameof(Clips));
             }
