@@ -399,6 +399,46 @@ namespace Talsafen.Tests
                 AndroidHost.NotificationsEnabled = true;
             }
         });
+
+        // Rules: an offer's flags may come as 0/1 and its images as paths; a comma-decimal phone finds the same stores;
+        // a second Bybe fetch while one runs leaves its thread free.
+        [Fact]
+        public void AnOffersFlagsAndImagesReadThroughTheirConverters()
+        {
+            var offer = Newtonsoft.Json.JsonConvert.DeserializeObject<Offer>(
+                "{\"id\":\"101\",\"enabled\":\"1\",\"alcohol_offer\":\"1\",\"tobacco_offer\":\"0\",\"image_url\":\"img/a.png\",\"image_url2\":\"img/b.png\"}");
+            Assert.True(offer.Enabled && offer.AlcoholOffer && !offer.TobaccoOffer);
+            Assert.Equal(("https://media.example/img/a.png", "https://media.example/img/b.png"), (offer.ImageUrl, offer.ImageUrl2));
+        }
+
+        [Fact]
+        public Task OnACommaDecimalPhoneTheBybeOffersFindTheirStores() => _host.OnMain(async () =>
+        {
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                await _host.SignIn();
+                await ShowRestrictedOffers();
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        });
+
+        [Fact]
+        public Task ASecondBybeFetchWhileOneRunsDoesNotHoldItsThread() => _host.OnMain(async () =>
+        {
+            await _host.SignIn();
+            var offers = _host.Resolve<IOffersService>();
+            var first = offers.UpdateAllBybeOffers(null, false); // its continuations come back to this thread
+            Task<bool> second = null;
+            var other = new System.Threading.Thread(() => second = offers.UpdateAllBybeOffers(null, false));
+            other.Start();
+            Assert.True(other.Join(2000));
+            Assert.True(await first && await second);
+        });
     }
 
     // The member's own jobs: wallet pass, promo codes and the QR scanner.
