@@ -277,6 +277,15 @@ namespace Talsafen.Tests
             Assert.Equal(("Dallas", "OK", "none", "Elm St"), (Member(Sam).Get("City"), Member(Sam).Get("State"), Member(Sam).Get("flag1"), Member(Sam).Get("FavoriteStore")));
         });
 
+        [Fact]
+        public Task AnUpdateWithoutOptInsKeepsTheMembersOptIns() => _host.OnMain(async () =>
+        {
+            await _host.SignIn();
+            var response = await _host.Resolve<IUserService>().Update(new List<NameValue> { new NameValue("age_verified", "1") });
+            Assert.Equal(UserServiceUIResponse.UpdateSucceeded, response.Response);
+            Assert.Equal("both", Member(Pat).Get("flag1"));
+        });
+
         // The map's renderer reports its region only when it changed by more than a tenth (issue 20); the search (issue 21).
         [Fact]
         public Task MapFetchesStoresOnlyWhenItsRegionChangesByMoreThanATenthAndSearchFindsATownsStore() => _host.OnMain(async () =>

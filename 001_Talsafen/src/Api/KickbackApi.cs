@@ -192,8 +192,9 @@ namespace Talsafen.Api {
       var fields = NewCall(ApiCall.UPDATE, cardnumber);
       fields.AddIfNotNull(ApiField.PIN, pin);
       AddAll(fields, values?.Where(v => v?.Name != ApiField.CARDNUMBER && v?.Name != ApiField.PIN));
-      // The server takes the opt-ins only as flag1; without one it means no opt-in.
-      if (!fields.Any(f => f.Name == ApiField.FLAG1)) {
+      // The server takes the opt-ins only as flag1; opt-in keys without one mean no opt-in, while
+      // values without opt-ins (age checks) go without flag1, so the member's opt-ins stay.
+      if (!fields.Any(f => f.Name == ApiField.FLAG1) && fields.Any(f => f.Name == ApiField.MOBILE_OPT_IN || f.Name == ApiField.EMAIL_OPT_IN)) {
         fields.Add(new NameValue(ApiField.FLAG1, "none"));
       }
       return Call<object>(fields);

@@ -877,8 +877,10 @@ namespace Talsafen.Services
             if (!this.IsLoggedIn)
                 throw new CodeFlowCrashException("User is not logged in, cannot update values", ExceptionType.InvalidEventForState);
             
-            // We need to convert the OptIns into flag1 (for text messages?)
-            Flag1FromOptIns(values);
+            // We need to convert the OptIns into flag1 (for text messages?). Values without the
+            // opt-ins (age verification) send no flag1, so the member's opt-ins stay as they are.
+            if (values.FromKey("mobile_opt_in") != null || values.FromKey("email_opt_in") != null)
+                Flag1FromOptIns(values);
 
             CalculateGender(values);
 
