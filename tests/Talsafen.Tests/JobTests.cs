@@ -384,6 +384,15 @@ namespace Talsafen.Tests
         });
 
         [Fact]
+        public Task AgeVerificationOfflineReportsNothingMore() => _host.OnMain(async () =>
+        {
+            await _host.SignIn(Sam, "Rivera", "4321");
+            Xamarin.Essentials.DeviceStandIn.Network = Xamarin.Essentials.NetworkAccess.None;
+            try { Assert.Null(await _host.Resolve<IUserService>().VerifyAge(true)); }
+            finally { Xamarin.Essentials.DeviceStandIn.Network = Xamarin.Essentials.NetworkAccess.Internet; }
+        });
+
+        [Fact]
         public Task WithNotificationsOffNoGeofencesStart() => _host.OnMain(async () =>
         {
             await _host.SignIn();

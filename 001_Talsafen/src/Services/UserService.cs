@@ -1201,6 +1201,10 @@ namespace Talsafen.Services
         public async Task<string> VerifyAge(bool updateRewardsButler = true)
         {
         var user = await GetUserAccountInfo();
+        // A failed fetch was already reported (the request's warning or the server's alert), so
+        // there is nothing to verify with.
+        if (user == null)
+            return null;
 
         Dictionary<string, string> verificationData = new Dictionary<string, string>();
         // Only the fields present in the server data are sent. Missing ones are simply left out.
