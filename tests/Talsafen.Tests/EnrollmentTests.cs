@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.Extensions.DependencyInjection;
@@ -51,6 +52,9 @@ namespace Talsafen.Tests
             await Until(() => Member("7000000000000050") != null && Top is TutorialPopupPage);
             Assert.Equal(("1", "0"), (Member("7000000000000050").Get("alcohol_offers"), Member("7000000000000050").Get("tobacco_offers")));
             Assert.Equal(OffersFilterFlag.Alcohol, _host.Resolve<IUserService>().AlcoholTobaccoOptIns);
+            // No birth date was given: none is held, and age verification goes on without one.
+            Assert.Null(_host.Resolve<IUserService>().BirthDate);
+            Assert.Null(await _host.Resolve<IUserService>().TryVerifyAge(new List<NameValue> { new NameValue("alcohol_offers", "1") }, false));
         });
 
         [Fact]

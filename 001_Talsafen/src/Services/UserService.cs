@@ -1009,8 +1009,10 @@ namespace Talsafen.Services
                         break;
                     case "BirthDate":
                         DateTime birthDate;
-                        DateTime.TryParse(p.Value, out birthDate);
-                        BirthDate = birthDate;
+                        // A blank or unparsable birth date leaves BirthDate as it was (unset after
+                        // ClearAllData).
+                        if (DateTime.TryParse(p.Value, out birthDate))
+                            BirthDate = birthDate;
                         break;
 
 
@@ -1179,14 +1181,14 @@ namespace Talsafen.Services
             verificationData.Add("email", list.FirstOrDefault((nv) => nv.Name == "Email")?.Value);
             verificationData.Add("phone", list.FirstOrDefault((nv) => nv.Name == "mobile")?.Value);
 
-            // When the list has no parsable birth date, the stored BirthDate is used.
+            // When the list has no parsable birth date, the stored BirthDate is used, if any.
             if (DateTime.TryParse(list.FirstOrDefault((nv) => nv.Name == "BirthDate")?.Value, out DateTime dob))
             {
                 verificationData.Add("dob_day", dob.Day.ToString());
                 verificationData.Add("dob_month", dob.Month.ToString());
                 verificationData.Add("dob_year", dob.Year.ToString());
             }
-            else
+            else if (BirthDate.HasValue)
             {
                 verificationData.Add("dob_day", BirthDate.Value.Day.ToString());
                 verificationData.Add("dob_month", BirthDate.Value.Month.ToString());
