@@ -964,8 +964,10 @@ namespace Talsafen.Services
                 CardNumber = cardNumber;
             }
 
-            // The flags are reset so that the opt-ins in the values are ORed in from scratch.
-            AlcoholTobaccoOptIns = OffersFilterFlag.NotRestricted;
+            // The flags are reset so that the opt-ins in the values are ORed in from scratch;
+            // values without either opt-in keep the stored flags.
+            if (values.FromKey("alcohol_offers") != null || values.FromKey("tobacco_offers") != null)
+                AlcoholTobaccoOptIns = OffersFilterFlag.NotRestricted;
 
             foreach (var p in values)
             {
