@@ -1035,7 +1035,7 @@ namespace Talsafen.Services
 
             if (!response.Succeeded)
             {
-                await this._pageDialogService.DisplayAlertAsync(Resx.Strings.GlobalErrorTitle, response.Message ?? response.HttpException.Message ?? "", Resx.Strings.GlobalOkButton);
+                await this._pageDialogService.DisplayAlertAsync(Resx.Strings.GlobalErrorTitle, response.Message ?? response.HttpException?.Message ?? "", Resx.Strings.GlobalOkButton);
                 return null;
             }
 
