@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Talsafen.Converters;
 using Talsafen.Extensions;
@@ -120,6 +121,34 @@ namespace Talsafen.Tests
             vm.ValidateEnrollmentField(zip);
             Assert.Null(zip.ErrorText);
             Assert.False(vm.HasErrors);
+        }
+
+        // An address that reports its own members, and a general message.
+        class Street : IValidatableObject
+        {
+            public string Text { get; set; }
+            public override string ToString() => Text;
+            public IEnumerable<ValidationResult> Validate(ValidationContext context) =>
+                new[] { new ValidationResult("Zip is required", new[] { "Zip" }), new ValidationResult("The address is incomplete") };
+        }
+
+        class AddressForm : ViewModelBase
+        {
+            public AddressForm() : base(null, null, null, null) { }
+            [RegularExpression(@"^\d+ .+$", ErrorMessage = "Start with the house number")] public Street Address { get; set; }
+        }
+
+        [Fact]
+        public void ANestedObjectsErrorsAreReplacedOnEachCheckAndTheErrorsListIsNotified()
+        {
+            var vm = new AddressForm();
+            var changed = new List<string>();
+            vm.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+            vm.ValidateProperty(new Street { Text = "12 Elm St" }, nameof(AddressForm.Address));
+            vm.ValidateProperty(new Street { Text = "Elm St" }, nameof(AddressForm.Address));
+            Assert.Equal(new[] { "The address is incomplete", "Start with the house number" }, vm.GetErrors(nameof(AddressForm.Address)).Cast<string>());
+            Assert.Equal(new[] { "Zip is required" }, vm.GetErrors("Zip").Cast<string>());
+            Assert.Contains(nameof(vm.Errors), changed);
         }
 
         [Fact]

@@ -357,8 +357,8 @@ namespace Talsafen.ViewModels
 				Validator.TryValidateObject(value, context, validationResults);
 			}
 
-            // Clearing must come before HandleValidationResults, whose Add calls throw if the key
-            // is still present.
+            // Clearing must come before HandleValidationResults, whose Add throws if the key is
+            // still present.
             RemoveErrors(propertyName);
             HandleValidationResults(validationResults, propertyName);
         }
@@ -387,7 +387,7 @@ namespace Talsafen.ViewModels
         void ValidationErrorsChanged(object sender, DataErrorsChangedEventArgs e)
         {
             RaisePropertyChanged(nameof(HasErrors));
-            RaisePropertyChanged("ErrorsList");
+            RaisePropertyChanged(nameof(Errors));
         }
 
         /// <summary>
@@ -428,8 +428,9 @@ namespace Talsafen.ViewModels
         }
 
         /// <summary>
-        /// The dictionary is filled with Add, which throws on a key that already exists, so callers
-        /// must clear the affected keys first, as ValidateProperty and ValidateEnrollmentField do.
+        /// The general results are stored with Add, which throws on a key that already exists, so
+        /// callers must clear propertyName first, as ValidateProperty does. A member name's results
+        /// replace what an earlier validation stored under it.
         /// </summary>
         protected virtual void HandleValidationResults(List<ValidationResult> validationResults, string propertyName = "")
         {
@@ -448,7 +449,9 @@ namespace Talsafen.ViewModels
 
             foreach (var categoryResults in groupedResults)
             {
-                errors.Add(categoryResults.Key, categoryResults.Select(r => r.ErrorMessage).ToList());
+                // The general results just stored under propertyName stay before its own.
+                var kept = categoryResults.Key == propertyName && errors.TryGetValue(propertyName, out var general) ? general : new List<string>();
+                errors[categoryResults.Key] = kept.Concat(categoryResults.Select(r => r.ErrorMessage)).ToList();
                 ErrorsChanged?.Invoke(this, new DataErrorsChangedEventArgs(categoryResults.Key));
             }
         }
