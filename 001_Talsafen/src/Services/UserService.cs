@@ -882,7 +882,9 @@ namespace Talsafen.Services
             if (values.FromKey("mobile_opt_in") != null || values.FromKey("email_opt_in") != null)
                 Flag1FromOptIns(values);
 
-            CalculateGender(values);
+            var gender = CalculateGender(values);
+            if (gender != null)
+                values.Add(gender);
 
             // We need to commit 0 or 1 for tabacco and alcohol
             ConvertAgeRestrictedOptIns(values);
