@@ -877,10 +877,14 @@ namespace Talsafen.Services
             if (!this.IsLoggedIn)
                 throw new CodeFlowCrashException("User is not logged in, cannot update values", ExceptionType.InvalidEventForState);
             
-            // We need to convert the OptIns into flag1 (for text messages?)
-            Flag1FromOptIns(values);
+            // We need to convert the OptIns into flag1 (for text messages?). Values without the
+            // opt-ins (age verification) send no flag1, so the member's opt-ins stay as they are.
+            if (values.FromKey("mobile_opt_in") != null || values.FromKey("email_opt_in") != null)
+                Flag1FromOptIns(values);
 
-            CalculateGender(values);
+            var gender = CalculateGender(values);
+            if (gender != null)
+                values.Add(gender);
 
             // We need to commit 0 or 1 for tabacco and alcohol
             ConvertAgeRestrictedOptIns(values);
@@ -962,8 +966,10 @@ namespace Talsafen.Services
                 CardNumber = cardNumber;
             }
 
-            // The flags are reset so that the opt-ins in the values are ORed in from scratch.
-            AlcoholTobaccoOptIns = OffersFilterFlag.NotRestricted;
+            // The flags are reset so that the opt-ins in the values are ORed in from scratch;
+            // values without either opt-in keep the stored flags.
+            if (values.FromKey("alcohol_offers") != null || values.FromKey("tobacco_offers") != null)
+                AlcoholTobaccoOptIns = OffersFilterFlag.NotRestricted;
 
             foreach (var p in values)
             {
@@ -1007,8 +1013,10 @@ namespace Talsafen.Services
                         break;
                     case "BirthDate":
                         DateTime birthDate;
-                        DateTime.TryParse(p.Value, out birthDate);
-                        BirthDate = birthDate;
+                        // A blank or unparsable birth date leaves BirthDate as it was (unset after
+                        // ClearAllData).
+                        if (DateTime.TryParse(p.Value, out birthDate))
+                            BirthDate = birthDate;
                         break;
 
 
@@ -1029,7 +1037,7 @@ namespace Talsafen.Services
 
             if (!response.Succeeded)
             {
-                await this._pageDialogService.DisplayAlertAsync(Resx.Strings.GlobalErrorTitle, response.Message ?? response.HttpException.Message ?? "", Resx.Strings.GlobalOkButton);
+                await this._pageDialogService.DisplayAlertAsync(Resx.Strings.GlobalErrorTitle, response.Message ?? response.HttpException?.Message ?? "", Resx.Strings.GlobalOkButton);
                 return null;
             }
 
@@ -1177,14 +1185,14 @@ namespace Talsafen.Services
             verificationData.Add("email", list.FirstOrDefault((nv) => nv.Name == "Email")?.Value);
             verificationData.Add("phone", list.FirstOrDefault((nv) => nv.Name == "mobile")?.Value);
 
-            // When the list has no parsable birth date, the stored BirthDate is used.
+            // When the list has no parsable birth date, the stored BirthDate is used, if any.
             if (DateTime.TryParse(list.FirstOrDefault((nv) => nv.Name == "BirthDate")?.Value, out DateTime dob))
             {
                 verificationData.Add("dob_day", dob.Day.ToString());
                 verificationData.Add("dob_month", dob.Month.ToString());
                 verificationData.Add("dob_year", dob.Year.ToString());
             }
-            else
+            else if (BirthDate.HasValue)
             {
                 verificationData.Add("dob_day", BirthDate.Value.Day.ToString());
                 verificationData.Add("dob_month", BirthDate.Value.Month.ToString());
@@ -1199,6 +1207,10 @@ namespace Talsafen.Services
         public async Task<string> VerifyAge(bool updateRewardsButler = true)
         {
         var user = await GetUserAccountInfo();
+        // A failed fetch was already reported (the request's warning or the server's alert), so
+        // there is nothing to verify with.
+        if (user == null)
+            return null;
 
         Dictionary<string, string> verificationData = new Dictionary<string, string>();
         // Only the fields present in the server data are sent. Missing ones are simply left out.
