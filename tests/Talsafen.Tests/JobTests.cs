@@ -6,6 +6,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Prism.Navigation;
 using Rg.Plugins.Popup.Services;
 using Talsafen.Controls;
+using Talsafen.Helpers;
 using Talsafen.Models;
 using Talsafen.Resx;
 using Talsafen.Services;
@@ -176,6 +177,13 @@ namespace Talsafen.Tests
             Assert.Equal("Card is not registered.", await Alert("Unable to send reset PIN link."));
             Assert.Equal(mark, Sent());
             Assert.DoesNotContain(Open<AlertArguments>(), a => a.Title == "Unable to send reset PIN link."); // none for the bad entry
+
+            // The light sign-in's Forgot PIN shows the server's refusal too.
+            var popup = (LightInfoPopUpViewModel)(await _host.Go(NavigationId.LIGHT_POPUP, new NavigationParameters { { "destination", Strings.LoginLoginButton } })).BindingContext;
+            await Until(() => popup.CardNumberField != null);
+            popup.CardNumberField.Value = "7000000000000555";
+            popup.ForgotPinCommand.Execute(null);
+            Assert.Equal("Card is not registered.", await Alert("Unable to send reset password link."));
         });
 
         [Fact]
