@@ -29,14 +29,11 @@ namespace Talsafen.ViewModels
 
             // The back command captures this popup's navigation service; ReplaceTags also depends
             // on this having run.
-            if (_defaultGoBackCommand == null)
+            _defaultGoBackCommand = new Command<object>((obj) =>
             {
-                _defaultGoBackCommand = new Command<object>((obj) =>
-                {
-                    navigationService.GoBackAsync();
-                });
-                _userService = userService;
-            }
+                navigationService.GoBackAsync();
+            });
+            _userService = userService;
         }
 
         public PopUpArgs Args
