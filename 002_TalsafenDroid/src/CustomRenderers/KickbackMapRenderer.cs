@@ -17,7 +17,7 @@ using Prism.DryIoc;
 using Plugin.CurrentActivity;
 using Talsafen.Controls;
 using Talsafen.Services;
-using KickbackMapRenderer = Talsafen.Droid.CustomRenderers.KickbackMapRenderer;
+using Talsafen.Droid.CustomRenderers;
 using Xamarin.Essentials;
 
 [assembly: ExportRenderer(typeof(KickbackMap), typeof(KickbackMapRenderer))]
