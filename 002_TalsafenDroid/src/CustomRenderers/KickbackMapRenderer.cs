@@ -154,17 +154,17 @@ namespace Talsafen.Droid.CustomRenderers
             var latitude = Math.Abs(currentScreenBounds.Northeast.Latitude - currentScreenBounds.Southwest.Latitude);
             var longitude = Math.Abs(currentScreenBounds.Southwest.Longitude - currentScreenBounds.Northeast.Longitude);
 
-            var _lastLatitude = Math.Abs(_lastBounds.Northeast.Latitude - _lastBounds.Southwest.Latitude);
-            var _lastLongitude = Math.Abs(_lastBounds.Southwest.Longitude - _lastBounds.Northeast.Longitude);
+            var lastLatitude = Math.Abs(_lastBounds.Northeast.Latitude - _lastBounds.Southwest.Latitude);
+            var lastLongitude = Math.Abs(_lastBounds.Southwest.Longitude - _lastBounds.Northeast.Longitude);
 
             // calculates the ratio between what's currently being updated with the latitude / longitude
-            var minLatitude = Math.Min(latitude, _lastLatitude);
-            var minLongitude = Math.Min(longitude, _lastLongitude);
+            var minLatitude = Math.Min(latitude, lastLatitude);
+            var minLongitude = Math.Min(longitude, lastLongitude);
 
             // Size change is measured relative to the smaller of the two spans. For example, spans
             // of 0.05 and 0.06 degrees give 0.01 / 0.05 = 0.2, above the 0.1 threshold.
-            var changeX = Math.Abs(latitude - _lastLatitude) / minLatitude;
-            var changeY = Math.Abs(longitude - _lastLongitude) / minLongitude;
+            var changeX = Math.Abs(latitude - lastLatitude) / minLatitude;
+            var changeY = Math.Abs(longitude - lastLongitude) / minLongitude;
 
             // Centre movement is measured in multiples of the smaller span, so panning by more
             // than a tenth of the view triggers a request.
