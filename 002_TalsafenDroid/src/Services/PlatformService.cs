@@ -11,14 +11,14 @@ namespace Talsafen.Droid.Services
         /// Android reports no safe-area insets.
         /// </summary>
         Thickness _safeArea = new Thickness(0, 0, 0, 0);
-        NotificationManagerCompat NotificationManager = NotificationManagerCompat.From(Android.App.Application.Context);
+        NotificationManagerCompat _notificationManager = NotificationManagerCompat.From(Android.App.Application.Context);
 
         public Thickness SafeAreaInsets => _safeArea;
 
         public bool IsNotificationEnabled()
         {
             // False when the user has turned off notifications for the app.
-            return NotificationManager.AreNotificationsEnabled();
+            return _notificationManager.AreNotificationsEnabled();
         }
     }
 }
