@@ -14,10 +14,10 @@ namespace Talsafen.Droid.Services
         {
             var username = Resx.Settings.KickbackApiNameAndroid;
             var password = Resx.Settings.KickbackApiPasswordAndroid;
-            var hppBase = Resx.Settings.ApiBase;
+            var apiBase = Resx.Settings.ApiBase;
             var program = Resx.Settings.ProgramName;
 
-            var kickbackApiConfiguration = new ApiConfiguration { Username = username, Password = password, ApiUriBase = hppBase, Program = program };
+            var kickbackApiConfiguration = new ApiConfiguration { Username = username, Password = password, ApiUriBase = apiBase, Program = program };
 
             networkManager.AddApiConfiguration(kickbackApiConfiguration, "default");
         }
