@@ -84,14 +84,14 @@ namespace Talsafen.Droid.Services
                 var screenHeight = _contentView.RootView.Height;
                 // Height hidden below the visible frame: root 2000 px with bottom 1200 gives 800
                 // px, above the 300 px threshold, so the keyboard counts as shown.
-                var visibleBottom = screenHeight - _prevVisibleBottom;
+                var hiddenHeight = screenHeight - _prevVisibleBottom;
 
                 double size = 0;
 
-                if (visibleBottom > screenHeight * KeyboardDisplayedToHiddenRatio)
+                if (hiddenHeight > screenHeight * KeyboardDisplayedToHiddenRatio)
                 {
                     // Converted to Forms units and rounded up; a size of 0 means hidden.
-                    size = Math.Ceiling(visibleBottom.ToFormsScreenValue());
+                    size = Math.Ceiling(hiddenHeight.ToFormsScreenValue());
                 }
 
                 MessagingCenter.Send<object, KeyboardToggledEventArgs>(
