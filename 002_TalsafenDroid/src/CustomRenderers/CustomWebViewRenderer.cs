@@ -56,7 +56,7 @@ namespace Talsafen.Droid.CustomRenderers
 
             public override void OnPageFinished(global::Android.Webkit.WebView view, string url)
             {
-                var element = _customWebViewRenderer.Element as WebView;
+                var element = _customWebViewRenderer.Element;
 
                 if (element == null)
                 {
@@ -85,7 +85,7 @@ namespace Talsafen.Droid.CustomRenderers
 
             public override bool ShouldOverrideUrlLoading(global::Android.Webkit.WebView view, IWebResourceRequest request)
             {
-                var element = _customWebViewRenderer.Element as WebView;
+                var element = _customWebViewRenderer.Element;
 
                 if (element == null)
                 {
