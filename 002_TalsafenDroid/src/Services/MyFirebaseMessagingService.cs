@@ -88,7 +88,7 @@ namespace Talsafen.Droid.Services
             }
         }
 
-        void SendNotification(RemoteMessage.Notification message, IDictionary<string, string> data)
+        void SendNotification(RemoteMessage.Notification notification, IDictionary<string, string> data)
         {
             var intent = new Intent(this, typeof(MainActivity));
             // ClearTop brings an existing MainActivity to the front instead of stacking another.
@@ -105,8 +105,8 @@ namespace Talsafen.Droid.Services
 
             var notificationBuilder = new NotificationCompat.Builder(this, MainActivity.CHANNEL_ID)
                                                             .SetSmallIcon(Resource.Mipmap.ic_launcher_round)
-                                                            .SetContentTitle(message?.Title)
-                                                            .SetContentText(message?.Body)
+                                                            .SetContentTitle(notification?.Title)
+                                                            .SetContentText(notification?.Body)
                                                             .SetAutoCancel(true)
                                                             .SetContentIntent(pendingIntent);
 
