@@ -21,9 +21,9 @@ namespace Talsafen.Droid.Effects
                 var effect = Element.Effects.FirstOrDefault(e => e is Talsafen.Effects.ImageTintEffect) as Talsafen.Effects.ImageTintEffect;
                 if (effect == null || !(Control is ImageView image)) { return; }
 
-                var newColor = new PorterDuffColorFilter(effect.TintColor.ToAndroid(), PorterDuff.Mode.SrcIn );
+                var colorFilter = new PorterDuffColorFilter(effect.TintColor.ToAndroid(), PorterDuff.Mode.SrcIn );
                 // SrcIn recolours every opaque pixel with the tint and keeps transparency.
-                image.SetColorFilter(newColor);
+                image.SetColorFilter(colorFilter);
             }
             catch (Exception) { }
         }
