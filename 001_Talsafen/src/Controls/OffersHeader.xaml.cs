@@ -15,7 +15,7 @@ namespace Talsafen.Controls
         /// <summary>
         /// Refreshes on every focus loss, even when the radius is unchanged.
         /// </summary>
-        async void Handle_Unfocused(object sender, Xamarin.Forms.FocusEventArgs eventArgs)
+        async void Handle_Unfocused(object sender, FocusEventArgs eventArgs)
         {
             // BindingContext must be an OffersViewModel, or this throws.
             await (BindingContext as ViewModels.OffersViewModel).UpdateOffers();
