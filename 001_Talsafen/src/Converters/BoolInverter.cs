@@ -13,8 +13,7 @@ namespace Talsafen.Converters
         {
             if (value is bool)
             {
-                var boolVal = (bool)value;
-                return !boolVal;
+                return !(bool)value;
             }
             throw new ArgumentException("Value is not a boolean");
         }
@@ -23,8 +22,7 @@ namespace Talsafen.Converters
         {
             if (value is bool)
             {
-                var boolVal = (bool)value;
-                return !boolVal;
+                return !(bool)value;
             }
             throw new ArgumentException("Value is not a boolean");
 
