@@ -11,7 +11,7 @@ namespace Talsafen.Converters
     {
         // ######################################################
         public override DateTime ReadJson(JsonReader reader, Type objectType, DateTime existingValue, bool hasExistingValue, JsonSerializer serializer)
-            => (reader.Value is null) ? DateTime.MinValue : DateTime.TryParse(reader.Value.ToString(), out DateTime i) ? i : DateTime.MinValue;
+            => (reader.Value is null) ? DateTime.MinValue : DateTime.TryParse(reader.Value.ToString(), out DateTime date) ? date : DateTime.MinValue;
 
         /// <summary>
         /// Written as a plain DateTime. Reading maps null or unparseable text to DateTime.MinValue,
