@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Talsafen.Resx;
@@ -10,7 +11,7 @@ namespace Talsafen.Validation
     /// ten-character phone number; empty and null count as valid so only a required check rejects
     /// them.
     /// </summary>
-    public class CardOrPhoneValidator : System.ComponentModel.DataAnnotations.ValidationAttribute
+    public class CardOrPhoneValidator : ValidationAttribute
     {
         private readonly int[] _lengths;
 

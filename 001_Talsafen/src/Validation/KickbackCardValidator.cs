@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Talsafen.Resx;
@@ -9,7 +10,7 @@ namespace Talsafen.Validation
     /// Same card rule as the card-or-phone check without the phone alternative; null and empty
     /// pass.
     /// </summary>
-    public class KickbackCardValidator : System.ComponentModel.DataAnnotations.ValidationAttribute
+    public class KickbackCardValidator : ValidationAttribute
     {
         private readonly int[] _lengths;
 

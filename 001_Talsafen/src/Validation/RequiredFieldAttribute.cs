@@ -1,3 +1,4 @@
+using System.ComponentModel.DataAnnotations;
 using Talsafen.Models;
 namespace Talsafen.Validation
 {
@@ -5,7 +6,7 @@ namespace Talsafen.Validation
     /// Validates an EnrollmentField wrapper rather than a raw value, so requiredness follows the
     /// field's own flags.
     /// </summary>
-    public class RequiredFieldAttribute : System.ComponentModel.DataAnnotations.ValidationAttribute
+    public class RequiredFieldAttribute : ValidationAttribute
     {
         public override string FormatErrorMessage(string name)
         {
@@ -35,20 +36,20 @@ namespace Talsafen.Validation
             return true;
         }
 
-        protected override System.ComponentModel.DataAnnotations.ValidationResult IsValid(object value, System.ComponentModel.DataAnnotations.ValidationContext validationContext)
+        protected override ValidationResult IsValid(object value, ValidationContext validationContext)
         {
             // Mirrors the single-argument overload but attaches the member name so the error maps
             // to its field.
             if (!(value is EnrollmentField field))
-                return new System.ComponentModel.DataAnnotations.ValidationResult("Invalid property type", new string[] { validationContext.MemberName });
+                return new ValidationResult("Invalid property type", new string[] { validationContext.MemberName });
             //skip requiredness if not required or not visible
             if (!field.IsRequired || field.IsHidden)
-                return System.ComponentModel.DataAnnotations.ValidationResult.Success;
+                return ValidationResult.Success;
             if (field.GetValue() == null)
-                return new System.ComponentModel.DataAnnotations.ValidationResult(FormatErrorMessage(validationContext.MemberName), new string[] { validationContext.MemberName });
+                return new ValidationResult(FormatErrorMessage(validationContext.MemberName), new string[] { validationContext.MemberName });
             if (field.GetValue() is string && string.IsNullOrWhiteSpace((string)field.GetValue()))
-                return new System.ComponentModel.DataAnnotations.ValidationResult(FormatErrorMessage(validationContext.MemberName), new string[] { validationContext.MemberName });
-            return System.ComponentModel.DataAnnotations.ValidationResult.Success;
+                return new ValidationResult(FormatErrorMessage(validationContext.MemberName), new string[] { validationContext.MemberName });
+            return ValidationResult.Success;
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.ComponentModel.DataAnnotations;
 using System.Text.RegularExpressions;
 using Talsafen.Resx;
 
@@ -7,7 +8,7 @@ namespace Talsafen.Validation
     /// Allows only letters, digits, space, comma, period, dash, straight apostrophe and curly
     /// quotes; null and empty pass.
     /// </summary>
-    public class SpecialCharacterValidator : System.ComponentModel.DataAnnotations.ValidationAttribute
+    public class SpecialCharacterValidator : ValidationAttribute
     {
         public override string FormatErrorMessage(string name)
         {

@@ -1,3 +1,4 @@
+using System.ComponentModel.DataAnnotations;
 using System.Text.RegularExpressions;
 
 namespace Talsafen.Validation
@@ -6,7 +7,7 @@ namespace Talsafen.Validation
     /// Accepts US zip codes of five or nine digits, and Canadian postal codes when enabled; null
     /// and empty pass.
     /// </summary>
-    public class ZipCodeValidator : System.ComponentModel.DataAnnotations.ValidationAttribute
+    public class ZipCodeValidator : ValidationAttribute
     {
         private string _fieldName;
         private bool _allowCanada;
