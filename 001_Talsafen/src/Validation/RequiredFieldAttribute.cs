@@ -30,7 +30,7 @@ namespace Talsafen.Validation
             // non-null.
             if (field.GetValue() == null)
                 return false;
-            if (field.GetValue() is string value2 && string.IsNullOrWhiteSpace(value2))
+            if (field.GetValue() is string text && string.IsNullOrWhiteSpace(text))
                 return false;
 
             return true;
