@@ -21,7 +21,7 @@ namespace Talsafen.Effects
         /// Every change, including back to Color.Default, replaces the effect with one using the
         /// new color.
         /// </summary>
-        private static void OnTintColorPropertyPropertyChanged(BindableObject bindable, object oldValue, object newValue)
+        private static void OnTintColorPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
             AttachEffect(bindable as View, (Color)newValue);
         }
@@ -43,11 +43,11 @@ namespace Talsafen.Effects
         }
         /// <summary>
         /// Attached property so XAML can set the tint on any view; changes go through
-        /// OnTintColorPropertyPropertyChanged.
+        /// OnTintColorPropertyChanged.
         /// </summary>
         public static readonly BindableProperty TintColorProperty =
             BindableProperty.CreateAttached("TintColor", typeof(Color), typeof(ImageTintEffect),
-                Color.Default, BindingMode.OneWay, null, OnTintColorPropertyPropertyChanged);
+                Color.Default, BindingMode.OneWay, null, OnTintColorPropertyChanged);
 
         /// <summary>
         /// The effect id must match the name the platform effect is registered under.
