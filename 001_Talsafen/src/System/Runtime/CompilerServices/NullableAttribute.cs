@@ -40,9 +40,9 @@ namespace System.Runtime.CompilerServices
     {
         public readonly byte Flag;
 
-        public NullableContextAttribute(byte a)
+        public NullableContextAttribute(byte flag)
         {
-            this.Flag = a;
+            this.Flag = flag;
         }
     }
 }
