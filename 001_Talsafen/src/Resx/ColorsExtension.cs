@@ -58,8 +58,8 @@ namespace Talsafen.Resx {
 		/// [0] index before any check.
 		/// </summary>
 		public static Color FromHex(string color) {
-			String htmlDestination = color.Trim();
-			if (htmlDestination[0] != '#') {
+			String hex = color.Trim();
+			if (hex[0] != '#') {
 				return Color.Transparent;
 			}
 
@@ -69,15 +69,15 @@ namespace Talsafen.Resx {
 			float alpha = 0f;
 
 			// This drops the '#', so the length tested below counts hex digits only.
-			htmlDestination = htmlDestination.Substring(1, htmlDestination.Length - 1);
-			switch (htmlDestination.Length) {
+			hex = hex.Substring(1, hex.Length - 1);
+			switch (hex.Length) {
 				// Each short digit is widened by multiplying by 17. For example, "#F80" gives
 				// F=15*17=255 → 1.0, 8*17=136 → about 0.533, and 0 → 0.0, with opaque alpha.
-				case 3: red = (Int32.Parse(htmlDestination.Substring(0, 1), NumberStyles.AllowHexSpecifier) * 17) / 255f; green = (Int32.Parse(htmlDestination.Substring(1, 1), NumberStyles.AllowHexSpecifier) * 17) / 255f; blue = (Int32.Parse(htmlDestination.Substring(2, 1), NumberStyles.AllowHexSpecifier) * 17) / 255f; alpha = 1f; break;
-				case 6: red = (Int32.Parse(htmlDestination.Substring(0, 2), NumberStyles.AllowHexSpecifier)) / 255f; green = (Int32.Parse(htmlDestination.Substring(2, 2), NumberStyles.AllowHexSpecifier)) / 255f; blue = (Int32.Parse(htmlDestination.Substring(4, 2), NumberStyles.AllowHexSpecifier)) / 255f; alpha = 1f; break;
+				case 3: red = (Int32.Parse(hex.Substring(0, 1), NumberStyles.AllowHexSpecifier) * 17) / 255f; green = (Int32.Parse(hex.Substring(1, 1), NumberStyles.AllowHexSpecifier) * 17) / 255f; blue = (Int32.Parse(hex.Substring(2, 1), NumberStyles.AllowHexSpecifier) * 17) / 255f; alpha = 1f; break;
+				case 6: red = (Int32.Parse(hex.Substring(0, 2), NumberStyles.AllowHexSpecifier)) / 255f; green = (Int32.Parse(hex.Substring(2, 2), NumberStyles.AllowHexSpecifier)) / 255f; blue = (Int32.Parse(hex.Substring(4, 2), NumberStyles.AllowHexSpecifier)) / 255f; alpha = 1f; break;
 				// Alpha comes first in the eight-digit form. For example, "#80FF0000" gives alpha
 				// 128/255 ≈ 0.502 and full red.
-				case 8: alpha = (Int32.Parse(htmlDestination.Substring(0, 2), NumberStyles.AllowHexSpecifier)) / 255f; red = (Int32.Parse(htmlDestination.Substring(2, 2), NumberStyles.AllowHexSpecifier)) / 255f; green = (Int32.Parse(htmlDestination.Substring(4, 2), NumberStyles.AllowHexSpecifier)) / 255f; blue = (Int32.Parse(htmlDestination.Substring(6, 2), NumberStyles.AllowHexSpecifier)) / 255f; break;
+				case 8: alpha = (Int32.Parse(hex.Substring(0, 2), NumberStyles.AllowHexSpecifier)) / 255f; red = (Int32.Parse(hex.Substring(2, 2), NumberStyles.AllowHexSpecifier)) / 255f; green = (Int32.Parse(hex.Substring(4, 2), NumberStyles.AllowHexSpecifier)) / 255f; blue = (Int32.Parse(hex.Substring(6, 2), NumberStyles.AllowHexSpecifier)) / 255f; break;
 				// Any other digit count, such as 4 or 5, is rejected. Non-hex characters in an
 				// accepted length make Int32.Parse throw FormatException instead.
 				default: throw new ArgumentException("color is in wrong format: " + color);
