@@ -187,13 +187,13 @@ namespace Talsafen.ViewModels
 
         public bool AlcoholFilter
         {
-            get => alcohol_filter;
+            get => _alcoholFilter;
             set
             {
-                if (alcohol_filter == value)
+                if (_alcoholFilter == value)
                     return;
 
-                SetProperty(ref alcohol_filter, value);
+                SetProperty(ref _alcoholFilter, value);
                 // Saved under the same key the field initializer reads, so the choice survives
                 // restarts; it defaults to true when nothing is stored.
                 Xamarin.Essentials.Preferences.Set("AlcoholFilter", value);
@@ -208,17 +208,17 @@ namespace Talsafen.ViewModels
                 }
             }
         }
-        bool alcohol_filter = Xamarin.Essentials.Preferences.Get("AlcoholFilter", true);
+        bool _alcoholFilter = Xamarin.Essentials.Preferences.Get("AlcoholFilter", true);
 
         public bool TobaccoFilter
         {
-            get => tobacco_filter;
+            get => _tobaccoFilter;
             set
             {
-                if (tobacco_filter == value)
+                if (_tobaccoFilter == value)
                     return;
 
-                SetProperty(ref tobacco_filter, value);
+                SetProperty(ref _tobaccoFilter, value);
                 Xamarin.Essentials.Preferences.Set("TobaccoFilter", value);
 
                 if (Offers != null)
@@ -229,7 +229,7 @@ namespace Talsafen.ViewModels
                 }
             }
         }
-        bool tobacco_filter = Xamarin.Essentials.Preferences.Get("TobaccoFilter", true);
+        bool _tobaccoFilter = Xamarin.Essentials.Preferences.Get("TobaccoFilter", true);
 
         public int Columns
         {
