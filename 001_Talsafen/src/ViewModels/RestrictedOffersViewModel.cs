@@ -121,14 +121,14 @@ namespace Talsafen.ViewModels
 
                 // A non-empty string is treated as an error message to show; null or whitespace
                 // means the attempt produced nothing to report.
-                var userVerified = await UserService.VerifyAge(true);
+                var message = await UserService.VerifyAge(true);
 
                 // The loading dialog is hidden before any alert so the alert is not covered.
                 UserDialogs.HideLoading();
 
-                if (!string.IsNullOrWhiteSpace(userVerified))
+                if (!string.IsNullOrWhiteSpace(message))
                 {
-                    await PageDialogService.DisplayAlertAsync(Resx.Strings.AgeVerificationExceptionTitle, userVerified, Resx.Strings.GlobalOkButton);
+                    await PageDialogService.DisplayAlertAsync(Resx.Strings.AgeVerificationExceptionTitle, message, Resx.Strings.GlobalOkButton);
                 }
 
                 // Offers refresh even after a failed attempt, so the list reflects the current
@@ -151,10 +151,10 @@ namespace Talsafen.ViewModels
                     details.Add(new NameValue("tobacco_offers", "1"));
                 }
 
-                var userVerified = await UserService.VerifyAge(true);
-                if (!string.IsNullOrWhiteSpace(userVerified))
+                var message = await UserService.VerifyAge(true);
+                if (!string.IsNullOrWhiteSpace(message))
                 {
-                    await PageDialogService.DisplayAlertAsync(Resx.Strings.AgeVerificationExceptionTitle, userVerified, Resx.Strings.GlobalOkButton);
+                    await PageDialogService.DisplayAlertAsync(Resx.Strings.AgeVerificationExceptionTitle, message, Resx.Strings.GlobalOkButton);
                 }
                 // The banner closes after the verification attempt whatever its result, and the
                 // offers reload so newly unlocked ones appear.
