@@ -28,7 +28,7 @@ namespace Talsafen.ViewModels
                                 string cancelText = null,
                                 Action<object> cancelAction = null,
                                 List<CheckedData> radioButtons = null,
-                                Action<CheckedData> checkedlAction = null,
+                                Action<CheckedData> checkedAction = null,
                                 TextAlignment textAlignment = TextAlignment.Center,
                                 Action<object> backgroundClickedAction = null,
                                 Action<object> defaultSubmitAction = null,
@@ -78,14 +78,14 @@ namespace Talsafen.ViewModels
             // recently built args replace it. Radio buttons appear only when there is a non-empty
             // list and a callback. Otherwise RadioButtons stays null and the shared callback is
             // cleared.
-            if (radioButtons == null || radioButtons.Count == 0 || checkedlAction == null)
+            if (radioButtons == null || radioButtons.Count == 0 || checkedAction == null)
             {
                 CheckedData.CheckedAction = null;
             }
             else
             {
                 RadioButtons = radioButtons;
-                CheckedData.CheckedAction = new Command<CheckedData>(checkedlAction);
+                CheckedData.CheckedAction = new Command<CheckedData>(checkedAction);
             }
         }
 
@@ -94,12 +94,12 @@ namespace Talsafen.ViewModels
         /// cancel actions are passed from here, so those commands come only from the explicit
         /// actions.
         /// </summary>
-        public static NavigationParameters New_NavigationParameters(string title = null, string message = null, string submitText = null, Action<object> submitAction = null, string cancelText = null, Action<object> cancelAction = null, List<CheckedData> radioButtons =null, Action<CheckedData> checkedlAction = null, TextAlignment textAlignment = TextAlignment.Center, Action<object> backgroundClickedAction = null)
+        public static NavigationParameters New_NavigationParameters(string title = null, string message = null, string submitText = null, Action<object> submitAction = null, string cancelText = null, Action<object> cancelAction = null, List<CheckedData> radioButtons =null, Action<CheckedData> checkedAction = null, TextAlignment textAlignment = TextAlignment.Center, Action<object> backgroundClickedAction = null)
         {
             var parameters = new NavigationParameters
             {
                 {
-                    "infoPopup", new InfoPopupArgs(title, message, submitText, submitAction, cancelText, cancelAction, radioButtons, checkedlAction, textAlignment, backgroundClickedAction)
+                    "infoPopup", new InfoPopupArgs(title, message, submitText, submitAction, cancelText, cancelAction, radioButtons, checkedAction, textAlignment, backgroundClickedAction)
                 }
             };
             return parameters;
