@@ -96,13 +96,12 @@ namespace Talsafen.ViewModels
         /// </summary>
         public static NavigationParameters New_NavigationParameters(string title = null, string message = null, string submitText = null, Action<object> submitAction = null, string cancelText = null, Action<object> cancelAction = null, List<CheckedData> radioButtons =null, Action<CheckedData> checkedAction = null, TextAlignment textAlignment = TextAlignment.Center, Action<object> backgroundClickedAction = null)
         {
-            var parameters = new NavigationParameters
+            return new NavigationParameters
             {
                 {
                     "infoPopup", new InfoPopupArgs(title, message, submitText, submitAction, cancelText, cancelAction, radioButtons, checkedAction, textAlignment, backgroundClickedAction)
                 }
             };
-            return parameters;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
