@@ -77,10 +77,9 @@ namespace Talsafen.ViewModels {
 		/// This does not assign CatalogGroups.
 		/// </summary>
 		public List<CatalogGroup> GetCatalogGroup( List<CatalogOffer> catalogOffers ) {
-			var catalogGroup = ( from o in catalogOffers
-								 group o by o.PointsToAdd into r
-								 select new CatalogGroup( r.ToList() ) { PointsToAdd = r.Key + " PTS" } ).ToList();
-			return catalogGroup;
+			return ( from o in catalogOffers
+					 group o by o.PointsToAdd into r
+					 select new CatalogGroup( r.ToList() ) { PointsToAdd = r.Key + " PTS" } ).ToList();
 		}
 	}
 }
