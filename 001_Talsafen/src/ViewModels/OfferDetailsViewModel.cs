@@ -141,8 +141,7 @@ namespace Talsafen.ViewModels
 		/// </summary>
 		async void FlipClip()
         {
-			var offer = Offer;
-			if (offer is BybeOffer bybeOffer)
+			if (Offer is BybeOffer bybeOffer)
 			{
 				Talsafen.Models.Bybe.Clip clip = await _bybeApi.ClipOfferAsync(bybeOffer);
 				if (clip != null)
