@@ -143,7 +143,7 @@ namespace Talsafen.ViewModels
         {
 			if (Offer is BybeOffer bybeOffer)
 			{
-				Talsafen.Models.Bybe.Clip clip = await _bybeApi.ClipOfferAsync(bybeOffer);
+				Clip clip = await _bybeApi.ClipOfferAsync(bybeOffer);
 				if (clip != null)
 				{
 					if (bybeOffer.Clips == null)
