@@ -21,10 +21,10 @@ namespace Talsafen.ViewModels
 
         public string Source
         {
-            get => source;
+            get => _source;
             set
             {
-                if (String.Equals(source, value, StringComparison.Ordinal))
+                if (String.Equals(_source, value, StringComparison.Ordinal))
                     return;
 
                 value = value.Replace("PROGRAM", Settings.ProgramName)
@@ -43,7 +43,7 @@ namespace Talsafen.ViewModels
                     value = value.Replace("PLATFORM", "apple");
                 }
 
-                SetProperty(ref source, value);
+                SetProperty(ref _source, value);
 
                 // Check if the destination URL is the same as our destination URL
                 // and then add cookies to the webview control
@@ -52,11 +52,11 @@ namespace Talsafen.ViewModels
                     AddExtrasCookies();
                 }
 
-                if (source.StartsWith("http"))
+                if (_source.StartsWith("http"))
                 {
                     UrlSource = new UrlWebViewSource
                     {
-                        Url = source
+                        Url = _source
                     };
                     _useHtml = false;
                 }
@@ -64,7 +64,7 @@ namespace Talsafen.ViewModels
                 {
                     HtmlSource = new HtmlWebViewSource
                     {
-                        Html = source
+                        Html = _source
                     };
                     _useHtml = true;
                 }
@@ -73,7 +73,7 @@ namespace Talsafen.ViewModels
             }
         }
 
-        private string source;
+        private string _source;
 
         private UrlWebViewSource _urlSource;
 
