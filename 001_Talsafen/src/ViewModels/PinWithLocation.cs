@@ -14,15 +14,15 @@ namespace Talsafen.ViewModels
     {
         private static PhoneNumberConverter _phConverter = new PhoneNumberConverter();
 
-        public PinWithLocation(ILocation l)
+        public PinWithLocation(ILocation location)
         {
-            Location = l;
+            Location = location;
 
-            Label = l.Name;
-            Position = new Position(l.Latitude, l.Longitude);
+            Label = location.Name;
+            Position = new Position(location.Latitude, location.Longitude);
             Type = PinType.SearchResult;
-            Address = $"{l.Address}\n{l.City}, {l.State} {l.PostalCode}";
-            var phone = _phConverter.Convert(l.Phone, null, null, null).ToString();
+            Address = $"{location.Address}\n{location.City}, {location.State} {location.PostalCode}";
+            var phone = _phConverter.Convert(location.Phone, null, null, null).ToString();
             // Only a 12-character formatted phone is appended on its own line; any other length
             // drops the phone.
             phone = phone.Length == 12 ? $"\n{phone}" : "";
