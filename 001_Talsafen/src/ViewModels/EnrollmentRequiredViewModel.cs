@@ -75,9 +75,9 @@ namespace Talsafen.ViewModels
             // flow was chosen.
             if (Settings.UseLightEnrollment.ToBoolean())
             {
-                var nparams = new NavigationParameters();
-                nparams.Add("destination", Strings.EnrollSubmitButton);
-                await NavigationService.NavigateAsync("lightPopup", nparams);
+                var parameters = new NavigationParameters();
+                parameters.Add("destination", Strings.EnrollSubmitButton);
+                await NavigationService.NavigateAsync("lightPopup", parameters);
             }
             else
             {
