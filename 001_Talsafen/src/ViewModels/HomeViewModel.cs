@@ -41,7 +41,7 @@ namespace Talsafen.ViewModels
                 analyticsService, deepLinkService, permissions, locationService)
         {
             _clubsService = clubsService;
-            Title = Resx.Strings.HomeTabTitle;
+            Title = Strings.HomeTabTitle;
 
             EnrollCommand = new DelegateCommand(async () => await SignInOrUp(NavigationId.ENROLLMENT, Strings.EnrollSubmitButton));
             LoginCommand = new DelegateCommand(async () => await SignInOrUp(NavigationId.LOGIN, Strings.LoginLoginButton));
