@@ -36,10 +36,10 @@ namespace Talsafen.ViewModels {
 			get {
 				// The employee color needs both the setting turned on and a member group numbered
 				// "1". A null MemberGroups falls back to the standard color.
-				if( Resx.Settings.UseEmployeeBarcodeBackground.ToBoolean() && this._userService.MemberGroups?.Any( m => m.GroupNumber == "1" ) == true ) {
-					return Resx.Colors.EmployeeBarcodeBackgroundColor.ToColor();
+				if( Settings.UseEmployeeBarcodeBackground.ToBoolean() && this._userService.MemberGroups?.Any( m => m.GroupNumber == "1" ) == true ) {
+					return Colors.EmployeeBarcodeBackgroundColor.ToColor();
 				}
-				return Resx.Colors.BarcodeBackgroundColor.ToColor();
+				return Colors.BarcodeBackgroundColor.ToColor();
 			}
 		}
 
