@@ -105,7 +105,7 @@ namespace Talsafen.ViewModels
             }
             // The phone is formatted as a number, so "5551234567" becomes "(555) 123-4567"; an
             // empty phone gives "".
-            return msg.Replace("{newLine}", System.Environment.NewLine)
+            return msg.Replace("{newLine}", Environment.NewLine)
                     .Replace("{programName}", Settings.ProgramDisplayName)
                     .Replace("{phone}", string.IsNullOrEmpty(phoneToUse) ? "" : String.Format("{0:(###) ###-####}", phoneToUse.ToInt64()))
                     .Replace("{contactUsPhone}", Strings.SettingsContactUsToChangeInfoNumber);
