@@ -5,9 +5,6 @@ using System.Linq;
 using Talsafen.Extensions;
 using Newtonsoft.Json;
 using Xamarin.Forms;
-using Command = Xamarin.Forms.Command;
-using DateTime = System.DateTime;
-using String = System.String;
 using Talsafen.Resx;
 
 namespace Talsafen.Models.Bybe
