@@ -368,7 +368,7 @@ namespace Talsafen
             get => triggerId;
             set
             {
-                if (string.Equals(triggerId, value, System.StringComparison.Ordinal))
+                if (string.Equals(triggerId, value, StringComparison.Ordinal))
                     return;
                 triggerId = value;
                 OnPropertyChanged(nameof(TriggerId));
@@ -382,7 +382,7 @@ namespace Talsafen
             get => offerUrl;
             set
             {
-                if (string.Equals(offerUrl, value, System.StringComparison.Ordinal))
+                if (string.Equals(offerUrl, value, StringComparison.Ordinal))
                     return;
                 offerUrl = value;
                 // The expand arrow shows only when OfferUrl is null or empty, so it tracks this

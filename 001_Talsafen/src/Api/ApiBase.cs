@@ -66,7 +66,7 @@ namespace Talsafen.Api {
 
       // Timeouts and cancellations get a timeout message and an analytics event but are not sent
       // to the crash log.
-      if (e is OperationCanceledException || e is TaskCanceledException || e is System.TimeoutException) {
+      if (e is OperationCanceledException || e is TaskCanceledException || e is TimeoutException) {
         await _pageDialogService.DisplayAlertAsync(Strings.GlobalErrorTitle, callName+" "+Strings.ApiTimeoutErrorMessage, Strings.GlobalOkButton);
         _analyticsService.LogEvent("api_timeout", analyticsParameters);
       } else {
