@@ -45,13 +45,13 @@ namespace Talsafen
         /// 100000 is the "no distance known" value. ShortestDistanceVisible hides the distance
         /// while it stays at or above this.
         /// </summary>
-        double shortestDistance = 100000.0;
+        double shortestDistance = Helpers.AppConstant.MAX_OFFER_DISTANCE;
 
         [Newtonsoft.Json.JsonIgnore]
         public double ImageSize => (Application.Current.MainPage.Width - 30) * 0.75;
 
         [Newtonsoft.Json.JsonIgnore]
-        public bool ShortestDistanceVisible => ShortestDistance < 100000;
+        public bool ShortestDistanceVisible => ShortestDistance < Helpers.AppConstant.MAX_OFFER_DISTANCE;
 
         /// <summary>
         /// Android tablets still show the button. On other platforms it appears only on phones, and
@@ -461,7 +461,7 @@ namespace Talsafen
         bool mustClip;
 
 		[Newtonsoft.Json.JsonProperty("clipped")]
-		new public bool Clipped
+		public bool Clipped
         {
             get => clipped;
             set
@@ -491,17 +491,13 @@ namespace Talsafen
         }
         string additionalDetails;
 
-        /// <summary>
-        /// The "new" modifier hides any same-named members of the base types. Code typed as the
-        /// base sees those members, not these.
-        /// </summary>
-        [Newtonsoft.Json.JsonIgnore] new public string ClipButtonText => Clipped ? Strings.ClippedButtonText : Strings.ClipButtonText;
+        [Newtonsoft.Json.JsonIgnore] public string ClipButtonText => Clipped ? Strings.ClippedButtonText : Strings.ClipButtonText;
 
-        [Newtonsoft.Json.JsonIgnore] new public Color ClipButtonColor => Clipped ? Color.Green : Colors.LabelTextColor.ToColor();
+        [Newtonsoft.Json.JsonIgnore] public Color ClipButtonColor => Clipped ? Color.Green : Colors.LabelTextColor.ToColor();
 
-        [Newtonsoft.Json.JsonIgnore] new public bool ExpandArrowVisible => string.IsNullOrEmpty(OfferUrl);
+        [Newtonsoft.Json.JsonIgnore] public bool ExpandArrowVisible => string.IsNullOrEmpty(OfferUrl);
 
-        [Newtonsoft.Json.JsonIgnore] new public int NLines => MustClip ? 4 : 5;
+        [Newtonsoft.Json.JsonIgnore] public int NLines => MustClip ? 4 : 5;
 
         //locations are inherited in the OfferBase class
     }
