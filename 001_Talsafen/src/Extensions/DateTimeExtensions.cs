@@ -12,8 +12,8 @@ namespace Talsafen.Extensions
             // still ahead by month and day.
             var age = today.Year - birthDate.Year;
             // True converts to 1, false to 0.
-            var dayOfYear = Convert.ToInt32(today.Month < birthDate.Month || (today.Month == birthDate.Month && today.Day < birthDate.Day));
-            age = age - dayOfYear;
+            var birthdayAhead = Convert.ToInt32(today.Month < birthDate.Month || (today.Month == birthDate.Month && today.Day < birthDate.Day));
+            age = age - birthdayAhead;
 
             return age;
         }

@@ -18,22 +18,22 @@ namespace Talsafen.Extensions
             int n = me.ShownN;
             while (n< me.FlexView.Children.Count)
             {
-                View vw = me.FlexView.Children[n];
+                View view = me.FlexView.Children[n];
                 // A child counts as shown once its top is above the scroll position, adjusted by
                 // ScrollY_Offset.
-                if (e.ScrollY - me.ScrollY_Offset < vw.Bounds.Y)
+                if (e.ScrollY - me.ScrollY_Offset < view.Bounds.Y)
                     break;
-                var iOf = vw.BindingContext as IOffer;
-                iOf.TrackingStatus |= OffersService.TrackingFlag.Shown;
+                var offer = view.BindingContext as IOffer;
+                offer.TrackingStatus |= OffersService.TrackingFlag.Shown;
 
                 // Also marks the next child, for two-column rows. The loop can then step two
                 // indices per pass.
                 if (n++ < me.FlexView.Children.Count - 1)
                 {
 
-                    vw = me.FlexView.Children[n++];
-                    iOf = vw.BindingContext as IOffer;
-                    iOf.TrackingStatus |= OffersService.TrackingFlag.Shown;
+                    view = me.FlexView.Children[n++];
+                    offer = view.BindingContext as IOffer;
+                    offer.TrackingStatus |= OffersService.TrackingFlag.Shown;
                 }
             }
 
