@@ -87,8 +87,7 @@ namespace Talsafen.Extensions
                     string result = val as string;
                     if (result != null)
                     {
-                        var newObj = JsonConvert.DeserializeObject<T>(result);
-                        return newObj;
+                        return JsonConvert.DeserializeObject<T>(result);
                     }
                 }
                 catch

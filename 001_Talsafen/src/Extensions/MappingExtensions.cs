@@ -31,15 +31,13 @@ namespace Talsafen.Extensions
             if (right > 180)
                 right -= 360;
 
-            BoundingBox box = new BoundingBox()
+            return new BoundingBox()
             {
                 WesternLongitude = left,
                 EasternLongitude = right,
                 NorthernLatitude = top,
                 SouthernLatitude = bottom
             };
-
-            return box;
         }
 
         /// <summary>
@@ -58,9 +56,7 @@ namespace Talsafen.Extensions
 
             Longitude = box.EasternLongitude - longitudeDegrees / 2;
 
-            MapSpan span = new MapSpan(new Position(box.NorthernLatitude - latitudeDegrees / 2, Longitude), latitudeDegrees, longitudeDegrees);
-
-            return span;
+            return new MapSpan(new Position(box.NorthernLatitude - latitudeDegrees / 2, Longitude), latitudeDegrees, longitudeDegrees);
         }
 
 

@@ -10,9 +10,7 @@ namespace Talsafen.Extensions
         /// </summary>
         public static Point GetScreenCoords(this VisualElement view)
         {
-            var x = view.X;
-            var y = view.Y;
-            var point = new Point(x, y);
+            var point = new Point(view.X, view.Y);
 
             while (true)
             {
@@ -20,9 +18,7 @@ namespace Talsafen.Extensions
                 if (parent == null)
                     break;
 
-                var px = parent.X;
-                var py = parent.Y;
-                point = point.Offset(px, py);
+                point = point.Offset(parent.X, parent.Y);
                 view = parent;
             }
 

@@ -16,8 +16,7 @@ namespace Talsafen.Helpers
             // A leading 4 plus the 10 characters at index 6..15 give 11 digits, and the check
             // digit makes 12.
             var upc = "4" + cardNumber.Substring(6, 10);
-            var checkD = CheckDigit(upc);
-            return upc + checkD.ToString();
+            return upc + CheckDigit(upc).ToString();
         }
 
         public static int CheckDigit(string str)
