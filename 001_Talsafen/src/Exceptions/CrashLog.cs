@@ -13,7 +13,7 @@ namespace Talsafen.Exceptions
         /// These fields are static, so every CrashLog instance shares one folder, and the last one
         /// constructed sets the services.
         /// </summary>
-        static string _crashLogPath = Path.Combine(System.Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "CrashLogs");
+        static string _crashLogPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "CrashLogs");
 
         static string _crashLogName = "CrashLog_" + AppInfo.Name.Replace(" ", "_");
 
@@ -119,24 +119,24 @@ namespace Talsafen.Exceptions
                 if ( logs.Length == 0)
                     return;
 
-                var lastCrashLog = "";
+                var allCrashLogs = "";
                 foreach( var log in logs)
                 {
-                    // Joins every log, not only the latest, despite the variable's name.
-                    lastCrashLog += "\r\n\r\n" + File.ReadAllText(log);
+                    // Joins every log, not only the latest.
+                    allCrashLogs += "\r\n\r\n" + File.ReadAllText(log);
                 }
 
-                Xamarin.Essentials.Clipboard.SetTextAsync(lastCrashLog);
+                Clipboard.SetTextAsync(allCrashLogs);
 
                 // Dialogs must be shown on the UI thread.
                 _deviceService.BeginInvokeOnMainThread(() =>
                 {
-                    _userDialogs.Confirm(new Acr.UserDialogs.ConfirmConfig()
+                    _userDialogs.Confirm(new ConfirmConfig()
                     {
                         Title = "Developer Notification:",
                         OkText = "Delete Logs",
                         CancelText = "CANCEL (notifications)   ",
-                        Message = Xamarin.Essentials.AppInfo.Name + " has crashed on previous occasion.\nLog was copied to ClipBoard.\nPaste it to some sharing App." +
+                        Message = AppInfo.Name + " has crashed on previous occasion.\nLog was copied to ClipBoard.\nPaste it to some sharing App." +
                                 (calledWhileUiIsBusy? "\n\n\n(this dialog is slow to respond as the app is still loading)" : ""),
                         OnAction = (result) =>
                         {
