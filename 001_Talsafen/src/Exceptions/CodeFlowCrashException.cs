@@ -7,9 +7,9 @@ namespace Talsafen.Exceptions
     /// </summary>
     public class CodeFlowCrashException : Exception
     {
-        public CodeFlowCrashException(string msg, ExceptionType et) : base(msg)
+        public CodeFlowCrashException(string msg, ExceptionType exceptionType) : base(msg)
         {
-            this.ExceptionType = et;
+            this.ExceptionType = exceptionType;
         }
         public ExceptionType ExceptionType { get; set; }
     }

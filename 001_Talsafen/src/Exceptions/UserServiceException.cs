@@ -7,9 +7,9 @@ namespace Talsafen.Exceptions
     /// </summary>
     public class UserServiceException : Exception
     {
-        public UserServiceException(string msg, ExceptionType et) : base(msg)
+        public UserServiceException(string msg, ExceptionType exceptionType) : base(msg)
         {
-            ExceptionType = et;
+            ExceptionType = exceptionType;
         }
 
         public ExceptionType ExceptionType { get; set; }
