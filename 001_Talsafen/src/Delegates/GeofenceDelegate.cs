@@ -46,16 +46,16 @@ namespace Talsafen.Delegates
                 return;
             var api  = App.Current.Container.Resolve<IKickbackApi>();
 
-            var uSvc = App.Current.Container.Resolve<IUserService>();
+            var userService = App.Current.Container.Resolve<IUserService>();
 
 
             // The server notification needs both the card number and the push token. Without
             // either, nothing is sent.
-            if ( string.IsNullOrWhiteSpace(uSvc.CardNumber)  ||  string.IsNullOrWhiteSpace(uSvc.FirebaseToken) )
+            if ( string.IsNullOrWhiteSpace(userService.CardNumber)  ||  string.IsNullOrWhiteSpace(userService.FirebaseToken) )
                 return;
 
             //notify server of geofence alert here;
-            await api.SendOfferNotification( uSvc.CardNumber, result.RegionId, uSvc.FirebaseToken);
+            await api.SendOfferNotification( userService.CardNumber, result.RegionId, userService.FirebaseToken);
         }
     }
 }
