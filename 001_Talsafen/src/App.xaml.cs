@@ -18,7 +18,6 @@ using Xamarin.Essentials.Interfaces;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
-using Settings = Talsafen.Resx.Settings;
 
 namespace Talsafen
 {
@@ -129,9 +128,9 @@ namespace Talsafen
                 // exactly 5 minutes clears it.
                 if (DateTime.Now - lastOnSleepTime >= TimeSpan.FromMinutes(5))
                 {
-                    if (Container.Resolve(typeof(IOffersService)) is IOffersService offerService)
+                    if (Container.Resolve(typeof(IOffersService)) is IOffersService offersService)
                     {
-                        offerService.ClearTrackingSession();
+                        offersService.ClearTrackingSession();
                     }
                 }
             }
