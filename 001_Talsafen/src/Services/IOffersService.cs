@@ -40,7 +40,7 @@ namespace Talsafen.Services
         void ScheduleTrackOffersOnBackGround(int delayMs);
         Task<bool> UpdateAllBybeOffers(Position? position, bool showLoading = true);
 
-        System.Threading.Tasks.Task<System.Collections.Generic.List<Talsafen.Models.CatalogOffer>> GetCatalogOffers();
+        Task<List<CatalogOffer>> GetCatalogOffers();
         IOffer FindOffer(string offerId);
     }
 }
