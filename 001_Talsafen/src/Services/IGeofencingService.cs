@@ -11,10 +11,10 @@ namespace Talsafen.Services
         bool WaitingForGpsOn { get; }
 
         /// <summary>
-        /// locationResponce has the type TryGetGpsPosition returns, so that result can be passed
+        /// locationResponse has the type TryGetGpsPosition returns, so that result can be passed
         /// straight in.
         /// </summary>
-        Task ToggleGeoFences(bool on, ResponseObj<Position> locationResponce );
+        Task ToggleGeoFences(bool on, ResponseObj<Position> locationResponse );
 
         void ShowPermissionsReminderForNotifyNearbyOffers();
     }

@@ -87,7 +87,7 @@ namespace Talsafen.Services
         Task<Dictionary<string, string>> GetUserAccountInfo();
         Task<UserServiceResponse> CheckActivationCode(string cardNumber, string activationCode);
         Task<UserServiceResponse> CheckCardNumber(string cardNumber);
-        Task<UserServiceResponse> HasActivationCode(string CardNumber);
+        Task<UserServiceResponse> HasActivationCode(string cardNumber);
         /// <summary>
         /// Register and Login take the offers service as a parameter instead of holding one.
         /// </summary>
