@@ -21,7 +21,6 @@ using Xamarin.Essentials.Interfaces;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
 using Position = Xamarin.Forms.Maps.Position;
-using Setting = Talsafen.Resx.Settings;
 
 namespace Talsafen.Services
 {
@@ -98,16 +97,16 @@ namespace Talsafen.Services
                 RadiusOptions = new List<CheckedData>();
                 var isFound = false;
                 var miOptions = new[] { 5, 25, 50 };
-                foreach (var checkedIndex in miOptions)
+                foreach (var radius in miOptions)
                 {
-                    var option = $"Within {checkedIndex} mi.";
-                    if (!isFound && checkedIndex >= _selectedRadius)
+                    var option = $"Within {radius} mi.";
+                    if (!isFound && radius >= _selectedRadius)
                     {
                         isFound = true;
-                        RadiusOptions.Add(new CheckedData(option, true, checkedIndex));
-                        SelectedRadius = checkedIndex;
+                        RadiusOptions.Add(new CheckedData(option, true, radius));
+                        SelectedRadius = radius;
                     }
-                    else RadiusOptions.Add(new CheckedData(option, false, checkedIndex));
+                    else RadiusOptions.Add(new CheckedData(option, false, radius));
                 }
 
                 if (!isFound) SelectedRadius = int.MaxValue;
@@ -204,8 +203,8 @@ namespace Talsafen.Services
 
         public async Task<bool> UpdateAllBybeOffers(Position? position, bool showLoading = true)
         {
-            if (string.IsNullOrWhiteSpace(Setting.BybeUserName) ||
-                string.IsNullOrWhiteSpace(Setting.BybePassword))
+            if (string.IsNullOrWhiteSpace(Settings.BybeUserName) ||
+                string.IsNullOrWhiteSpace(Settings.BybePassword))
                 return false;
 
             // Without the alcohol opt-in, any rebate offers already merged are removed and the
@@ -347,7 +346,7 @@ namespace Talsafen.Services
             // recomputed, from the current position.
             if (!shouldUpdate && ((DateTime.Now - LastOffersUpdate).TotalHours < 1.00))
             {
-                foreach (var m in _allOffers) m.ShortestDistance = FindShortestDistance(position, m.OfferLocations);
+                foreach (var offer in _allOffers) offer.ShortestDistance = FindShortestDistance(position, offer.OfferLocations);
                 return false;
             }
 
@@ -573,23 +572,23 @@ namespace Talsafen.Services
                 var kbTracking = new TrackingSet();
                 var vendorTracking = new Dictionary<string, TrackingSet>();
                 TrackingSet tracking;
-                foreach (var os in copyOf_allOffers_toTrack)
+                foreach (var offer in copyOf_allOffers_toTrack)
                 {
                     string offerId;
                     // Offers with no vendor are tracked by their own id. Vendor offers are tracked
                     // by their external id, grouped per vendor.
-                    if (string.IsNullOrEmpty(os.VendorName))
+                    if (string.IsNullOrEmpty(offer.VendorName))
                     {
-                        offerId = os.Id;
+                        offerId = offer.Id;
                         tracking = kbTracking;
                     }
                     else
                     {
-                        offerId = os.ExternalId;
-                        if (!vendorTracking.TryGetValue(os.VendorName, out tracking))
+                        offerId = offer.ExternalId;
+                        if (!vendorTracking.TryGetValue(offer.VendorName, out tracking))
                         {
                             tracking = new TrackingSet();
-                            vendorTracking.Add(os.VendorName, tracking);
+                            vendorTracking.Add(offer.VendorName, tracking);
                         }
                     }
 
@@ -597,12 +596,12 @@ namespace Talsafen.Services
                     // session is cleared. The lists are comma-terminated.
                     if (_sessionDeliveredOffers.Add(offerId)) tracking.Delivered.Append($"{offerId},");
 
-                    if ((int)os.TrackingStatus > 0)
+                    if ((int)offer.TrackingStatus > 0)
                     {
-                        if (os.TrackingStatus.HasFlag(TrackingFlag.Shown))
+                        if (offer.TrackingStatus.HasFlag(TrackingFlag.Shown))
                             if (_sessionShownOffers.Add(offerId))
                                 tracking.Shown.Append($"{offerId},");
-                        if (os.TrackingStatus.HasFlag(TrackingFlag.Clicked))
+                        if (offer.TrackingStatus.HasFlag(TrackingFlag.Clicked))
                             if (_sessionClickedOffers.Add(offerId))
                                 tracking.Clicked.Append($"{offerId},");
                     }
@@ -614,9 +613,9 @@ namespace Talsafen.Services
                 // pass null so those ids are not sent twice.
                 if (vendorTracking.Count == 0) TrackAllStatuses(cardNumber, kbTracking, null, null);
                 else
-                    foreach (var k in vendorTracking.Keys)
+                    foreach (var vendorName in vendorTracking.Keys)
                     {
-                        TrackAllStatuses(cardNumber, kbTracking, k, vendorTracking[k]);
+                        TrackAllStatuses(cardNumber, kbTracking, vendorName, vendorTracking[vendorName]);
                         kbTracking = null;
                     }
             }
