@@ -12,7 +12,6 @@ using Prism.Navigation;
 using Prism.Services;
 using Plugin.Geofence;
 using Xamarin.Forms;
-using kb = Talsafen.Api;
 using Talsafen.Api.Responses;
 using Talsafen.Converters;
 using Talsafen.Exceptions;
@@ -171,9 +170,9 @@ namespace Talsafen.Services
         public string[] YearValues { get; } = Enumerable.Range(1900, DateTime.Now.Year - 1900 + 1).Reverse().Select((x) => x.ToString()).ToArray();
 
 
-        private Api.IKickbackApi _kickbackApi;
+        private IKickbackApi _kickbackApi;
         private ISecureStorage _secureStorage;
-        private Api.IAgeVerificationApi _ageVerificationApi;
+        private IAgeVerificationApi _ageVerificationApi;
         private IPageDialogService _pageDialogService;
         private IAnalyticsService _analyticsService;
         private IPreferences _preferences;
@@ -189,7 +188,7 @@ namespace Talsafen.Services
 
         public bool UseAgeVerification;
 
-        public UserService(Api.IKickbackApi kickbackApi, ISecureStorage secureStorage, Api.IAgeVerificationApi ageVerificationApi,
+        public UserService(IKickbackApi kickbackApi, ISecureStorage secureStorage, IAgeVerificationApi ageVerificationApi,
             IPageDialogService pageDialogService, IAnalyticsService analyticsService, IPreferences preferences,
             INavigationService navigationService, IClubsService clubsService, IPromoService promoService,
             IProgramPropertiesService programPropertiesService, IGeofencingService geofencingService)
@@ -903,7 +902,7 @@ namespace Talsafen.Services
                 // The member's info is read back as well, so the profile shows and sends what was saved.
                 await GetUserAccountInfo();
             }
-            else if (updateResponse.StatusCode == kb.KickbackStatusCode.PhoneVerificationRequired)
+            else if (updateResponse.StatusCode == KickbackStatusCode.PhoneVerificationRequired)
             {
                 // already updated, go to pin request
                 response.Response = UserServiceUIResponse.PhoneVerificationRequired;
