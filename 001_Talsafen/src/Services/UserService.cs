@@ -182,7 +182,7 @@ namespace Talsafen.Services
         private IProgramPropertiesService _programPropertiesService;
         private IGeofencingService _geofencingService;
 
-        private DateTime AgeCheckerRequestTimer;
+        private DateTime _ageCheckerRequestTime;
         private bool _isShowRestrictedAlowed = false;
         private string _phoneExpectingVerification;
 
@@ -518,12 +518,12 @@ namespace Talsafen.Services
                 //user starts typing phone - it automatically registeres card  for the user - this makes little sense given that the cards are not unique for user
                 //i.e. in this method  ( if there is no uniqueness for logins) we should be doing much more checks
 
-                var physNumberFromFields = fields.FirstOrDefault((x) => x.Name == "mobile");
+                var mobileFromFields = fields.FirstOrDefault((x) => x.Name == "mobile");
 
                 // A changed phone, last name, first name or card number, checked in that order,
                 // means the fields belong to someone else. In that case the stored card is not
                 // marked registered here.
-                if ((physNumberFromFields != null)  &&  (physNumberFromFields.Value != Mobile) )
+                if ((mobileFromFields != null)  &&  (mobileFromFields.Value != Mobile) )
                 {
                     needCheckIfCardNumbWithLastName = true;
                 }
@@ -1270,9 +1270,9 @@ namespace Talsafen.Services
                     // A status check within five minutes of the last request returns the
                     // processing message and sends nothing new. For example, a request at 10:00
                     // and a check at 10:03 show the message, while a check at 10:06 creates a
-                    // fresh verification. AgeCheckerRequestTimer is only held in memory, so a new
+                    // fresh verification. _ageCheckerRequestTime is only held in memory, so a new
                     // instance starts from DateTime.MinValue and re-requests at once.
-                    if(DateTime.Now < AgeCheckerRequestTimer.AddMinutes(5))
+                    if(DateTime.Now < _ageCheckerRequestTime.AddMinutes(5))
                     {
                         return Resx.Strings.AgeVerificationProcessingMessage;
                     }
@@ -1284,7 +1284,7 @@ namespace Talsafen.Services
                         verificationStatus = createVerifyResult.Status;
                         uuid = createVerifyResult.Uuid;
                         AgeCheckerUuid = uuid;
-                        AgeCheckerRequestTimer = DateTime.Now;
+                        _ageCheckerRequestTime = DateTime.Now;
                     }
                 }
         } 
@@ -1294,7 +1294,7 @@ namespace Talsafen.Services
                     verificationStatus = createVerifyResult.Status;
                     uuid = createVerifyResult.Uuid;
                     AgeCheckerUuid = uuid;
-                    AgeCheckerRequestTimer = DateTime.Now;
+                    _ageCheckerRequestTime = DateTime.Now;
                 }
 
                 // Acceptance is compared case-insensitively, but the photo_id and phone_validation
@@ -1383,12 +1383,12 @@ namespace Talsafen.Services
                 tobaccoOffers.Value = result ? "1" : "0";
             }
 
-            var alcholOffers = nameValues.FromKey("alcohol_offers");
-            if (alcholOffers != null)
+            var alcoholOffers = nameValues.FromKey("alcohol_offers");
+            if (alcoholOffers != null)
             {
                 //Parse and change to a 0 or 1
-                bool.TryParse(alcholOffers.Value, out bool result);
-                alcholOffers.Value = result ? "1" : "0";
+                bool.TryParse(alcoholOffers.Value, out bool result);
+                alcoholOffers.Value = result ? "1" : "0";
             }
         }
 
