@@ -391,7 +391,7 @@ namespace Talsafen.Services
                 _curRestriction = value;
                 // This is persisted under the key that Logout removes. Setting null throws here
                 // because Tag is read from the value.
-                Xamarin.Essentials.Preferences.Set("RestrictedOffersFilter", _curRestriction.Tag);
+                Preferences.Set("RestrictedOffersFilter", _curRestriction.Tag);
             }
         }
 
