@@ -612,7 +612,7 @@ namespace Talsafen.Services
                 return new UserServiceResponse(UserServiceUIResponse.HttpException, ErrorMessage: loginResponse.HttpException.Message);
             // Only status 4 with this exact message counts as bad credentials. Every other failure
             // is reported as a server error.
-            if (loginResponse.Status == 4 && loginResponse.Message == "Invalid Credentials.")
+            if (loginResponse.StatusCode == KickbackStatusCode.FatalError && loginResponse.Message == "Invalid Credentials.")
                 return new UserServiceResponse(UserServiceUIResponse.ValidateCredentialsFailed, ErrorMessage: loginResponse?.Message ?? loginResponse?.HttpException?.Message ?? "");
             else
                 return new UserServiceResponse(UserServiceUIResponse.LoginFailedServerError, ErrorMessage: loginResponse?.Message ?? loginResponse?.HttpException?.InnerException?.Message ?? loginResponse?.HttpException?.Message ?? "");
