@@ -197,8 +197,8 @@ namespace Talsafen.Services
             var now = DateTime.Now;
             // Elapsed time in fractional days. A stored value of DateTime.MinValue gives a huge
             // gap, so the first reminder shows at once.
-            var t = (now - LastReminderNotifyOffers).TotalDays;
-            if (t < 1)
+            var elapsedDays = (now - LastReminderNotifyOffers).TotalDays;
+            if (elapsedDays < 1)
             {
                 return;
             }
