@@ -158,7 +158,7 @@ namespace Talsafen.Services
                 {
                     var now = DateTime.Now;
 
-                    var location = null as Location;
+                    Location location = null;
 
                     // A fix less than 4 seconds old is reused instead of querying the GPS again.
                     if (LastGpsPosition != null && (now - _lastGetLocation).TotalSeconds < 4)
