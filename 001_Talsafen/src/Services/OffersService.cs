@@ -28,7 +28,7 @@ namespace Talsafen.Services
     {
         private const string SELECTED_RADIUS = "SelectedRadius";
         private const string OFFERS_UPDATE_RESET_SHOWN = "ScrollUpResetShownOffers";
-        private const double DISTANCE_NOT_FOUND = 100000d;
+        private const double DISTANCE_NOT_FOUND = AppConstant.MAX_OFFER_DISTANCE;
         private const int INITIAL_OFFERS_TO_SHOW = 4;
 
         /// <summary>
