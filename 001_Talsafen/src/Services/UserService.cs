@@ -832,15 +832,15 @@ namespace Talsafen.Services
                 }
             }
 
-            int gender = 0; // 0 = neither, 1 = female 2 = male
+            int gender = GenderId.UNKNOWN; // 0 = neither, 1 = female 2 = male
             // The match is exact and case-sensitive. Any other prefix, such as "Mr.", gives 0.
             if (prefix.Value == "Mr")
             {
-                gender = 2;
+                gender = GenderId.MALE;
             }
             else if (prefix.Value == "Miss" || prefix.Value == "Mrs" || prefix.Value == "Ms")
             {
-                gender = 1;
+                gender = GenderId.FEMALE;
             }
             return new NameValue("gender", gender.ToString());
         }
