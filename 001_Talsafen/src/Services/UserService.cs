@@ -12,7 +12,6 @@ using Prism.Navigation;
 using Prism.Services;
 using Plugin.Geofence;
 using Xamarin.Forms;
-using kb = Talsafen.Api;
 using Talsafen.Api.Responses;
 using Talsafen.Converters;
 using Talsafen.Exceptions;
@@ -171,9 +170,9 @@ namespace Talsafen.Services
         public string[] YearValues { get; } = Enumerable.Range(1900, DateTime.Now.Year - 1900 + 1).Reverse().Select((x) => x.ToString()).ToArray();
 
 
-        private Api.IKickbackApi _kickbackApi;
+        private IKickbackApi _kickbackApi;
         private ISecureStorage _secureStorage;
-        private Api.IAgeVerificationApi _ageVerificationApi;
+        private IAgeVerificationApi _ageVerificationApi;
         private IPageDialogService _pageDialogService;
         private IAnalyticsService _analyticsService;
         private IPreferences _preferences;
@@ -183,13 +182,13 @@ namespace Talsafen.Services
         private IProgramPropertiesService _programPropertiesService;
         private IGeofencingService _geofencingService;
 
-        private DateTime AgeCheckerRequestTimer;
+        private DateTime _ageCheckerRequestTime;
         private bool _isShowRestrictedAlowed = false;
         private string _phoneExpectingVerification;
 
         public bool UseAgeVerification;
 
-        public UserService(Api.IKickbackApi kickbackApi, ISecureStorage secureStorage, Api.IAgeVerificationApi ageVerificationApi,
+        public UserService(IKickbackApi kickbackApi, ISecureStorage secureStorage, IAgeVerificationApi ageVerificationApi,
             IPageDialogService pageDialogService, IAnalyticsService analyticsService, IPreferences preferences,
             INavigationService navigationService, IClubsService clubsService, IPromoService promoService,
             IProgramPropertiesService programPropertiesService, IGeofencingService geofencingService)
@@ -392,7 +391,7 @@ namespace Talsafen.Services
                 _curRestriction = value;
                 // This is persisted under the key that Logout removes. Setting null throws here
                 // because Tag is read from the value.
-                Xamarin.Essentials.Preferences.Set("RestrictedOffersFilter", _curRestriction.Tag);
+                Preferences.Set("RestrictedOffersFilter", _curRestriction.Tag);
             }
         }
 
@@ -519,12 +518,12 @@ namespace Talsafen.Services
                 //user starts typing phone - it automatically registeres card  for the user - this makes little sense given that the cards are not unique for user
                 //i.e. in this method  ( if there is no uniqueness for logins) we should be doing much more checks
 
-                var physNumberFromFields = fields.FirstOrDefault((x) => x.Name == "mobile");
+                var mobileFromFields = fields.FirstOrDefault((x) => x.Name == "mobile");
 
                 // A changed phone, last name, first name or card number, checked in that order,
                 // means the fields belong to someone else. In that case the stored card is not
                 // marked registered here.
-                if ((physNumberFromFields != null)  &&  (physNumberFromFields.Value != Mobile) )
+                if ((mobileFromFields != null)  &&  (mobileFromFields.Value != Mobile) )
                 {
                     needCheckIfCardNumbWithLastName = true;
                 }
@@ -613,7 +612,7 @@ namespace Talsafen.Services
                 return new UserServiceResponse(UserServiceUIResponse.HttpException, ErrorMessage: loginResponse.HttpException.Message);
             // Only status 4 with this exact message counts as bad credentials. Every other failure
             // is reported as a server error.
-            if (loginResponse.Status == 4 && loginResponse.Message == "Invalid Credentials.")
+            if (loginResponse.StatusCode == KickbackStatusCode.FatalError && loginResponse.Message == "Invalid Credentials.")
                 return new UserServiceResponse(UserServiceUIResponse.ValidateCredentialsFailed, ErrorMessage: loginResponse?.Message ?? loginResponse?.HttpException?.Message ?? "");
             else
                 return new UserServiceResponse(UserServiceUIResponse.LoginFailedServerError, ErrorMessage: loginResponse?.Message ?? loginResponse?.HttpException?.InnerException?.Message ?? loginResponse?.HttpException?.Message ?? "");
@@ -833,15 +832,15 @@ namespace Talsafen.Services
                 }
             }
 
-            int gender = 0; // 0 = neither, 1 = female 2 = male
+            int gender = GenderId.UNKNOWN; // 0 = neither, 1 = female 2 = male
             // The match is exact and case-sensitive. Any other prefix, such as "Mr.", gives 0.
             if (prefix.Value == "Mr")
             {
-                gender = 2;
+                gender = GenderId.MALE;
             }
             else if (prefix.Value == "Miss" || prefix.Value == "Mrs" || prefix.Value == "Ms")
             {
-                gender = 1;
+                gender = GenderId.FEMALE;
             }
             return new NameValue("gender", gender.ToString());
         }
@@ -903,7 +902,7 @@ namespace Talsafen.Services
                 // The member's info is read back as well, so the profile shows and sends what was saved.
                 await GetUserAccountInfo();
             }
-            else if (updateResponse.StatusCode == kb.KickbackStatusCode.PhoneVerificationRequired)
+            else if (updateResponse.StatusCode == KickbackStatusCode.PhoneVerificationRequired)
             {
                 // already updated, go to pin request
                 response.Response = UserServiceUIResponse.PhoneVerificationRequired;
@@ -1271,9 +1270,9 @@ namespace Talsafen.Services
                     // A status check within five minutes of the last request returns the
                     // processing message and sends nothing new. For example, a request at 10:00
                     // and a check at 10:03 show the message, while a check at 10:06 creates a
-                    // fresh verification. AgeCheckerRequestTimer is only held in memory, so a new
+                    // fresh verification. _ageCheckerRequestTime is only held in memory, so a new
                     // instance starts from DateTime.MinValue and re-requests at once.
-                    if(DateTime.Now < AgeCheckerRequestTimer.AddMinutes(5))
+                    if(DateTime.Now < _ageCheckerRequestTime.AddMinutes(5))
                     {
                         return Resx.Strings.AgeVerificationProcessingMessage;
                     }
@@ -1285,7 +1284,7 @@ namespace Talsafen.Services
                         verificationStatus = createVerifyResult.Status;
                         uuid = createVerifyResult.Uuid;
                         AgeCheckerUuid = uuid;
-                        AgeCheckerRequestTimer = DateTime.Now;
+                        _ageCheckerRequestTime = DateTime.Now;
                     }
                 }
         } 
@@ -1295,7 +1294,7 @@ namespace Talsafen.Services
                     verificationStatus = createVerifyResult.Status;
                     uuid = createVerifyResult.Uuid;
                     AgeCheckerUuid = uuid;
-                    AgeCheckerRequestTimer = DateTime.Now;
+                    _ageCheckerRequestTime = DateTime.Now;
                 }
 
                 // Acceptance is compared case-insensitively, but the photo_id and phone_validation
@@ -1384,12 +1383,12 @@ namespace Talsafen.Services
                 tobaccoOffers.Value = result ? "1" : "0";
             }
 
-            var alcholOffers = nameValues.FromKey("alcohol_offers");
-            if (alcholOffers != null)
+            var alcoholOffers = nameValues.FromKey("alcohol_offers");
+            if (alcoholOffers != null)
             {
                 //Parse and change to a 0 or 1
-                bool.TryParse(alcholOffers.Value, out bool result);
-                alcholOffers.Value = result ? "1" : "0";
+                bool.TryParse(alcoholOffers.Value, out bool result);
+                alcoholOffers.Value = result ? "1" : "0";
             }
         }
 
