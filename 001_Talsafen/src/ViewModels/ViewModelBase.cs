@@ -25,8 +25,8 @@ namespace Talsafen.ViewModels
 
         public INavigationService NavigationService { get; }
 
-        Services.IAnalyticsService analyticsService;
-        protected Services.IAnalyticsService AnalyticsService
+        IAnalyticsService analyticsService;
+        protected IAnalyticsService AnalyticsService
         {
             get => analyticsService;
             set
