@@ -369,7 +369,7 @@ namespace Talsafen.ViewModels
             var validationResults = new List<ValidationResult>();
             // RequiredFieldAttribute is applied here in code, not by attribute, so every field is
             // checked for it.
-            Validator.TryValidateValue(field, validationContext, validationResults, (new RequiredFieldAttribute[] { new RequiredFieldAttribute() { ErrorMessage = "Required field" } }));
+            Validator.TryValidateValue(field, validationContext, validationResults, new RequiredFieldAttribute[] { new RequiredFieldAttribute() { ErrorMessage = "Required field" } });
             Validator.TryValidateObject(field, validationContext, validationResults);
             // ErrorText shows only the first message, and becomes null when the field is valid.
             field.ErrorText = validationResults?.FirstOrDefault()?.ErrorMessage;
@@ -435,7 +435,7 @@ namespace Talsafen.ViewModels
         protected virtual void HandleValidationResults(List<ValidationResult> validationResults, string propertyName = "")
         {
             // A result that names several members is stored under each of them.
-            IEnumerable<IGrouping<string, ValidationResult>> groupedResults = validationResults.SelectMany(results => results.MemberNames, (results, memberNames) => new { memberNames, results }).GroupBy(a => a.memberNames, a => a.results).Select(groups => groups);
+            IEnumerable<IGrouping<string, ValidationResult>> groupedResults = validationResults.SelectMany(results => results.MemberNames, (results, memberNames) => new { memberNames, results }).GroupBy(a => a.memberNames, a => a.results);
 
             var generalResults = validationResults.Where(results => results.MemberNames.Any() == false);
 
