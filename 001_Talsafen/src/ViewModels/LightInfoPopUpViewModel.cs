@@ -96,13 +96,13 @@ namespace Talsafen.ViewModels
             try
             {
                 // update CardLengths
-                var cardLenths = Resx.Settings.CardLengths.Split(',').ToList().ConvertAll(int.Parse);
-                if (cardLenths.Any())
+                var cardLengths = Resx.Settings.CardLengths.Split(',').ToList().ConvertAll(int.Parse);
+                if (cardLengths.Any())
                 {
-                    MinCardLength = cardLenths.Min();
+                    MinCardLength = cardLengths.Min();
                     // Upper bound allows for one separator per four digits, minus one. Example:
                     // with lengths "16,19", Min is 16 and Max is 19 + 19/4 - 1 = 22.
-                    MaxCardLength = cardLenths.Max() + cardLenths.Max() / 4 - 1;
+                    MaxCardLength = cardLengths.Max() + cardLengths.Max() / 4 - 1;
                 }
             }
             catch (InvalidCastException)
