@@ -223,9 +223,9 @@ namespace Talsafen.ViewModels
                                 }
                                 // have to access this prop on new list.  IE "CustomFields" for VMs can't be more dynamic than the object they are associated with
 
-                                if (CustomFields.FirstOrDefault(f => f.Name == "State") is EnrollmentField<StateAbbreviation> stateValidator)
+                                if (CustomFields.FirstOrDefault(f => f.Name == "State") is EnrollmentField<StateAbbreviation> stateField)
                                 {
-                                    stateValidator.Value = null;
+                                    stateField.Value = null;
                                 }
                             };
                             // The handler is attached first so that this default also runs it and
