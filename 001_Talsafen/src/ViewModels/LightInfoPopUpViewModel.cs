@@ -424,7 +424,7 @@ namespace Talsafen.ViewModels
 
         public async Task<bool> Login()
         {
-			List<NameValue> registerParameters = new List<NameValue>();
+			List<NameValue> loginParameters = new List<NameValue>();
 			foreach (EnrollmentField field in CustomFields)
 			{
 				if (field.Name == "cardorphone")
@@ -436,11 +436,11 @@ namespace Talsafen.ViewModels
 						// becomes "5551234567" and is sent as mobile.
 						if (regex.Replace(cardOrPhone.Value, "").Length == 10)
 						{
-							registerParameters.Add(new NameValue("mobile", cardOrPhone.Value));
+							loginParameters.Add(new NameValue("mobile", cardOrPhone.Value));
 						}
 						else
 						{
-							registerParameters.Add(new NameValue("cardnumber", cardOrPhone.Value));
+							loginParameters.Add(new NameValue("cardnumber", cardOrPhone.Value));
 						}
 					}
 				}
@@ -448,10 +448,10 @@ namespace Talsafen.ViewModels
 				{
 					// A null value is sent as an empty string, so every field always appears in
 					// the request.
-					registerParameters.Add(new NameValue(field.Name, (field.GetValue() ?? "").ToString()));
+					loginParameters.Add(new NameValue(field.Name, (field.GetValue() ?? "").ToString()));
 				}
 			}
-            var loginResult = await _userService.Login(registerParameters, _offersService, true);
+            var loginResult = await _userService.Login(loginParameters, _offersService, true);
 
             if (loginResult.Response != UserServiceUIResponse.LoginSucceeded)
             {
