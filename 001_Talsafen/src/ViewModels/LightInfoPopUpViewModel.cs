@@ -606,7 +606,7 @@ namespace Talsafen.ViewModels
                     // cannot run as written.
                     if (CardNumberField == null)
                     {
-                        PageDialogService.DisplayAlertAsync("Unable to start Kiosk Mode", "An unknown error has occured", Resx.Strings.GlobalOkButton);
+                        PageDialogService.DisplayAlertAsync("Unable to start Kiosk Mode", "An unknown error has occured", Strings.GlobalOkButton);
                         return;
                     }
                     // Entering kiosk mode clears any card number left from before, then starts
@@ -642,7 +642,7 @@ namespace Talsafen.ViewModels
             }
             else
             {
-                PageDialogService.DisplayAlertAsync(Resx.Strings.CardEntrySwipeErrorTitle, Resx.Strings.CardEntrySwipeErrorMessage, Resx.Strings.GlobalOkButton);
+                PageDialogService.DisplayAlertAsync(Strings.CardEntrySwipeErrorTitle, Strings.CardEntrySwipeErrorMessage, Strings.GlobalOkButton);
                 // When a swipe can't be read, the reader is started again so the member can retry.
                 _kioskService.StartSwipe();
             }
