@@ -586,7 +586,7 @@ namespace Talsafen.ViewModels
             base.OnAppearing();
 
             // Guided Access and swipe readers are handled only on iOS tablets.
-            if (Device.Idiom == TargetIdiom.Tablet && Device.RuntimePlatform == "iOS")
+            if (Device.Idiom == TargetIdiom.Tablet && Device.RuntimePlatform == Device.iOS)
             {
                 _kioskService.RegisterGuidedAccessDidChangeNotification(GuidedAccessChanged);
                 if (IsKiosk)
@@ -598,7 +598,7 @@ namespace Talsafen.ViewModels
 
         public void GuidedAccessChanged()
         {
-            if (Device.Idiom == TargetIdiom.Tablet && Device.RuntimePlatform == "iOS")
+            if (Device.Idiom == TargetIdiom.Tablet && Device.RuntimePlatform == Device.iOS)
             {
                 if (IsKiosk)
                 {
