@@ -37,7 +37,7 @@ namespace Talsafen.ViewModels
         public EnrollmentField<string> CardNumberField;
 
         public LightInfoPopUpViewModel(IPreferences preferences, IUserService userService, IUserDialogs userDialogs, INavigationService navigationService,
-                                IPageDialogService pageDialogService, Prism.Services.IDeviceService deviceService,
+                                IPageDialogService pageDialogService, IDeviceService deviceService,
                                        IAnalyticsService analyticsService,IClubsService clubsService, IOffersService offersService, IPromoService promoService, IKickbackApi api, IKioskService kioskService, IProgramPropertiesService programPropertiesService)
                                 : base (navigationService, pageDialogService, deviceService, analyticsService)
         {
