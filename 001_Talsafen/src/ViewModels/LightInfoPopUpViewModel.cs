@@ -377,7 +377,7 @@ namespace Talsafen.ViewModels
             // cardnumber, cardorphone, phone and mobile.
             if (!(CustomFields.FirstOrDefault(f => f.Name.Contains("card") || f.Name.Contains("phone") || f.Name.Contains("mobile")) is EnrollmentField<string> phoneOrCardField))
             {
-                throw new CodeFlowCrashException($"Unable to parse card or phone number", ExceptionType.InvalidCodeFlow);
+                throw new CodeFlowCrashException("Unable to parse card or phone number", ExceptionType.InvalidCodeFlow);
             }
 
             ValidateEnrollmentField(phoneOrCardField);
@@ -466,7 +466,7 @@ namespace Talsafen.ViewModels
 
                     if (!(CustomFields.FirstOrDefault(f => f.Name == "PIN") is EnrollmentField<string> pinField))
                     {
-                        throw new CodeFlowCrashException($"An unexpected error occurred", ExceptionType.InvalidCodeFlow);
+                        throw new CodeFlowCrashException("An unexpected error occurred", ExceptionType.InvalidCodeFlow);
                     }
                     pinField.ErrorText = loginResult.ErrorMessage;
                 }
