@@ -16,6 +16,7 @@ using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xamarin.Essentials.Interfaces;
 using Xamarin.Forms;
@@ -413,8 +414,8 @@ namespace Talsafen.ViewModels
         {
             // Takes the first run of digits that follows a non-digit, e.g. ";6012345678?" gives
             // "6012345678"; digits at the very start of the data are not captured as that match.
-            System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex("[^0-9]([0-9]+)");
-            System.Text.RegularExpressions.Match match = regex.Match(result);
+            Regex regex = new Regex("[^0-9]([0-9]+)");
+            Match match = regex.Match(result);
             if (match.Success)
             {
                 var card = match.Groups[1].Value;
