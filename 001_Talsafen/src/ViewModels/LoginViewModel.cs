@@ -81,10 +81,10 @@ namespace Talsafen.ViewModels
             ForgotPasswordCommand = new DelegateCommand((async () => await ForgotPassword()));
             // Every comma-separated entry in Settings.CardLengths must parse as an integer, or
             // construction throws a FormatException; only the longest length is used.
-            var cardLengthTest = Settings.CardLengths.Split(',').Select(x => int.Parse(x)).Max();
+            var longestCardLength = Settings.CardLengths.Split(',').Select(x => int.Parse(x)).Max();
             // Leaves room for one separator per four digits of the longest card. For example, a
             // longest length of 16 gives 16 + 4 - 1 = 19 characters.
-            MaxLength = (cardLengthTest + (cardLengthTest / 4)) - 1;
+            MaxLength = (longestCardLength + (longestCardLength / 4)) - 1;
         }
 
 
