@@ -325,7 +325,7 @@ namespace Talsafen.ViewModels
             _userDialogs.HideLoading();
             // A status code of zero is treated as success. Any other code without an HTTP
             // exception shows the server's message.
-            if (response.StatusCode == 0)
+            if (response.StatusCode == KickbackStatusCode.Success)
             {
                 await PageDialogService.DisplayAlertAsync("Reset PIN link sent.", Strings.PasswordResetMessage, Strings.GlobalOkButton);
             }
