@@ -109,7 +109,7 @@ namespace Talsafen.ViewModels
         /// <summary>
         /// The menu is built last, and building it also sets SelectedMenuItem to the first entry.
         /// </summary>
-        public MainViewModel(IKickbackApi _kickbackApi, UserDialogs userDialogs,
+        public MainViewModel(IKickbackApi kickbackApi, UserDialogs userDialogs,
                              INavigationService navigationService, ICrashLog crashLog,
                              IPageDialogService pageDialogService, IDeviceService deviceService,
                              IUserService userService, IAnalyticsService analyticsService,
@@ -117,7 +117,7 @@ namespace Talsafen.ViewModels
                              IClubsService clubsService,
                              IOffersService offersService) : base(navigationService, pageDialogService, deviceService, analyticsService)
         {
-            IsLoggedInBinding = _kickbackApi;
+            IsLoggedInBinding = kickbackApi;
             _userService = userService;
             _walletService = walletService;
             _clubsService = clubsService;
