@@ -11,7 +11,7 @@ using Talsafen.Services;
 using Talsafen.Resx;
 using Talsafen.Extensions;
 using System.Threading.Tasks;
-using UserDialogs = Acr.UserDialogs.IUserDialogs;
+using Acr.UserDialogs;
 using Xamarin.Essentials;
 using Talsafen.Helpers;
 
@@ -59,7 +59,7 @@ namespace Talsafen.ViewModels
         IClubsService _clubsService;
         IOffersService _offersService;
 
-        UserDialogs _userDialogs;
+        IUserDialogs _userDialogs;
         ICrashLog _crashLog;
 
         DelegateCommand _logoutCommand;
@@ -109,7 +109,7 @@ namespace Talsafen.ViewModels
         /// <summary>
         /// The menu is built last, and building it also sets SelectedMenuItem to the first entry.
         /// </summary>
-        public MainViewModel(IKickbackApi kickbackApi, UserDialogs userDialogs,
+        public MainViewModel(IKickbackApi kickbackApi, IUserDialogs userDialogs,
                              INavigationService navigationService, ICrashLog crashLog,
                              IPageDialogService pageDialogService, IDeviceService deviceService,
                              IUserService userService, IAnalyticsService analyticsService,
@@ -217,7 +217,7 @@ namespace Talsafen.ViewModels
         /// </summary>
         public void PopUpDevMode()
         {
-            _userDialogs.Prompt(new Acr.UserDialogs.PromptConfig
+            _userDialogs.Prompt(new PromptConfig
             {
                 Title = "Developer Notification:",
                 Message = $"App Version : {AppInfo.Version}" + "\r\n" + "Will show crash reports on start up.",
