@@ -269,10 +269,10 @@ namespace Talsafen.ViewModels
 
             // This flag is true only for the promo code entry, which matches by localized title,
             // and it is passed as useModalNavigation.
-            bool useAbsolutePath = menuItem.Title == Resx.Strings.PromoCodeMenuItem;
+            bool useModalNavigation = menuItem.Title == Resx.Strings.PromoCodeMenuItem;
 
             var result = await NavigationService.NavigateAsync(menuItem.NavigationId, menuItem.NavigationParameters
-                                                  , useModalNavigation:useAbsolutePath);
+                                                  , useModalNavigation:useModalNavigation);
             // A failed navigation selects the previous entry again, so tapping this one retries.
             if (!result.Success)
                 SelectedMenuItem = previousMenuItem;
