@@ -180,7 +180,7 @@ namespace Talsafen.ViewModels
             _offersService.LastOffersUpdate = _offersService.LastBybeOffersUpdate = DateTime.MinValue;
 
             _userService.Logout();
-            Prism.Navigation.INavigationResult result = null;
+            INavigationResult result = null;
 
             // When the app launches straight to home, logout keeps the user on the dashboard
             // instead of going back to the landing page.
