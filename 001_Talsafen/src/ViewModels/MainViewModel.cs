@@ -269,7 +269,7 @@ namespace Talsafen.ViewModels
 
             // This flag is true only for the promo code entry, which matches by localized title,
             // and it is passed as useModalNavigation.
-            bool useModalNavigation = menuItem.Title == Resx.Strings.PromoCodeMenuItem;
+            bool useModalNavigation = menuItem.Title == Strings.PromoCodeMenuItem;
 
             var result = await NavigationService.NavigateAsync(menuItem.NavigationId, menuItem.NavigationParameters
                                                   , useModalNavigation:useModalNavigation);
@@ -287,7 +287,7 @@ namespace Talsafen.ViewModels
         /// </summary>
         ObservableCollection<HomeMenuItem> BuildMenuItems()
         {
-            string[] menuItems = Resx.Settings.HamburgerMenuItems.Split(',');
+            string[] menuItems = Settings.HamburgerMenuItems.Split(',');
 
             ObservableCollection<HomeMenuItem> menuResults = new ObservableCollection<HomeMenuItem>();
             foreach (string menuItem in menuItems)
@@ -297,7 +297,7 @@ namespace Talsafen.ViewModels
                     case "Home":
                         menuResults.Add(new HomeMenuItem
                         {
-                            Title = Resx.Strings.HomeTabTitle,
+                            Title = Strings.HomeTabTitle,
                             Icon = "tab_home_icon",
                             NavigationId = "navigation/dashboard"
                         });
@@ -305,39 +305,39 @@ namespace Talsafen.ViewModels
                     case "About":
                         menuResults.Add(new HomeMenuItem
                         {
-                            Title = Resx.Strings.AboutTabTitle,
+                            Title = Strings.AboutTabTitle,
                             Icon = "tab_about_icon",
                             NavigationId = "navigation/web",
                             NavigationParameters = new NavigationParameters
                             {
-                                { "source", Resx.Settings.ExternalAboutUrl },
-                                { "title", Resx.Strings.AboutTabTitle }
+                                { "source", Settings.ExternalAboutUrl },
+                                { "title", Strings.AboutTabTitle }
                             }
                         });
                         break;
                     case "Contact":
                         menuResults.Add(new HomeMenuItem
                         {
-                            Title = Resx.Strings.ContactTabTitle,
+                            Title = Strings.ContactTabTitle,
                             Icon = "tab_contact_icon",
                             NavigationId = "navigation/web",
                             NavigationParameters = new NavigationParameters
                             {
-                                { "source", Resx.Settings.ExternalContactUrl },
-                                { "title", Resx.Strings.ContactTabTitle }
+                                { "source", Settings.ExternalContactUrl },
+                                { "title", Strings.ContactTabTitle }
                             }
                         });
                         break;
                     case "Terms and Conditions":
                         menuResults.Add(new HomeMenuItem
                         {
-                            Title = Resx.Strings.TermsTabTitle,
+                            Title = Strings.TermsTabTitle,
                             Icon = "tab_terms_icon",
                             NavigationId = "navigation/web",
                             NavigationParameters = new NavigationParameters
                             {
-                                { "source", Resx.Settings.ExternalTermsUrl },
-                                { "title", Resx.Strings.TermsTabTitle }
+                                { "source", Settings.ExternalTermsUrl },
+                                { "title", Strings.TermsTabTitle }
                             }
                         });
                         break;
@@ -345,7 +345,7 @@ namespace Talsafen.ViewModels
                     case "Transaction History":
                         menuResults.Add(new HomeMenuItem
                         {
-                            Title = Resx.Strings.TransactionHistoryTitle,
+                            Title = Strings.TransactionHistoryTitle,
                             Icon = "tab_transaction_history_icon",
                             NavigationId = "navigation/transactionHistory",
                             IsForLoggedInOnly = true
@@ -355,7 +355,7 @@ namespace Talsafen.ViewModels
                         // IsModal lets this entry open again even while it is the selected entry.
                         menuResults.Add(new HomeMenuItem
                         {
-                            Title = Resx.Strings.PromoCodeMenuItem,
+                            Title = Strings.PromoCodeMenuItem,
                             Icon = "tab_promo_code_icon",
                             NavigationId = "promoCodePopup",
                             IsForLoggedInOnly = true,
@@ -365,7 +365,7 @@ namespace Talsafen.ViewModels
                     case "Profile":
                         menuResults.Add(new HomeMenuItem
                         {
-                            Title = Resx.Strings.ProfilePageTitle,
+                            Title = Strings.ProfilePageTitle,
                             Icon = "tab_profile_icon",
                             NavigationId = "navigation/profile",
                             IsForLoggedInOnly = true
@@ -374,7 +374,7 @@ namespace Talsafen.ViewModels
                     case "Find Locations":
                         menuResults.Add(new HomeMenuItem
                         {
-                            Title = Resx.Strings.LocationsTitle,
+                            Title = Strings.LocationsTitle,
                             Icon = "tab_location_icon",
                             NavigationId = "navigation/locations"
                         });
@@ -386,7 +386,7 @@ namespace Talsafen.ViewModels
                         {
                             menuResults.Add(new HomeMenuItem
                             {
-                                Title = Resx.Strings.DeliveryTabTitle,
+                                Title = Strings.DeliveryTabTitle,
                                 Icon = "tab_delivery_icon",
                                 NavigationId = "navigation/delivery"
                             });
@@ -396,13 +396,13 @@ namespace Talsafen.ViewModels
                         {
                             menuResults.Add(new HomeMenuItem
                             {
-                                Title = Resx.Strings.DeliveryTabTitle,
+                                Title = Strings.DeliveryTabTitle,
                                 Icon = "tab_delivery_icon",
                                 NavigationId = "navigation/web",
                                 NavigationParameters = new NavigationParameters
                                 {
-                                    { "source", Resx.Settings.DeliveryUrl },
-                                    { "title", Resx.Strings.DeliveryTabTitle }
+                                    { "source", Settings.DeliveryUrl },
+                                    { "title", Strings.DeliveryTabTitle }
                                 }
                             });
                             break;
@@ -411,7 +411,7 @@ namespace Talsafen.ViewModels
                     case "Payment":
                         menuResults.Add(new HomeMenuItem
                         {
-                            Title = Resx.Strings.PaymentTabTitle,
+                            Title = Strings.PaymentTabTitle,
                             Icon = "tab_payment_icon",
                             NavigationId = "navigation/payment"
                         });
@@ -419,39 +419,39 @@ namespace Talsafen.ViewModels
                     case "Custom 1":
                         menuResults.Add(new HomeMenuItem
                         {
-                            Title = Resx.Strings.CustomDestination1Title,
+                            Title = Strings.CustomDestination1Title,
                             Icon = "tab_custom_1_icon",
                             NavigationId = "navigation/web",
                             NavigationParameters = new NavigationParameters
                             {
-                                { "source", Resx.Settings.CustomDestination1Url },
-                                { "title", Resx.Strings.CustomDestination1Title }
+                                { "source", Settings.CustomDestination1Url },
+                                { "title", Strings.CustomDestination1Title }
                             }
                         });
                         break;
                     case "Custom 2":
                         menuResults.Add(new HomeMenuItem
                         {
-                            Title = Resx.Strings.CustomDestination2Title,
+                            Title = Strings.CustomDestination2Title,
                             Icon = "tab_custom_2_icon",
                             NavigationId = "navigation/web",
                             NavigationParameters = new NavigationParameters
                             {
-                                { "source", Resx.Settings.CustomDestination2Url },
-                                { "title", Resx.Strings.CustomDestination2Title }
+                                { "source", Settings.CustomDestination2Url },
+                                { "title", Strings.CustomDestination2Title }
                             }
                         });
                         break;
                     case "Custom 3":
                         menuResults.Add(new HomeMenuItem
                         {
-                            Title = Resx.Strings.CustomDestination3Title,
+                            Title = Strings.CustomDestination3Title,
                             Icon = "tab_custom_3_icon",
                             NavigationId = "navigation/web",
                             NavigationParameters = new NavigationParameters
                             {
-                                { "source", Resx.Settings.CustomDestination3Url },
-                                { "title", Resx.Strings.CustomDestination3Title }
+                                { "source", Settings.CustomDestination3Url },
+                                { "title", Strings.CustomDestination3Title }
                             }
                         });
                         break;
@@ -460,7 +460,7 @@ namespace Talsafen.ViewModels
                         // lists only clipped offers.
                         menuResults.Add(new HomeMenuItem
                         {
-                            Title = Resx.Strings.ClippedOffersTitle,
+                            Title = Strings.ClippedOffersTitle,
                             Icon = "tab_clipped_offers_icon",
                             NavigationId = "navigation/offers",
                             NavigationParameters = new NavigationParameters
