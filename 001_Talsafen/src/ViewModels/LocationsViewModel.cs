@@ -47,25 +47,25 @@ namespace Talsafen.ViewModels
             }
         }
 
-        MapSpan _visibleRegionForProperty;
+        MapSpan _visibleRegion;
         public MapSpan VisibleRegion
         {
-            get => _visibleRegionForProperty;
+            get => _visibleRegion;
             set
             {
                 // Equal spans exit here, which breaks the loop of map moved, command sets region,
                 // map told to move again.
-                if (_visibleRegionForProperty == value)
+                if (_visibleRegion == value)
                     return;
 
                 // The last region is stored on the service type so that a failed GPS lookup can
                 // fall back to where the user last was.
                 LocationService.LastMapRegion = value;
 
-                SetProperty(ref _visibleRegionForProperty, value);
+                SetProperty(ref _visibleRegion, value);
                 // The map control listens for this message to move itself; the span is not pushed
                 // through binding alone.
-                MessagingCenter.Send(this, "Update Map", _visibleRegionForProperty);
+                MessagingCenter.Send(this, "Update Map", _visibleRegion);
             }
         }
 
@@ -251,7 +251,7 @@ namespace Talsafen.ViewModels
             {
                 // The map reports its region on every change. Skipping the span already held
                 // avoids a second fetch after this view model moved the map itself.
-                if (span != null && span != _visibleRegionForProperty)
+                if (span != null && span != _visibleRegion)
                 {
                     VisibleRegion = span;
                     await UpdateLocations(span);
