@@ -327,16 +327,16 @@ namespace Talsafen.ViewModels
                 // if no search text, do GPS location
                 if (String.IsNullOrWhiteSpace(searchText))
                 {
-                    var gpsTask = await _locationService.TryGetGpsPosition( _requiredPermission );
-                    if (gpsTask.Succeeded)
+                    var gpsResult = await _locationService.TryGetGpsPosition( _requiredPermission );
+                    if (gpsResult.Succeeded)
                     {
-                        loc = new Location(gpsTask.Data.Latitude, gpsTask.Data.Longitude);
+                        loc = new Location(gpsResult.Data.Latitude, gpsResult.Data.Longitude);
                     }
                     else
                     {
                         // Without a fix, the map goes back to the last region the user saw, or to
                         // the full bounds on first use.
-                        _locationService.Show_GpsWarning(gpsTask, _requiredPermission, "Required to find your location on map.");
+                        _locationService.Show_GpsWarning(gpsResult, _requiredPermission, "Required to find your location on map.");
 
                         if (LocationService.LastMapRegion != null)
                         {
