@@ -37,7 +37,7 @@ namespace Talsafen.ViewModels
         public EnrollmentField<string> CardNumberField;
 
         public LightInfoPopUpViewModel(IPreferences preferences, IUserService userService, IUserDialogs userDialogs, INavigationService navigationService,
-                                IPageDialogService pageDialogService, Prism.Services.IDeviceService deviceService,
+                                IPageDialogService pageDialogService, IDeviceService deviceService,
                                        IAnalyticsService analyticsService,IClubsService clubsService, IOffersService offersService, IPromoService promoService, IKickbackApi api, IKioskService kioskService, IProgramPropertiesService programPropertiesService)
                                 : base (navigationService, pageDialogService, deviceService, analyticsService)
         {
@@ -96,13 +96,13 @@ namespace Talsafen.ViewModels
             try
             {
                 // update CardLengths
-                var cardLenths = Resx.Settings.CardLengths.Split(',').ToList().ConvertAll(int.Parse);
-                if (cardLenths.Any())
+                var cardLengths = Resx.Settings.CardLengths.Split(',').ToList().ConvertAll(int.Parse);
+                if (cardLengths.Any())
                 {
-                    MinCardLength = cardLenths.Min();
+                    MinCardLength = cardLengths.Min();
                     // Upper bound allows for one separator per four digits, minus one. Example:
                     // with lengths "16,19", Min is 16 and Max is 19 + 19/4 - 1 = 22.
-                    MaxCardLength = cardLenths.Max() + cardLenths.Max() / 4 - 1;
+                    MaxCardLength = cardLengths.Max() + cardLengths.Max() / 4 - 1;
                 }
             }
             catch (InvalidCastException)
@@ -223,9 +223,9 @@ namespace Talsafen.ViewModels
                                 }
                                 // have to access this prop on new list.  IE "CustomFields" for VMs can't be more dynamic than the object they are associated with
 
-                                if (CustomFields.FirstOrDefault(f => f.Name == "State") is EnrollmentField<StateAbbreviation> stateValidator)
+                                if (CustomFields.FirstOrDefault(f => f.Name == "State") is EnrollmentField<StateAbbreviation> stateField)
                                 {
-                                    stateValidator.Value = null;
+                                    stateField.Value = null;
                                 }
                             };
                             // The handler is attached first so that this default also runs it and
@@ -377,7 +377,7 @@ namespace Talsafen.ViewModels
             // cardnumber, cardorphone, phone and mobile.
             if (!(CustomFields.FirstOrDefault(f => f.Name.Contains("card") || f.Name.Contains("phone") || f.Name.Contains("mobile")) is EnrollmentField<string> phoneOrCardField))
             {
-                throw new CodeFlowCrashException($"Unable to parse card or phone number", ExceptionType.InvalidCodeFlow);
+                throw new CodeFlowCrashException("Unable to parse card or phone number", ExceptionType.InvalidCodeFlow);
             }
 
             ValidateEnrollmentField(phoneOrCardField);
@@ -424,7 +424,7 @@ namespace Talsafen.ViewModels
 
         public async Task<bool> Login()
         {
-			List<NameValue> registerParameters = new List<NameValue>();
+			List<NameValue> loginParameters = new List<NameValue>();
 			foreach (EnrollmentField field in CustomFields)
 			{
 				if (field.Name == "cardorphone")
@@ -436,11 +436,11 @@ namespace Talsafen.ViewModels
 						// becomes "5551234567" and is sent as mobile.
 						if (regex.Replace(cardOrPhone.Value, "").Length == 10)
 						{
-							registerParameters.Add(new NameValue("mobile", cardOrPhone.Value));
+							loginParameters.Add(new NameValue("mobile", cardOrPhone.Value));
 						}
 						else
 						{
-							registerParameters.Add(new NameValue("cardnumber", cardOrPhone.Value));
+							loginParameters.Add(new NameValue("cardnumber", cardOrPhone.Value));
 						}
 					}
 				}
@@ -448,10 +448,10 @@ namespace Talsafen.ViewModels
 				{
 					// A null value is sent as an empty string, so every field always appears in
 					// the request.
-					registerParameters.Add(new NameValue(field.Name, (field.GetValue() ?? "").ToString()));
+					loginParameters.Add(new NameValue(field.Name, (field.GetValue() ?? "").ToString()));
 				}
 			}
-            var loginResult = await _userService.Login(registerParameters, _offersService, true);
+            var loginResult = await _userService.Login(loginParameters, _offersService, true);
 
             if (loginResult.Response != UserServiceUIResponse.LoginSucceeded)
             {
@@ -466,7 +466,7 @@ namespace Talsafen.ViewModels
 
                     if (!(CustomFields.FirstOrDefault(f => f.Name == "PIN") is EnrollmentField<string> pinField))
                     {
-                        throw new CodeFlowCrashException($"An unexpected error occurred", ExceptionType.InvalidCodeFlow);
+                        throw new CodeFlowCrashException("An unexpected error occurred", ExceptionType.InvalidCodeFlow);
                     }
                     pinField.ErrorText = loginResult.ErrorMessage;
                 }
@@ -586,7 +586,7 @@ namespace Talsafen.ViewModels
             base.OnAppearing();
 
             // Guided Access and swipe readers are handled only on iOS tablets.
-            if (Device.Idiom == TargetIdiom.Tablet && Device.RuntimePlatform == "iOS")
+            if (Device.Idiom == TargetIdiom.Tablet && Device.RuntimePlatform == Device.iOS)
             {
                 _kioskService.RegisterGuidedAccessDidChangeNotification(GuidedAccessChanged);
                 if (IsKiosk)
@@ -598,7 +598,7 @@ namespace Talsafen.ViewModels
 
         public void GuidedAccessChanged()
         {
-            if (Device.Idiom == TargetIdiom.Tablet && Device.RuntimePlatform == "iOS")
+            if (Device.Idiom == TargetIdiom.Tablet && Device.RuntimePlatform == Device.iOS)
             {
                 if (IsKiosk)
                 {
@@ -606,7 +606,7 @@ namespace Talsafen.ViewModels
                     // cannot run as written.
                     if (CardNumberField == null)
                     {
-                        PageDialogService.DisplayAlertAsync("Unable to start Kiosk Mode", "An unknown error has occured", Resx.Strings.GlobalOkButton);
+                        PageDialogService.DisplayAlertAsync("Unable to start Kiosk Mode", "An unknown error has occured", Strings.GlobalOkButton);
                         return;
                     }
                     // Entering kiosk mode clears any card number left from before, then starts
@@ -642,7 +642,7 @@ namespace Talsafen.ViewModels
             }
             else
             {
-                PageDialogService.DisplayAlertAsync(Resx.Strings.CardEntrySwipeErrorTitle, Resx.Strings.CardEntrySwipeErrorMessage, Resx.Strings.GlobalOkButton);
+                PageDialogService.DisplayAlertAsync(Strings.CardEntrySwipeErrorTitle, Strings.CardEntrySwipeErrorMessage, Strings.GlobalOkButton);
                 // When a swipe can't be read, the reader is started again so the member can retry.
                 _kioskService.StartSwipe();
             }
