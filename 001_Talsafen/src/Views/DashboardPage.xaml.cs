@@ -1,7 +1,6 @@
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using KickbackHomePages = Talsafen.Resx.Strings;
 using Prism.Ioc;
 using Prism.Navigation;
 using Talsafen.Extensions;
@@ -56,7 +55,7 @@ namespace Talsafen.Views
 
                         TabView.TabItems.Add(new Xamarin.CommunityToolkit.UI.Views.TabViewItem
                         {
-                            Text = KickbackHomePages.HomeTabTitle,
+                            Text = Strings.HomeTabTitle,
                             Icon = "tab_home_icon",
                             Content = new Views.HomeView { BindingContext = prism_homeVM },
                             ControlTemplate = new ControlTemplate(typeof(Talsafen.Controls.KBTabViewItem))
@@ -68,12 +67,12 @@ namespace Talsafen.Views
                         // KBWebView. Each web tab resolves its own WebViewModel and sets its own
                         // URL.
                         prism_aboutVM.Source = Settings.ExternalAboutUrl;
-                        prism_aboutVM.Title = KickbackHomePages.AboutTabTitle;
+                        prism_aboutVM.Title = Strings.AboutTabTitle;
                         vm.TabViewModels.Add(prism_aboutVM);
 
                         TabView.TabItems.Add(new Xamarin.CommunityToolkit.UI.Views.TabViewItem
                         {
-                            Text = Resx.Strings.AboutTabTitle,
+                            Text = Strings.AboutTabTitle,
                             Icon = "tab_about_icon",
                             Content = new Views.KBWebView { BindingContext = prism_aboutVM },
                             ControlTemplate = new ControlTemplate(typeof(Talsafen.Controls.KBTabViewItem))
@@ -82,12 +81,12 @@ namespace Talsafen.Views
                     case "Contact":
                         ViewModels.WebViewModel prism_contactVM = container.Resolve<ViewModels.WebViewModel>();
                         prism_contactVM.Source = Settings.ExternalContactUrl;
-                        prism_contactVM.Title = KickbackHomePages.ContactTabTitle;
+                        prism_contactVM.Title = Strings.ContactTabTitle;
                         vm.TabViewModels.Add(prism_contactVM);
 
                         TabView.TabItems.Add(new Xamarin.CommunityToolkit.UI.Views.TabViewItem
                         {
-                            Text = Resx.Strings.ContactTabTitle,
+                            Text = Strings.ContactTabTitle,
                             Icon = "tab_contact_icon",
                             Content = new Views.KBWebView { BindingContext = prism_contactVM },
                             ControlTemplate = new ControlTemplate(typeof(Talsafen.Controls.KBTabViewItem))
@@ -96,7 +95,7 @@ namespace Talsafen.Views
                     case "Terms and Conditions":
                         ViewModels.WebViewModel prism_termsVM = container.Resolve<ViewModels.WebViewModel>();
                         prism_termsVM.Source = Settings.ExternalTermsUrl;
-                        prism_termsVM.Title = KickbackHomePages.TermsTabTitle;
+                        prism_termsVM.Title = Strings.TermsTabTitle;
                         vm.TabViewModels.Add(prism_termsVM);
 
                         TabView.TabItems.Add(new Xamarin.CommunityToolkit.UI.Views.TabViewItem
@@ -125,7 +124,7 @@ namespace Talsafen.Views
 
                         TabView.TabItems.Add(new Xamarin.CommunityToolkit.UI.Views.TabViewItem
                         {
-                            Text = Resx.Strings.ProfilePageTitle,
+                            Text = Strings.ProfilePageTitle,
                             Icon = "tab_profile_icon",
                             Content = new Views.ProfileView { BindingContext = prism_profileVM },
                             ControlTemplate = new ControlTemplate(typeof(Talsafen.Controls.KBTabViewItem))
@@ -154,7 +153,7 @@ namespace Talsafen.Views
                         // The setting string is converted with ToBoolean. When it is true, the
                         // native delivery screen is used. Otherwise the tab shows the configured
                         // DeliveryUrl in a web view.
-                        if (Resx.Settings.HasMultipleDeliveryOptions.ToBoolean())
+                        if (Settings.HasMultipleDeliveryOptions.ToBoolean())
                         {
                             ViewModels.DeliveryViewModel prism_delivery = container.Resolve<ViewModels.DeliveryViewModel>();
                             vm.TabViewModels.Add(prism_delivery);
@@ -164,7 +163,7 @@ namespace Talsafen.Views
                         {
                             ViewModels.WebViewModel prism_delivery = container.Resolve<ViewModels.WebViewModel>();
                             prism_delivery.Source = Settings.DeliveryUrl;
-                            prism_delivery.Title = KickbackHomePages.DeliveryTabTitle;
+                            prism_delivery.Title = Strings.DeliveryTabTitle;
                             vm.TabViewModels.Add(prism_delivery);
                             tab_delivery.Content = new Views.KBWebView { BindingContext = prism_delivery };
                         }
