@@ -50,100 +50,100 @@ namespace Talsafen.Views
                     case "Home":
                         // View models come from the Prism container, while the views are created
                         // directly and given their view model as BindingContext.
-                        ViewModels.HomeViewModel prism_homeVM = container.Resolve<ViewModels.HomeViewModel>();
-                        vm.TabViewModels.Add(prism_homeVM);
+                        ViewModels.HomeViewModel homeVM = container.Resolve<ViewModels.HomeViewModel>();
+                        vm.TabViewModels.Add(homeVM);
 
                         TabView.TabItems.Add(new Xamarin.CommunityToolkit.UI.Views.TabViewItem
                         {
                             Text = Strings.HomeTabTitle,
                             Icon = "tab_home_icon",
-                            Content = new Views.HomeView { BindingContext = prism_homeVM },
+                            Content = new Views.HomeView { BindingContext = homeVM },
                             ControlTemplate = new ControlTemplate(typeof(Talsafen.Controls.KBTabViewItem))
                         });
                         break;
                     case "About":
-                        ViewModels.WebViewModel prism_aboutVM = container.Resolve<ViewModels.WebViewModel>();
+                        ViewModels.WebViewModel aboutVM = container.Resolve<ViewModels.WebViewModel>();
                         // Source and Title are set before the view model is bound to the
                         // KBWebView. Each web tab resolves its own WebViewModel and sets its own
                         // URL.
-                        prism_aboutVM.Source = Settings.ExternalAboutUrl;
-                        prism_aboutVM.Title = Strings.AboutTabTitle;
-                        vm.TabViewModels.Add(prism_aboutVM);
+                        aboutVM.Source = Settings.ExternalAboutUrl;
+                        aboutVM.Title = Strings.AboutTabTitle;
+                        vm.TabViewModels.Add(aboutVM);
 
                         TabView.TabItems.Add(new Xamarin.CommunityToolkit.UI.Views.TabViewItem
                         {
                             Text = Strings.AboutTabTitle,
                             Icon = "tab_about_icon",
-                            Content = new Views.KBWebView { BindingContext = prism_aboutVM },
+                            Content = new Views.KBWebView { BindingContext = aboutVM },
                             ControlTemplate = new ControlTemplate(typeof(Talsafen.Controls.KBTabViewItem))
                         });
                         break;
                     case "Contact":
-                        ViewModels.WebViewModel prism_contactVM = container.Resolve<ViewModels.WebViewModel>();
-                        prism_contactVM.Source = Settings.ExternalContactUrl;
-                        prism_contactVM.Title = Strings.ContactTabTitle;
-                        vm.TabViewModels.Add(prism_contactVM);
+                        ViewModels.WebViewModel contactVM = container.Resolve<ViewModels.WebViewModel>();
+                        contactVM.Source = Settings.ExternalContactUrl;
+                        contactVM.Title = Strings.ContactTabTitle;
+                        vm.TabViewModels.Add(contactVM);
 
                         TabView.TabItems.Add(new Xamarin.CommunityToolkit.UI.Views.TabViewItem
                         {
                             Text = Strings.ContactTabTitle,
                             Icon = "tab_contact_icon",
-                            Content = new Views.KBWebView { BindingContext = prism_contactVM },
+                            Content = new Views.KBWebView { BindingContext = contactVM },
                             ControlTemplate = new ControlTemplate(typeof(Talsafen.Controls.KBTabViewItem))
                         });
                         break;
                     case "Terms and Conditions":
-                        ViewModels.WebViewModel prism_termsVM = container.Resolve<ViewModels.WebViewModel>();
-                        prism_termsVM.Source = Settings.ExternalTermsUrl;
-                        prism_termsVM.Title = Strings.TermsTabTitle;
-                        vm.TabViewModels.Add(prism_termsVM);
+                        ViewModels.WebViewModel termsVM = container.Resolve<ViewModels.WebViewModel>();
+                        termsVM.Source = Settings.ExternalTermsUrl;
+                        termsVM.Title = Strings.TermsTabTitle;
+                        vm.TabViewModels.Add(termsVM);
 
                         TabView.TabItems.Add(new Xamarin.CommunityToolkit.UI.Views.TabViewItem
                         {
                             Text = Strings.TermsTabTitle,
                             Icon = "tab_terms_icon",
-                            Content = new Views.KBWebView { BindingContext = prism_termsVM },
+                            Content = new Views.KBWebView { BindingContext = termsVM },
                             ControlTemplate = new ControlTemplate(typeof(Talsafen.Controls.KBTabViewItem))
                         });
                         break;
                     case "Transaction History":
-                        ViewModels.TransactionHistoryViewModel prism_transactionHistoryVM = container.Resolve<ViewModels.TransactionHistoryViewModel>();
-                        vm.TabViewModels.Add(prism_transactionHistoryVM);
+                        ViewModels.TransactionHistoryViewModel transactionHistoryVM = container.Resolve<ViewModels.TransactionHistoryViewModel>();
+                        vm.TabViewModels.Add(transactionHistoryVM);
 
                         TabView.TabItems.Add(new Xamarin.CommunityToolkit.UI.Views.TabViewItem
                         {
                             Text = Strings.TransactionHistoryTitle,
                             Icon = "tab_transaction_history_icon",
-                            Content = new Views.TransactionHistoryView { BindingContext = prism_transactionHistoryVM },
+                            Content = new Views.TransactionHistoryView { BindingContext = transactionHistoryVM },
                             ControlTemplate = new ControlTemplate(typeof(Talsafen.Controls.KBTabViewItem))
                         });
                         break;
                     case "Profile":
-                        ViewModels.ProfileViewModel prism_profileVM = container.Resolve<ViewModels.ProfileViewModel>();
-                        vm.TabViewModels.Add(prism_profileVM);
+                        ViewModels.ProfileViewModel profileVM = container.Resolve<ViewModels.ProfileViewModel>();
+                        vm.TabViewModels.Add(profileVM);
 
                         TabView.TabItems.Add(new Xamarin.CommunityToolkit.UI.Views.TabViewItem
                         {
                             Text = Strings.ProfilePageTitle,
                             Icon = "tab_profile_icon",
-                            Content = new Views.ProfileView { BindingContext = prism_profileVM },
+                            Content = new Views.ProfileView { BindingContext = profileVM },
                             ControlTemplate = new ControlTemplate(typeof(Talsafen.Controls.KBTabViewItem))
                         });
                         break;
                     case "Find Locations":
-                        ViewModels.LocationsViewModel prism_locationVM = container.Resolve<ViewModels.LocationsViewModel>();
-                        vm.TabViewModels.Add(prism_locationVM);
+                        ViewModels.LocationsViewModel locationsVM = container.Resolve<ViewModels.LocationsViewModel>();
+                        vm.TabViewModels.Add(locationsVM);
 
                         TabView.TabItems.Add(new Xamarin.CommunityToolkit.UI.Views.TabViewItem
                         {
                             Text = Strings.LocationsTitle,
                             Icon = "tab_location_icon",
-                            Content = new Views.LocationsView { BindingContext = prism_locationVM },
+                            Content = new Views.LocationsView { BindingContext = locationsVM },
                             ControlTemplate = new ControlTemplate(typeof(Talsafen.Controls.KBTabViewItem))
                         });
                         break;
                     case "Delivery":
-                        Xamarin.CommunityToolkit.UI.Views.TabViewItem tab_delivery = new Xamarin.CommunityToolkit.UI.Views.TabViewItem
+                        Xamarin.CommunityToolkit.UI.Views.TabViewItem deliveryTab = new Xamarin.CommunityToolkit.UI.Views.TabViewItem
                         {
                             Text = Strings.DeliveryTabTitle,
                             Icon = "tab_delivery_icon",
@@ -155,72 +155,72 @@ namespace Talsafen.Views
                         // DeliveryUrl in a web view.
                         if (Settings.HasMultipleDeliveryOptions.ToBoolean())
                         {
-                            ViewModels.DeliveryViewModel prism_delivery = container.Resolve<ViewModels.DeliveryViewModel>();
-                            vm.TabViewModels.Add(prism_delivery);
-                            tab_delivery.Content = new Views.DeliveryView { BindingContext = prism_delivery };
+                            ViewModels.DeliveryViewModel deliveryVM = container.Resolve<ViewModels.DeliveryViewModel>();
+                            vm.TabViewModels.Add(deliveryVM);
+                            deliveryTab.Content = new Views.DeliveryView { BindingContext = deliveryVM };
                         }
                         else
                         {
-                            ViewModels.WebViewModel prism_delivery = container.Resolve<ViewModels.WebViewModel>();
-                            prism_delivery.Source = Settings.DeliveryUrl;
-                            prism_delivery.Title = Strings.DeliveryTabTitle;
-                            vm.TabViewModels.Add(prism_delivery);
-                            tab_delivery.Content = new Views.KBWebView { BindingContext = prism_delivery };
+                            ViewModels.WebViewModel deliveryVM = container.Resolve<ViewModels.WebViewModel>();
+                            deliveryVM.Source = Settings.DeliveryUrl;
+                            deliveryVM.Title = Strings.DeliveryTabTitle;
+                            vm.TabViewModels.Add(deliveryVM);
+                            deliveryTab.Content = new Views.KBWebView { BindingContext = deliveryVM };
                         }
 
-                        TabView.TabItems.Add(tab_delivery);
+                        TabView.TabItems.Add(deliveryTab);
                         break;
                     case "Payment":
-                        ViewModels.PaymentViewModel prism_paymentVM = container.Resolve<ViewModels.PaymentViewModel>();
-                        vm.TabViewModels.Add(prism_paymentVM);
+                        ViewModels.PaymentViewModel paymentVM = container.Resolve<ViewModels.PaymentViewModel>();
+                        vm.TabViewModels.Add(paymentVM);
 
                         TabView.TabItems.Add(new Xamarin.CommunityToolkit.UI.Views.TabViewItem
                         {
                             Text = Strings.PaymentTabTitle,
                             Icon = "tab_payment_icon",
-                            Content = new Views.PaymentView { BindingContext = prism_paymentVM },
+                            Content = new Views.PaymentView { BindingContext = paymentVM },
                             ControlTemplate = new ControlTemplate(typeof(Talsafen.Controls.KBTabViewItem))
                         });
                         break;
                     case "Custom 1":
-                        ViewModels.WebViewModel prism_custVM = container.Resolve<ViewModels.WebViewModel>();
-                        prism_custVM.Source = Settings.CustomDestination1Url;
-                        prism_custVM.Title = Strings.CustomDestination1Title;
-                        vm.TabViewModels.Add(prism_custVM);
+                        ViewModels.WebViewModel custom1VM = container.Resolve<ViewModels.WebViewModel>();
+                        custom1VM.Source = Settings.CustomDestination1Url;
+                        custom1VM.Title = Strings.CustomDestination1Title;
+                        vm.TabViewModels.Add(custom1VM);
 
                         TabView.TabItems.Add(new Xamarin.CommunityToolkit.UI.Views.TabViewItem
                         {
                             Text = Strings.CustomDestination1Title,
                             Icon = "tab_custom_1_icon",
-                            Content = new Views.KBWebView { BindingContext = prism_custVM },
+                            Content = new Views.KBWebView { BindingContext = custom1VM },
                             ControlTemplate = new ControlTemplate(typeof(Talsafen.Controls.KBTabViewItem))
                         });
                         break;
                     case "Custom 2":
-                        ViewModels.WebViewModel prism_cust2VM = container.Resolve<ViewModels.WebViewModel>();
-                        prism_cust2VM.Source = Settings.CustomDestination2Url;
-                        prism_cust2VM.Title = Strings.CustomDestination2Title;
-                        vm.TabViewModels.Add(prism_cust2VM);
+                        ViewModels.WebViewModel custom2VM = container.Resolve<ViewModels.WebViewModel>();
+                        custom2VM.Source = Settings.CustomDestination2Url;
+                        custom2VM.Title = Strings.CustomDestination2Title;
+                        vm.TabViewModels.Add(custom2VM);
 
                         TabView.TabItems.Add(new Xamarin.CommunityToolkit.UI.Views.TabViewItem
                         {
                             Text = Strings.CustomDestination2Title,
                             Icon = "tab_custom_2_icon",
-                            Content = new Views.KBWebView { BindingContext = prism_cust2VM },
+                            Content = new Views.KBWebView { BindingContext = custom2VM },
                             ControlTemplate = new ControlTemplate(typeof(Talsafen.Controls.KBTabViewItem))
                         });
                         break;
                     case "Custom 3":
-                        ViewModels.WebViewModel prism_cust3VM = container.Resolve<ViewModels.WebViewModel>();
-                        prism_cust3VM.Source = Settings.CustomDestination3Url;
-                        prism_cust3VM.Title = Strings.CustomDestination3Title;
-                        vm.TabViewModels.Add(prism_cust3VM);
+                        ViewModels.WebViewModel custom3VM = container.Resolve<ViewModels.WebViewModel>();
+                        custom3VM.Source = Settings.CustomDestination3Url;
+                        custom3VM.Title = Strings.CustomDestination3Title;
+                        vm.TabViewModels.Add(custom3VM);
 
                         TabView.TabItems.Add(new Xamarin.CommunityToolkit.UI.Views.TabViewItem
                         {
                             Text = Strings.CustomDestination3Title,
                             Icon = "tab_custom_3_icon",
-                            Content = new Views.KBWebView { BindingContext = prism_cust3VM },
+                            Content = new Views.KBWebView { BindingContext = custom3VM },
                             ControlTemplate = new ControlTemplate(typeof(Talsafen.Controls.KBTabViewItem))
                         });
                         break;
@@ -232,7 +232,7 @@ namespace Talsafen.Views
                             // TabViewModels must expect null here.
                             vm.TabViewModels.Add(null);
 
-                            Xamarin.CommunityToolkit.UI.Views.TabViewItem tbi = new Xamarin.CommunityToolkit.UI.Views.TabViewItem
+                            Xamarin.CommunityToolkit.UI.Views.TabViewItem promoCodeTab = new Xamarin.CommunityToolkit.UI.Views.TabViewItem
                             {
                                 Text = Strings.PromoCodeMenuItem,
                                 Icon = "tab_promo_code_icon",
@@ -247,7 +247,7 @@ namespace Talsafen.Views
                                 ControlTemplate = new ControlTemplate(typeof(Talsafen.Controls.KBTabViewItem))
                             };
 
-                            TabView.TabItems.Add(tbi);
+                            TabView.TabItems.Add(promoCodeTab);
                             break;
                         }
                     case "ClippedOffers":
@@ -283,14 +283,14 @@ namespace Talsafen.Views
                         }
                     case "CatalogOffers":
                         {
-                            ViewModels.CatalogOffersViewModel coffersVM = container.Resolve<ViewModels.CatalogOffersViewModel>();
-                            vm.TabViewModels.Add(coffersVM);
+                            ViewModels.CatalogOffersViewModel catalogOffersVM = container.Resolve<ViewModels.CatalogOffersViewModel>();
+                            vm.TabViewModels.Add(catalogOffersVM);
 
                             TabView.TabItems.Add(new Xamarin.CommunityToolkit.UI.Views.TabViewItem
                             {
                                 Text = Strings.CatalogOffersTitle,
                                 Icon = "tab_offers_icon",
-                                Content = new Views.CatalogOffersView { BindingContext = coffersVM },
+                                Content = new Views.CatalogOffersView { BindingContext = catalogOffersVM },
                                 ControlTemplate = new ControlTemplate(typeof(Talsafen.Controls.KBTabViewItem))
                             });
                             break;
@@ -366,16 +366,16 @@ namespace Talsafen.Views
                     // with it would throw.
                     if (thisTabView.SelectedIndex >= 0)
                     {
-                        Xamarin.CommunityToolkit.UI.Views.TabViewItem vsTabItem = thisTabView.TabItems[thisTabView.SelectedIndex];
+                        Xamarin.CommunityToolkit.UI.Views.TabViewItem selectedTabItem = thisTabView.TabItems[thisTabView.SelectedIndex];
                         
                         // A tab with no Content has no CurrentContent, as with the promo code tab.
                         // Such a tab is skipped.
-                        if (vsTabItem.CurrentContent is object)
+                        if (selectedTabItem.CurrentContent is object)
                         {
-                            vsTabItem.CurrentContent.Margin = _tabMargin.Value;
+                            selectedTabItem.CurrentContent.Margin = _tabMargin.Value;
                             // The content is laid out again within the tab's bounds so the new
                             // margin takes effect on this resize.
-                            vsTabItem.CurrentContent.Layout(vsTabItem.Bounds);
+                            selectedTabItem.CurrentContent.Layout(selectedTabItem.Bounds);
                         }
                     }
                 }
