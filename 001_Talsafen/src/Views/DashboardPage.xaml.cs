@@ -1,6 +1,7 @@
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Xamarin.CommunityToolkit.UI.Views;
 using Prism.Ioc;
 using Prism.Navigation;
 using Talsafen.Extensions;
@@ -32,7 +33,7 @@ namespace Talsafen.Views
         {
             base.OnBindingContextChanged();
 
-            if (!(base.BindingContext is ViewModels.DashboardViewModel vm))
+            if (!(BindingContext is ViewModels.DashboardViewModel vm))
                 return;
 
             // The comma-separated Settings.TabBarTabs sets both which tabs exist and their order.
@@ -53,7 +54,7 @@ namespace Talsafen.Views
                         ViewModels.HomeViewModel homeVM = container.Resolve<ViewModels.HomeViewModel>();
                         vm.TabViewModels.Add(homeVM);
 
-                        TabView.TabItems.Add(new Xamarin.CommunityToolkit.UI.Views.TabViewItem
+                        TabView.TabItems.Add(new TabViewItem
                         {
                             Text = Strings.HomeTabTitle,
                             Icon = "tab_home_icon",
@@ -70,7 +71,7 @@ namespace Talsafen.Views
                         aboutVM.Title = Strings.AboutTabTitle;
                         vm.TabViewModels.Add(aboutVM);
 
-                        TabView.TabItems.Add(new Xamarin.CommunityToolkit.UI.Views.TabViewItem
+                        TabView.TabItems.Add(new TabViewItem
                         {
                             Text = Strings.AboutTabTitle,
                             Icon = "tab_about_icon",
@@ -84,7 +85,7 @@ namespace Talsafen.Views
                         contactVM.Title = Strings.ContactTabTitle;
                         vm.TabViewModels.Add(contactVM);
 
-                        TabView.TabItems.Add(new Xamarin.CommunityToolkit.UI.Views.TabViewItem
+                        TabView.TabItems.Add(new TabViewItem
                         {
                             Text = Strings.ContactTabTitle,
                             Icon = "tab_contact_icon",
@@ -98,7 +99,7 @@ namespace Talsafen.Views
                         termsVM.Title = Strings.TermsTabTitle;
                         vm.TabViewModels.Add(termsVM);
 
-                        TabView.TabItems.Add(new Xamarin.CommunityToolkit.UI.Views.TabViewItem
+                        TabView.TabItems.Add(new TabViewItem
                         {
                             Text = Strings.TermsTabTitle,
                             Icon = "tab_terms_icon",
@@ -110,7 +111,7 @@ namespace Talsafen.Views
                         ViewModels.TransactionHistoryViewModel transactionHistoryVM = container.Resolve<ViewModels.TransactionHistoryViewModel>();
                         vm.TabViewModels.Add(transactionHistoryVM);
 
-                        TabView.TabItems.Add(new Xamarin.CommunityToolkit.UI.Views.TabViewItem
+                        TabView.TabItems.Add(new TabViewItem
                         {
                             Text = Strings.TransactionHistoryTitle,
                             Icon = "tab_transaction_history_icon",
@@ -122,7 +123,7 @@ namespace Talsafen.Views
                         ViewModels.ProfileViewModel profileVM = container.Resolve<ViewModels.ProfileViewModel>();
                         vm.TabViewModels.Add(profileVM);
 
-                        TabView.TabItems.Add(new Xamarin.CommunityToolkit.UI.Views.TabViewItem
+                        TabView.TabItems.Add(new TabViewItem
                         {
                             Text = Strings.ProfilePageTitle,
                             Icon = "tab_profile_icon",
@@ -134,7 +135,7 @@ namespace Talsafen.Views
                         ViewModels.LocationsViewModel locationsVM = container.Resolve<ViewModels.LocationsViewModel>();
                         vm.TabViewModels.Add(locationsVM);
 
-                        TabView.TabItems.Add(new Xamarin.CommunityToolkit.UI.Views.TabViewItem
+                        TabView.TabItems.Add(new TabViewItem
                         {
                             Text = Strings.LocationsTitle,
                             Icon = "tab_location_icon",
@@ -143,7 +144,7 @@ namespace Talsafen.Views
                         });
                         break;
                     case "Delivery":
-                        Xamarin.CommunityToolkit.UI.Views.TabViewItem deliveryTab = new Xamarin.CommunityToolkit.UI.Views.TabViewItem
+                        TabViewItem deliveryTab = new TabViewItem
                         {
                             Text = Strings.DeliveryTabTitle,
                             Icon = "tab_delivery_icon",
@@ -174,7 +175,7 @@ namespace Talsafen.Views
                         ViewModels.PaymentViewModel paymentVM = container.Resolve<ViewModels.PaymentViewModel>();
                         vm.TabViewModels.Add(paymentVM);
 
-                        TabView.TabItems.Add(new Xamarin.CommunityToolkit.UI.Views.TabViewItem
+                        TabView.TabItems.Add(new TabViewItem
                         {
                             Text = Strings.PaymentTabTitle,
                             Icon = "tab_payment_icon",
@@ -188,7 +189,7 @@ namespace Talsafen.Views
                         custom1VM.Title = Strings.CustomDestination1Title;
                         vm.TabViewModels.Add(custom1VM);
 
-                        TabView.TabItems.Add(new Xamarin.CommunityToolkit.UI.Views.TabViewItem
+                        TabView.TabItems.Add(new TabViewItem
                         {
                             Text = Strings.CustomDestination1Title,
                             Icon = "tab_custom_1_icon",
@@ -202,7 +203,7 @@ namespace Talsafen.Views
                         custom2VM.Title = Strings.CustomDestination2Title;
                         vm.TabViewModels.Add(custom2VM);
 
-                        TabView.TabItems.Add(new Xamarin.CommunityToolkit.UI.Views.TabViewItem
+                        TabView.TabItems.Add(new TabViewItem
                         {
                             Text = Strings.CustomDestination2Title,
                             Icon = "tab_custom_2_icon",
@@ -216,7 +217,7 @@ namespace Talsafen.Views
                         custom3VM.Title = Strings.CustomDestination3Title;
                         vm.TabViewModels.Add(custom3VM);
 
-                        TabView.TabItems.Add(new Xamarin.CommunityToolkit.UI.Views.TabViewItem
+                        TabView.TabItems.Add(new TabViewItem
                         {
                             Text = Strings.CustomDestination3Title,
                             Icon = "tab_custom_3_icon",
@@ -232,7 +233,7 @@ namespace Talsafen.Views
                             // TabViewModels must expect null here.
                             vm.TabViewModels.Add(null);
 
-                            Xamarin.CommunityToolkit.UI.Views.TabViewItem promoCodeTab = new Xamarin.CommunityToolkit.UI.Views.TabViewItem
+                            TabViewItem promoCodeTab = new TabViewItem
                             {
                                 Text = Strings.PromoCodeMenuItem,
                                 Icon = "tab_promo_code_icon",
@@ -258,7 +259,7 @@ namespace Talsafen.Views
                             offersVM.ShowingClipped = true;
                             vm.TabViewModels.Add(offersVM);
 
-                            TabView.TabItems.Add(new Xamarin.CommunityToolkit.UI.Views.TabViewItem
+                            TabView.TabItems.Add(new TabViewItem
                             {
                                 Text = Strings.ClippedOffersTitle,
                                 Icon = "tab_clipped_offers_icon",
@@ -272,7 +273,7 @@ namespace Talsafen.Views
                             ViewModels.QRCodeScannerViewModel qrScannerVM = container.Resolve<ViewModels.QRCodeScannerViewModel>();
                             vm.TabViewModels.Add(qrScannerVM);
 
-                            TabView.TabItems.Add(new Xamarin.CommunityToolkit.UI.Views.TabViewItem
+                            TabView.TabItems.Add(new TabViewItem
                             {
                                 Text = Strings.QRCodeScannerPageTitle,
                                 Icon = "tab_qr_code_icon",
@@ -286,7 +287,7 @@ namespace Talsafen.Views
                             ViewModels.CatalogOffersViewModel catalogOffersVM = container.Resolve<ViewModels.CatalogOffersViewModel>();
                             vm.TabViewModels.Add(catalogOffersVM);
 
-                            TabView.TabItems.Add(new Xamarin.CommunityToolkit.UI.Views.TabViewItem
+                            TabView.TabItems.Add(new TabViewItem
                             {
                                 Text = Strings.CatalogOffersTitle,
                                 Icon = "tab_offers_icon",
@@ -312,21 +313,21 @@ namespace Talsafen.Views
         /// </summary>
         protected void SetTabIndexAndPopToRoot(object sender, int index)
         {
-            if ((TabView.TabItems.Count <= index))
+            if (TabView.TabItems.Count <= index)
             {
                 return;
             }
 
             // Pushed pages would otherwise cover the dashboard. The pop is not awaited, so the
             // selection below changes while the pop is still running.
-            if ((Navigation.NavigationStack.Count > 1))
+            if (Navigation.NavigationStack.Count > 1)
             {
                 _ = Navigation.PopToRootAsync();
             }
 
             // The index is only assigned when it differs, so reselecting the current tab does not
             // raise another selection change.
-            if ((TabView.SelectedIndex != index))
+            if (TabView.SelectedIndex != index)
             {
                 TabView.SelectedIndex = index;
             }
@@ -350,7 +351,7 @@ namespace Talsafen.Views
         /// </summary>
         private void TabView_SizeChanged(object sender, EventArgs e)
         {
-            if (sender is Xamarin.CommunityToolkit.UI.Views.TabView thisTabView)
+            if (sender is TabView thisTabView)
             {
                 if (thisTabView.TabItems?.Count > 0)
                 {
@@ -366,7 +367,7 @@ namespace Talsafen.Views
                     // with it would throw.
                     if (thisTabView.SelectedIndex >= 0)
                     {
-                        Xamarin.CommunityToolkit.UI.Views.TabViewItem selectedTabItem = thisTabView.TabItems[thisTabView.SelectedIndex];
+                        TabViewItem selectedTabItem = thisTabView.TabItems[thisTabView.SelectedIndex];
                         
                         // A tab with no Content has no CurrentContent, as with the promo code tab.
                         // Such a tab is skipped.
