@@ -3,7 +3,7 @@ namespace Talsafen.Views
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
 
-    [Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class OffersPage : ContentPage
     {
         #region Constructors

@@ -18,13 +18,13 @@ namespace Talsafen.Views
 			InitializeComponent();
 
 			// Animate banner
-			MessagingCenter.Subscribe<Talsafen.ViewModels.RestrictedOffersViewModel>(this, "Animate Banner", (vm) =>
+			MessagingCenter.Subscribe<RestrictedOffersViewModel>(this, "Animate Banner", (vm) =>
 			{
 				AnimateBanner(vm);
 			});
 
 			// Close banner
-			MessagingCenter.Subscribe<Talsafen.ViewModels.RestrictedOffersViewModel>(this, "Close Banner", (vm) => {
+			MessagingCenter.Subscribe<RestrictedOffersViewModel>(this, "Close Banner", (vm) => {
 				CloseBanner(vm);
 			});
 		}
@@ -32,10 +32,10 @@ namespace Talsafen.Views
 		~RestrictedOffersPage()
 		{
 			// Unsubscribe from restricted offers banner
-			MessagingCenter.Unsubscribe<Talsafen.ViewModels.RestrictedOffersViewModel>(this, "Animate Banner");
+			MessagingCenter.Unsubscribe<RestrictedOffersViewModel>(this, "Animate Banner");
 
 			// Unsubscribe from close banner
-			MessagingCenter.Unsubscribe<Talsafen.ViewModels.RestrictedOffersViewModel>(this, "Close Banner");
+			MessagingCenter.Unsubscribe<RestrictedOffersViewModel>(this, "Close Banner");
 		}
 
 		protected override void OnAppearing()
