@@ -47,16 +47,12 @@ namespace Talsafen.Views
 
 		protected void ScrollToError(object sender)
 		{
-			var stackLayout = FindByName("StackLayout") as StackLayout;
-
-			var entry = GetFirstError(stackLayout);
+			var entry = GetFirstError(StackLayout);
 
 			if (entry != null)
 			{
-				var scroll = FindByName("scrollView") as ScrollView;
-
 				// The scroll is not awaited, so this returns before the animation ends.
-				scroll.ScrollToAsync(entry, ScrollToPosition.MakeVisible, true);
+				scrollView.ScrollToAsync(entry, ScrollToPosition.MakeVisible, true);
 			}
 		}
 

@@ -49,8 +49,6 @@ namespace Talsafen.Views
 
         public void OnForwardButtonClicked(object sender, EventArgs e)
         {
-            WebView webView = this.FindByName<WebView>("webView");
-
             if (webView.CanGoForward)
             {
                 webView.GoForward();
