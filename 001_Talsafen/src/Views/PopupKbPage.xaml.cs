@@ -16,9 +16,9 @@ namespace Talsafen.Views
         /// Resolves a cell's control by its StyleId in the name scope of the most recently built
         /// popup; thisPopupPage is null until a PopupKbPage has been constructed.
         /// </summary>
-        public static T FindByName<T>(Forms9Patch.Cell<T> _cell) where T : BindableObject
+        public static T FindByName<T>(Forms9Patch.Cell<T> cell) where T : BindableObject
         {
-            return thisPopupPage.FindByName<T>(_cell.StyleId);
+            return thisPopupPage.FindByName<T>(cell.StyleId);
         }
 
 
