@@ -1,3 +1,5 @@
+using System;
+using System.Reflection;
 using Talsafen.Controls;
 using Talsafen.Converters;
 using Talsafen.DataTemplateSelectors;
@@ -9,6 +11,8 @@ using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
+using Xamarin.Forms.Xaml.Diagnostics;
+using Xamarin.Forms.Xaml.Internals;
 
 namespace Talsafen.Views
 {
@@ -348,26 +352,26 @@ namespace Talsafen.Views
 
 			internal object LoadDataTemplate()
 			{
-				global::Xamarin.Forms.Xaml.StaticResourceExtension converterResource;
-				global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(converterResource = new global::Xamarin.Forms.Xaml.StaticResourceExtension(), new global::System.Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", global::System.UriKind.RelativeOrAbsolute), 91, 40);
-				global::Xamarin.Forms.Xaml.BindingExtension valueBinding;
-				global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(valueBinding = new global::Xamarin.Forms.Xaml.BindingExtension(), new global::System.Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", global::System.UriKind.RelativeOrAbsolute), 91, 40);
-				global::Xamarin.Forms.Xaml.BindingExtension labelBinding;
-				global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(labelBinding = new global::Xamarin.Forms.Xaml.BindingExtension(), new global::System.Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", global::System.UriKind.RelativeOrAbsolute), 92, 16);
-				global::Xamarin.Forms.Xaml.BindingExtension isVisibleBinding;
-				global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(isVisibleBinding = new global::Xamarin.Forms.Xaml.BindingExtension(), new global::System.Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", global::System.UriKind.RelativeOrAbsolute), 93, 16);
-				global::Xamarin.Forms.Xaml.BindingExtension fieldBinding;
-				global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(fieldBinding = new global::Xamarin.Forms.Xaml.BindingExtension(), new global::System.Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", global::System.UriKind.RelativeOrAbsolute), 94, 16);
-				global::Xamarin.Forms.Xaml.BindingExtension errorTextBinding;
-				global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(errorTextBinding = new global::Xamarin.Forms.Xaml.BindingExtension(), new global::System.Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", global::System.UriKind.RelativeOrAbsolute), 95, 16);
-				global::Xamarin.Forms.Xaml.BindingExtension isEnabledBinding;
-				global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(isEnabledBinding = new global::Xamarin.Forms.Xaml.BindingExtension(), new global::System.Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", global::System.UriKind.RelativeOrAbsolute), 96, 16);
-				global::Talsafen.Controls.FloatingPlaceholderEntry entry;
-				global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(entry = new global::Talsafen.Controls.FloatingPlaceholderEntry(), new global::System.Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", global::System.UriKind.RelativeOrAbsolute), 91, 6);
-				global::Xamarin.Forms.Internals.NameScope nameScope = new global::Xamarin.Forms.Internals.NameScope();
-				global::Xamarin.Forms.Internals.NameScope.SetNameScope(entry, nameScope);
+				StaticResourceExtension converterResource;
+				VisualDiagnostics.RegisterSourceInfo(converterResource = new StaticResourceExtension(), new Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", UriKind.RelativeOrAbsolute), 91, 40);
+				BindingExtension valueBinding;
+				VisualDiagnostics.RegisterSourceInfo(valueBinding = new BindingExtension(), new Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", UriKind.RelativeOrAbsolute), 91, 40);
+				BindingExtension labelBinding;
+				VisualDiagnostics.RegisterSourceInfo(labelBinding = new BindingExtension(), new Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", UriKind.RelativeOrAbsolute), 92, 16);
+				BindingExtension isVisibleBinding;
+				VisualDiagnostics.RegisterSourceInfo(isVisibleBinding = new BindingExtension(), new Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", UriKind.RelativeOrAbsolute), 93, 16);
+				BindingExtension fieldBinding;
+				VisualDiagnostics.RegisterSourceInfo(fieldBinding = new BindingExtension(), new Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", UriKind.RelativeOrAbsolute), 94, 16);
+				BindingExtension errorTextBinding;
+				VisualDiagnostics.RegisterSourceInfo(errorTextBinding = new BindingExtension(), new Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", UriKind.RelativeOrAbsolute), 95, 16);
+				BindingExtension isEnabledBinding;
+				VisualDiagnostics.RegisterSourceInfo(isEnabledBinding = new BindingExtension(), new Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", UriKind.RelativeOrAbsolute), 96, 16);
+				FloatingPlaceholderEntry entry;
+				VisualDiagnostics.RegisterSourceInfo(entry = new FloatingPlaceholderEntry(), new Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", UriKind.RelativeOrAbsolute), 91, 6);
+				NameScope nameScope = new NameScope();
+				NameScope.SetNameScope(entry, nameScope);
 				converterResource.Key = "PhoneNumberConverter";
-				global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider serviceProvider = new global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider();
+				XamlServiceProvider serviceProvider = new XamlServiceProvider();
 				int parentCount;
 				// The array holds the binding extension first, then the entry, then the page's
 				// parent chain, innermost first. Resource and name lookups walk it in that order,
@@ -375,15 +379,15 @@ namespace Talsafen.Views
 				object[] objectAndParents = new object[(parentCount = parentValues.Length) + 2];
 				// Parents are copied from index 0 into slot 2 onward. For 3 parent values,
 				// objectAndParents has length 5 and they land in slots 2 to 4.
-				global::System.Array.Copy(parentValues, 0, objectAndParents, 2, parentCount);
+				Array.Copy(parentValues, 0, objectAndParents, 2, parentCount);
 				objectAndParents[0] = valueBinding;
 				objectAndParents[1] = entry;
 				// Converter is named as the target property so the static resource extension knows
 				// which member it is supplying a value for.
-				global::Xamarin.Forms.Xaml.Internals.SimpleValueTargetProvider valueTargetProvider = new global::Xamarin.Forms.Xaml.Internals.SimpleValueTargetProvider(objectAndParents, global::System.Reflection.RuntimeReflectionExtensions.GetRuntimeProperty(typeof(global::Xamarin.Forms.Xaml.BindingExtension), "Converter"), nameScope);
-				serviceProvider.Add(typeof(global::Xamarin.Forms.Xaml.IProvideValueTarget), valueTargetProvider);
-				serviceProvider.Add(typeof(global::Xamarin.Forms.Xaml.IReferenceProvider), valueTargetProvider);
-				global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver namespaceResolver = new global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver();
+				SimpleValueTargetProvider valueTargetProvider = new SimpleValueTargetProvider(objectAndParents, typeof(BindingExtension).GetRuntimeProperty("Converter"), nameScope);
+				serviceProvider.Add(typeof(IProvideValueTarget), valueTargetProvider);
+				serviceProvider.Add(typeof(IReferenceProvider), valueTargetProvider);
+				XmlNamespaceResolver namespaceResolver = new XmlNamespaceResolver();
 				namespaceResolver.Add("", "http://xamarin.com/schemas/2014/forms");
 				namespaceResolver.Add("x", "http://schemas.microsoft.com/winfx/2009/xaml");
 				namespaceResolver.Add("mrt", "clr-namespace:Talsafen.Resx");
@@ -396,34 +400,34 @@ namespace Talsafen.Views
 				namespaceResolver.Add("f9p", "clr-namespace:Forms9Patch;assembly=Forms9Patch");
 				// Prefixes without an assembly part resolve against the assembly that holds this
 				// page.
-				serviceProvider.Add(typeof(global::Xamarin.Forms.Xaml.IXamlTypeResolver), new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(namespaceResolver, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(LightInfoPopupPage.PhoneTemplateLoader)).Assembly));
+				serviceProvider.Add(typeof(IXamlTypeResolver), new XamlTypeResolver(namespaceResolver, typeof(PhoneTemplateLoader).GetTypeInfo().Assembly));
 				// The XAML position is passed along so errors from the resource lookup point at
 				// the markup that caused them.
-				serviceProvider.Add(typeof(global::Xamarin.Forms.Xaml.IXmlLineInfoProvider), new global::Xamarin.Forms.Xaml.Internals.XmlLineInfoProvider(new global::Xamarin.Forms.Xaml.XmlLineInfo(91, 40)));
+				serviceProvider.Add(typeof(IXmlLineInfoProvider), new XmlLineInfoProvider(new XmlLineInfo(91, 40)));
 				// The converter must be on the binding extension before ProvideValue builds the
 				// binding below. A converter set afterwards would not be carried into the binding
 				// the entry gets.
-				valueBinding.Converter = (global::Xamarin.Forms.IValueConverter)((global::Xamarin.Forms.Xaml.IMarkupExtension)converterResource).ProvideValue(serviceProvider);
+				valueBinding.Converter = (IValueConverter)((IMarkupExtension)converterResource).ProvideValue(serviceProvider);
 				valueBinding.Path = "Value";
 				// The binding extension gets no service provider because all it needs, path and
 				// converter, is already set on it.
-				entry.SetBinding(global::Talsafen.Controls.FloatingPlaceholderEntry.TextProperty, ((global::Xamarin.Forms.Xaml.IMarkupExtension<global::Xamarin.Forms.BindingBase>)valueBinding).ProvideValue(null));
+				entry.SetBinding(FloatingPlaceholderEntry.TextProperty, ((IMarkupExtension<BindingBase>)valueBinding).ProvideValue(null));
 				labelBinding.Path = "Label";
-				entry.SetBinding(global::Talsafen.Controls.FloatingPlaceholderElement.PlaceholderProperty, ((global::Xamarin.Forms.Xaml.IMarkupExtension<global::Xamarin.Forms.BindingBase>)labelBinding).ProvideValue(null));
+				entry.SetBinding(FloatingPlaceholderElement.PlaceholderProperty, ((IMarkupExtension<BindingBase>)labelBinding).ProvideValue(null));
 				isVisibleBinding.Path = "IsVisible";
-				entry.SetBinding(global::Xamarin.Forms.VisualElement.IsVisibleProperty, ((global::Xamarin.Forms.Xaml.IMarkupExtension<global::Xamarin.Forms.BindingBase>)isVisibleBinding).ProvideValue(null));
+				entry.SetBinding(VisualElement.IsVisibleProperty, ((IMarkupExtension<BindingBase>)isVisibleBinding).ProvideValue(null));
 				fieldBinding.Path = ".";
-				entry.SetBinding(global::Talsafen.Controls.ValidatableElement.EnrollmentFieldProperty, ((global::Xamarin.Forms.Xaml.IMarkupExtension<global::Xamarin.Forms.BindingBase>)fieldBinding).ProvideValue(null));
+				entry.SetBinding(ValidatableElement.EnrollmentFieldProperty, ((IMarkupExtension<BindingBase>)fieldBinding).ProvideValue(null));
 				errorTextBinding.Path = "ErrorText";
-				entry.SetBinding(global::Talsafen.Controls.ValidatableElement.ErrorTextProperty, ((global::Xamarin.Forms.Xaml.IMarkupExtension<global::Xamarin.Forms.BindingBase>)errorTextBinding).ProvideValue(null));
+				entry.SetBinding(ValidatableElement.ErrorTextProperty, ((IMarkupExtension<BindingBase>)errorTextBinding).ProvideValue(null));
 				isEnabledBinding.Path = "IsEnabled";
-				entry.SetBinding(global::Xamarin.Forms.VisualElement.IsEnabledProperty, ((global::Xamarin.Forms.Xaml.IMarkupExtension<global::Xamarin.Forms.BindingBase>)isEnabledBinding).ProvideValue(null));
+				entry.SetBinding(VisualElement.IsEnabledProperty, ((IMarkupExtension<BindingBase>)isEnabledBinding).ProvideValue(null));
 				// The phone field has a fixed limit of 12 characters, unlike the card number
 				// field, whose limit is bound to the page.
-				entry.SetValue(global::Talsafen.Controls.FloatingPlaceholderEntry.MaxLengthProperty, 12);
+				entry.SetValue(FloatingPlaceholderEntry.MaxLengthProperty, 12);
 				// Telephone is parsed from its string form with the invariant culture, so device
 				// locale does not affect which keyboard is chosen.
-				entry.SetValue(global::Talsafen.Controls.FloatingPlaceholderEntry.KeyboardProperty, new global::Xamarin.Forms.KeyboardTypeConverter().ConvertFromInvariantString("Telephone"));
+				entry.SetValue(FloatingPlaceholderEntry.KeyboardProperty, new KeyboardTypeConverter().ConvertFromInvariantString("Telephone"));
 				return entry;
 			}
 		}
@@ -438,63 +442,63 @@ namespace Talsafen.Views
 
 			internal object LoadDataTemplate()
 			{
-				global::Xamarin.Forms.Xaml.BindingExtension labelBinding;
-				global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(labelBinding = new global::Xamarin.Forms.Xaml.BindingExtension(), new global::System.Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", global::System.UriKind.RelativeOrAbsolute), 101, 39);
-				global::Xamarin.Forms.Xaml.BindingExtension dateBinding;
-				global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(dateBinding = new global::Xamarin.Forms.Xaml.BindingExtension(), new global::System.Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", global::System.UriKind.RelativeOrAbsolute), 102, 15);
-				global::Xamarin.Forms.Xaml.BindingExtension isVisibleBinding;
-				global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(isVisibleBinding = new global::Xamarin.Forms.Xaml.BindingExtension(), new global::System.Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", global::System.UriKind.RelativeOrAbsolute), 103, 15);
-				global::Xamarin.Forms.Xaml.BindingExtension isEnabledBinding;
-				global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(isEnabledBinding = new global::Xamarin.Forms.Xaml.BindingExtension(), new global::System.Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", global::System.UriKind.RelativeOrAbsolute), 104, 15);
-				global::Xamarin.Forms.Xaml.BindingExtension fieldBinding;
-				global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(fieldBinding = new global::Xamarin.Forms.Xaml.BindingExtension(), new global::System.Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", global::System.UriKind.RelativeOrAbsolute), 105, 15);
-				global::Xamarin.Forms.Xaml.BindingExtension errorTextBinding;
-				global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(errorTextBinding = new global::Xamarin.Forms.Xaml.BindingExtension(), new global::System.Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", global::System.UriKind.RelativeOrAbsolute), 106, 15);
-				global::Xamarin.Forms.Xaml.ReferenceExtension pageReference;
-				global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(pageReference = new global::Xamarin.Forms.Xaml.ReferenceExtension(), new global::System.Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", global::System.UriKind.RelativeOrAbsolute), 109, 15);
-				global::Xamarin.Forms.Xaml.BindingExtension maximumDateBinding;
-				global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(maximumDateBinding = new global::Xamarin.Forms.Xaml.BindingExtension(), new global::System.Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", global::System.UriKind.RelativeOrAbsolute), 109, 15);
-				global::Talsafen.Controls.FloatingTitleDatePicker datePicker;
-				global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(datePicker = new global::Talsafen.Controls.FloatingTitleDatePicker(), new global::System.Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", global::System.UriKind.RelativeOrAbsolute), 101, 6);
-				global::Xamarin.Forms.Internals.NameScope nameScope = new global::Xamarin.Forms.Internals.NameScope();
+				BindingExtension labelBinding;
+				VisualDiagnostics.RegisterSourceInfo(labelBinding = new BindingExtension(), new Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", UriKind.RelativeOrAbsolute), 101, 39);
+				BindingExtension dateBinding;
+				VisualDiagnostics.RegisterSourceInfo(dateBinding = new BindingExtension(), new Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", UriKind.RelativeOrAbsolute), 102, 15);
+				BindingExtension isVisibleBinding;
+				VisualDiagnostics.RegisterSourceInfo(isVisibleBinding = new BindingExtension(), new Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", UriKind.RelativeOrAbsolute), 103, 15);
+				BindingExtension isEnabledBinding;
+				VisualDiagnostics.RegisterSourceInfo(isEnabledBinding = new BindingExtension(), new Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", UriKind.RelativeOrAbsolute), 104, 15);
+				BindingExtension fieldBinding;
+				VisualDiagnostics.RegisterSourceInfo(fieldBinding = new BindingExtension(), new Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", UriKind.RelativeOrAbsolute), 105, 15);
+				BindingExtension errorTextBinding;
+				VisualDiagnostics.RegisterSourceInfo(errorTextBinding = new BindingExtension(), new Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", UriKind.RelativeOrAbsolute), 106, 15);
+				ReferenceExtension pageReference;
+				VisualDiagnostics.RegisterSourceInfo(pageReference = new ReferenceExtension(), new Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", UriKind.RelativeOrAbsolute), 109, 15);
+				BindingExtension maximumDateBinding;
+				VisualDiagnostics.RegisterSourceInfo(maximumDateBinding = new BindingExtension(), new Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", UriKind.RelativeOrAbsolute), 109, 15);
+				FloatingTitleDatePicker datePicker;
+				VisualDiagnostics.RegisterSourceInfo(datePicker = new FloatingTitleDatePicker(), new Uri(@"Views/LightInfoPopupPage.xaml" + ";assembly=" + @"Talsafen", UriKind.RelativeOrAbsolute), 101, 6);
+				NameScope nameScope = new NameScope();
 				// As with the entries, each picker gets its own name scope so row names stay
 				// separate.
-				global::Xamarin.Forms.Internals.NameScope.SetNameScope(datePicker, nameScope);
+				NameScope.SetNameScope(datePicker, nameScope);
 				labelBinding.Path = "Label";
-				datePicker.SetBinding(global::Talsafen.Controls.FloatingPlaceholderElement.PlaceholderProperty, ((global::Xamarin.Forms.Xaml.IMarkupExtension<global::Xamarin.Forms.BindingBase>)labelBinding).ProvideValue(null));
+				datePicker.SetBinding(FloatingPlaceholderElement.PlaceholderProperty, ((IMarkupExtension<BindingBase>)labelBinding).ProvideValue(null));
 				dateBinding.Path = "Value";
 				// Value must be convertible to a date for this binding; the same Value path feeds
 				// a text field in the other templates.
-				datePicker.SetBinding(global::Talsafen.Controls.FloatingTitleDatePicker.DateProperty, ((global::Xamarin.Forms.Xaml.IMarkupExtension<global::Xamarin.Forms.BindingBase>)dateBinding).ProvideValue(null));
+				datePicker.SetBinding(FloatingTitleDatePicker.DateProperty, ((IMarkupExtension<BindingBase>)dateBinding).ProvideValue(null));
 				isVisibleBinding.Path = "IsVisible";
-				datePicker.SetBinding(global::Xamarin.Forms.VisualElement.IsVisibleProperty, ((global::Xamarin.Forms.Xaml.IMarkupExtension<global::Xamarin.Forms.BindingBase>)isVisibleBinding).ProvideValue(null));
+				datePicker.SetBinding(VisualElement.IsVisibleProperty, ((IMarkupExtension<BindingBase>)isVisibleBinding).ProvideValue(null));
 				isEnabledBinding.Path = "IsEnabled";
-				datePicker.SetBinding(global::Xamarin.Forms.VisualElement.IsEnabledProperty, ((global::Xamarin.Forms.Xaml.IMarkupExtension<global::Xamarin.Forms.BindingBase>)isEnabledBinding).ProvideValue(null));
+				datePicker.SetBinding(VisualElement.IsEnabledProperty, ((IMarkupExtension<BindingBase>)isEnabledBinding).ProvideValue(null));
 				fieldBinding.Path = ".";
-				datePicker.SetBinding(global::Talsafen.Controls.ValidatableElement.EnrollmentFieldProperty, ((global::Xamarin.Forms.Xaml.IMarkupExtension<global::Xamarin.Forms.BindingBase>)fieldBinding).ProvideValue(null));
+				datePicker.SetBinding(ValidatableElement.EnrollmentFieldProperty, ((IMarkupExtension<BindingBase>)fieldBinding).ProvideValue(null));
 				errorTextBinding.Path = "ErrorText";
-				datePicker.SetBinding(global::Talsafen.Controls.ValidatableElement.ErrorTextProperty, ((global::Xamarin.Forms.Xaml.IMarkupExtension<global::Xamarin.Forms.BindingBase>)errorTextBinding).ProvideValue(null));
+				datePicker.SetBinding(ValidatableElement.ErrorTextProperty, ((IMarkupExtension<BindingBase>)errorTextBinding).ProvideValue(null));
 				// The title colour is fixed to black here and is not bound to the item.
-				datePicker.SetValue(global::Talsafen.Controls.FloatingPlaceholderElement.TitleTextColorProperty, global::Xamarin.Forms.Color.Black);
+				datePicker.SetValue(FloatingPlaceholderElement.TitleTextColorProperty, Color.Black);
 				// The earliest date is a fixed tick count set on each picker, not bound, so
 				// changing it means editing this constant.
-				datePicker.SetValue(global::Talsafen.Controls.FloatingTitleDatePicker.MinimumDateProperty, new global::System.DateTime(608732928000000000L));
+				datePicker.SetValue(FloatingTitleDatePicker.MinimumDateProperty, new DateTime(608732928000000000L));
 				pageReference.Name = "PageLightInfo";
-				global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider serviceProvider = new global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider();
+				XamlServiceProvider serviceProvider = new XamlServiceProvider();
 				int parentCount;
 				// Same layout as the phone template: binding extension, date picker, then the
 				// parent chain. The PageLightInfo name is found by walking outward from the
 				// picker.
 				object[] objectAndParents = new object[(parentCount = parentValues.Length) + 2];
-				global::System.Array.Copy(parentValues, 0, objectAndParents, 2, parentCount);
+				Array.Copy(parentValues, 0, objectAndParents, 2, parentCount);
 				objectAndParents[0] = maximumDateBinding;
 				objectAndParents[1] = datePicker;
 				// Source is named as the target property so the reference extension resolves
 				// PageLightInfo as the value for the binding's Source.
-				global::Xamarin.Forms.Xaml.Internals.SimpleValueTargetProvider valueTargetProvider = new global::Xamarin.Forms.Xaml.Internals.SimpleValueTargetProvider(objectAndParents, global::System.Reflection.RuntimeReflectionExtensions.GetRuntimeProperty(typeof(global::Xamarin.Forms.Xaml.BindingExtension), "Source"), nameScope);
-				serviceProvider.Add(typeof(global::Xamarin.Forms.Xaml.IProvideValueTarget), valueTargetProvider);
-				serviceProvider.Add(typeof(global::Xamarin.Forms.Xaml.IReferenceProvider), valueTargetProvider);
-				global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver namespaceResolver = new global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver();
+				SimpleValueTargetProvider valueTargetProvider = new SimpleValueTargetProvider(objectAndParents, typeof(BindingExtension).GetRuntimeProperty("Source"), nameScope);
+				serviceProvider.Add(typeof(IProvideValueTarget), valueTargetProvider);
+				serviceProvider.Add(typeof(IReferenceProvider), valueTargetProvider);
+				XmlNamespaceResolver namespaceResolver = new XmlNamespaceResolver();
 				namespaceResolver.Add("", "http://xamarin.com/schemas/2014/forms");
 				namespaceResolver.Add("x", "http://schemas.microsoft.com/winfx/2009/xaml");
 				namespaceResolver.Add("mrt", "clr-namespace:Talsafen.Resx");
@@ -505,16 +509,16 @@ namespace Talsafen.Views
 				namespaceResolver.Add("selectors", "clr-namespace:Talsafen.DataTemplateSelectors");
 				namespaceResolver.Add("converters", "clr-namespace:Talsafen.Converters;assembly=Talsafen");
 				namespaceResolver.Add("f9p", "clr-namespace:Forms9Patch;assembly=Forms9Patch");
-				serviceProvider.Add(typeof(global::Xamarin.Forms.Xaml.IXamlTypeResolver), new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(namespaceResolver, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(LightInfoPopupPage.DateTemplateLoader)).Assembly));
-				serviceProvider.Add(typeof(global::Xamarin.Forms.Xaml.IXmlLineInfoProvider), new global::Xamarin.Forms.Xaml.Internals.XmlLineInfoProvider(new global::Xamarin.Forms.Xaml.XmlLineInfo(109, 15)));
+				serviceProvider.Add(typeof(IXamlTypeResolver), new XamlTypeResolver(namespaceResolver, typeof(DateTemplateLoader).GetTypeInfo().Assembly));
+				serviceProvider.Add(typeof(IXmlLineInfoProvider), new XmlLineInfoProvider(new XmlLineInfo(109, 15)));
 				// The reference has to resolve before the binding is built. Source is read when
 				// ProvideValue runs, so setting it later would have no effect on the picker.
-				maximumDateBinding.Source = ((global::Xamarin.Forms.Xaml.IMarkupExtension)pageReference).ProvideValue(serviceProvider);
+				maximumDateBinding.Source = ((IMarkupExtension)pageReference).ProvideValue(serviceProvider);
 				// MaximumDate comes from the page's binding context, not from the list item. Every
 				// row's picker shares the page's upper bound, while the item supplies the other
 				// values.
 				maximumDateBinding.Path = "BindingContext.MaximumDate";
-				datePicker.SetBinding(global::Talsafen.Controls.FloatingTitleDatePicker.MaximumDateProperty, ((global::Xamarin.Forms.Xaml.IMarkupExtension<global::Xamarin.Forms.BindingBase>)maximumDateBinding).ProvideValue(null));
+				datePicker.SetBinding(FloatingTitleDatePicker.MaximumDateProperty, ((IMarkupExtension<BindingBase>)maximumDateBinding).ProvideValue(null));
 				return datePicker;
 			}
 		}
