@@ -127,10 +127,10 @@ namespace Talsafen.Views
             var emailTemplate = CreateEmailEntryTemplate();
             resources.Add("EmailTemplate", emailTemplate);
 
-            var zipProvidenceTemplate = new DataTemplate(LoadUpperCaseDataTemplate);
+            var zipProvidenceTemplate = new DataTemplate(CreateZipEntry);
             resources.Add("ZipProvidenceTemplate", zipProvidenceTemplate);
 
-            var zipTemplate = new DataTemplate(LoadDataTemplate);
+            var zipTemplate = new DataTemplate(CreateNumericZipEntry);
             resources.Add("ZipTemplate", zipTemplate);
 
             var enrollmentFieldTemplateSelector = new EnrollmentFieldTemplateSelector
@@ -583,7 +583,7 @@ namespace Talsafen.Views
         /// Builds one input field for a form-field model; the model becomes the binding context
         /// when the view is used as a data template.
         /// </summary>
-        private object LoadUpperCaseDataTemplate( )
+        private object CreateZipEntry( )
         {
             FloatingPlaceholderEntry view = new FloatingPlaceholderEntry()
             {
@@ -624,7 +624,7 @@ namespace Talsafen.Views
         /// Same bindings as the upper-case variant; only the length limit and keyboard differ, so
         /// binding changes must be made in both methods.
         /// </summary>
-        private object LoadDataTemplate( )
+        private object CreateNumericZipEntry( )
         {
             FloatingPlaceholderEntry view = new FloatingPlaceholderEntry()
             {
