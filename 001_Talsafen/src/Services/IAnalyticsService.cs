@@ -14,6 +14,6 @@ namespace Talsafen.Services
     /// </summary>
     void LogEvent(string eventId, IDictionary<string, string> parameters);
     void SetUserProperty(string propertyName, string value);
-    void TrackScreeen(string screenName, string screenClass = null);
+    void TrackScreen(string screenName, string screenClass = null);
   }
 }

@@ -48,7 +48,7 @@ namespace Talsafen.ViewModels {
 			if( parameters.ContainsKey( "club" ) ) {
 				this.Club = parameters.GetValue<Club>( "club" );
 			}
-			AnalyticsService.TrackScreeen( "Club Details Page", "ClubDetailsPage.xaml" );
+			AnalyticsService.TrackScreen( "Club Details Page", "ClubDetailsPage.xaml" );
 		}
 	}
 }

@@ -378,7 +378,7 @@ namespace Talsafen.ViewModels
         {
             base.OnIsActive();
 
-            AnalyticsService.TrackScreeen("Enrollment Page", "EnrollmentPage.xaml");
+            AnalyticsService.TrackScreen("Enrollment Page", "EnrollmentPage.xaml");
 
             // Defaults the prefix to the first entry each time the page becomes active, or null
             // when there are no prefixes.

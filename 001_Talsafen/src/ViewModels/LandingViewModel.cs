@@ -108,7 +108,7 @@ namespace Talsafen.ViewModels
 		public override async void OnAppearing()
 		{
 			base.OnAppearing();
-			AnalyticsService.TrackScreeen("Landing Page", "LandingPage.xaml");
+			AnalyticsService.TrackScreen("Landing Page", "LandingPage.xaml");
 			await _programPropertiesService.UpdateProperties();
 
             // Kiosks never log in from saved details, because a shared tablet must not reopen the

@@ -355,7 +355,7 @@ namespace Talsafen.ViewModels
                 {
                     { "source", Resx.Settings.ExternalTermsUrl }
                 };
-                AnalyticsService.TrackScreeen("Light Info Popup Page", "LightInfoPopupPage.xaml");
+                AnalyticsService.TrackScreen("Light Info Popup Page", "LightInfoPopupPage.xaml");
                 await NavigationService.NavigateAsync("webPopup", parameters);
             }
             else

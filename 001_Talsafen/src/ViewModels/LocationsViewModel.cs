@@ -408,7 +408,7 @@ namespace Talsafen.ViewModels
             // is restored on leaving the page, because the setting is application-wide.
             Xamarin.Forms.Application.Current.On<Android>().UseWindowSoftInputModeAdjust(WindowSoftInputModeAdjust.Pan);
 
-            AnalyticsService.TrackScreeen( "Locations Page", "LocationsPage.xaml");
+            AnalyticsService.TrackScreen( "Locations Page", "LocationsPage.xaml");
 
             // Each time the page becomes active it recenters on the current position, replacing
             // whatever region was shown before.

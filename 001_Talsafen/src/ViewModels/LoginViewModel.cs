@@ -432,7 +432,7 @@ namespace Talsafen.ViewModels
         public override void OnAppearing()
         {
             base.OnAppearing();
-            AnalyticsService.TrackScreeen("Login Page", "LoginPage.xaml");
+            AnalyticsService.TrackScreen("Login Page", "LoginPage.xaml");
             ShowBrandedLogo = true;
             // Kiosk observers are registered only on iOS tablets. Swipe listening starts only when
             // the device is already in kiosk mode.

@@ -47,7 +47,7 @@ namespace Talsafen.ViewModels
         {
             base.OnAppearing();
 
-            AnalyticsService.TrackScreeen("Wallet Modal", "WalletPopupPage.xaml");
+            AnalyticsService.TrackScreen("Wallet Modal", "WalletPopupPage.xaml");
         }
     }
 }

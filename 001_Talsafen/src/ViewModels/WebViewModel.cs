@@ -197,7 +197,7 @@ namespace Talsafen.ViewModels
                 this.Title = title;
             }
 
-            AnalyticsService.TrackScreeen("Web Page - " + Title, "WebPage.xaml");
+            AnalyticsService.TrackScreen("Web Page - " + Title, "WebPage.xaml");
 
             if (!parameters.TryGetValue("source", out string source))
             {

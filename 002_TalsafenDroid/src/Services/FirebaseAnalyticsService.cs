@@ -49,7 +49,7 @@ namespace Talsafen.Droid.Services
             instance.SetUserProperty(propertyName, value);
         }
 
-        public void TrackScreeen(string screenName, string screenClass = null)
+        public void TrackScreen(string screenName, string screenClass = null)
         {
             var instance = FirebaseAnalytics.GetInstance(Platform.AppContext);
 
