@@ -62,7 +62,7 @@ namespace Talsafen.Droid
             ICrashLog log = app.Container.Resolve<ICrashLog>();
             // The flag is set on each launch, before the handlers below are attached, so crashes
             // from earlier runs can be reported.
-            log.NotityCrashLogsExist( true );
+            log.NotifyCrashLogsExist( true );
             AppDomain.CurrentDomain.UnhandledException += log.CurrentDomainOnUnhandledException;
             TaskScheduler.UnobservedTaskException += log.TaskSchedulerOnUnobservedTaskException;
 

@@ -108,7 +108,7 @@ namespace Talsafen.Exceptions
         /// Copies all logs to the clipboard and asks whether to delete them. Cancelling turns the
         /// notifications off. It does nothing unless the developer preference is on.
         /// </summary>
-        public void NotityCrashLogsExist(bool calledWhileUiIsBusy)
+        public void NotifyCrashLogsExist(bool calledWhileUiIsBusy)
         {
             try
             {

@@ -15,7 +15,7 @@ namespace Talsafen.Exceptions
 		/// <summary>
 		/// The flag tells the implementation that the UI is busy, so any prompt may need deferring.
 		/// </summary>
-		void NotityCrashLogsExist(bool calledWhileUiIsBusy);
+		void NotifyCrashLogsExist(bool calledWhileUiIsBusy);
 		void TaskSchedulerOnUnobservedTaskException(
 						object sender, UnobservedTaskExceptionEventArgs unobservedTaskExceptionEventArgs);
 	}

@@ -232,7 +232,7 @@ namespace Talsafen.ViewModels
                     _crashLog.DevNotificationsEnabled = result.Ok;
                     // Quick check for crash logs
                     if (result.Ok)
-                        _crashLog.NotityCrashLogsExist(false);
+                        _crashLog.NotifyCrashLogsExist(false);
                 }
             });
         }
