@@ -8,7 +8,7 @@ namespace Talsafen.Services
         bool IsKiosk { get;}
         
         // Register for GuidedAccessDidChangeNotification
-        void RegisterGuidedAccessDidChangeNotification( Action guidedAcessChanged);
+        void RegisterGuidedAccessDidChangeNotification( Action guidedAccessChanged);
 
         // UnRegister for GuidedAccessDidChangeNotification
         void UnregisterGuidedAccessDidChangeObserver();

@@ -30,6 +30,6 @@ namespace Talsafen.Services
 
         Task<ResponseObj<Position>> TryGetGpsPosition<T>(T permission) where T : BasePermission;
 
-        void Show_GpsWarning(ResponseObj<Position> locationResponse, BasePermission permission, string msg, System.Action aditionalAction = null);
+        void Show_GpsWarning(ResponseObj<Position> locationResponse, BasePermission permission, string msg, System.Action additionalAction = null);
     }
 }

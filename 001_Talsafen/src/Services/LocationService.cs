@@ -274,7 +274,7 @@ namespace Talsafen.Services
         }
 
 
-        public void Show_GpsWarning(ResponseObj<Position> locationResponse, Permissions.BasePermission permission, string msg, Action aditionalAction=null)
+        public void Show_GpsWarning(ResponseObj<Position> locationResponse, Permissions.BasePermission permission, string msg, Action additionalAction=null)
         {
                     var args = new PopUpArgs
                     {
@@ -296,19 +296,19 @@ namespace Talsafen.Services
                             a = _navigationService.GoBackAsync();
                             AppInfo.ShowSettingsUI();
 
-                            aditionalAction?.Invoke();
+                            additionalAction?.Invoke();
                         });
                         args.CancelText = Resx.Strings.GlobalCancelButton;
                     }
 
             // When an extra action is given, it runs on cancel or a background tap as well, so it
             // fires however the popup is dismissed.
-            if(aditionalAction != null)
+            if(additionalAction != null)
             {
                 args.CancelCommand = new Xamarin.Forms.Command<object>(a =>
                 {
                     a = _navigationService.GoBackAsync();
-                    aditionalAction?.Invoke();
+                    additionalAction?.Invoke();
                 });
                 args.BackgroundClickedCommand = args.CancelCommand;
             }

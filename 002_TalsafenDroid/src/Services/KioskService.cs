@@ -10,7 +10,7 @@ namespace Talsafen.Droid.Services
     {
         public bool IsKiosk => false;
 
-        public void RegisterGuidedAccessDidChangeNotification(Action guidedAcessChanged)
+        public void RegisterGuidedAccessDidChangeNotification(Action guidedAccessChanged)
         {
         }
         public void RegisterUniMagNotifications(Action<string> receivedData)
