@@ -10,41 +10,41 @@ namespace Talsafen.Extensions
         /// Only scrolling further down than the furthest point reached so far marks more offers as
         /// shown. ShownN is the index of the first child not yet marked.
         /// </summary>
-        public static void Offers_Scrolled(this IOffersView me, object sender, ScrolledEventArgs e)
+        public static void Offers_Scrolled(this IOffersView offersView, object sender, ScrolledEventArgs e)
         {
-            if (me.ShownY >= e.ScrollY)
+            if (offersView.ShownY >= e.ScrollY)
                 return;
 
-            int n = me.ShownN;
-            while (n< me.FlexView.Children.Count)
+            int n = offersView.ShownN;
+            while (n< offersView.FlexView.Children.Count)
             {
-                View view = me.FlexView.Children[n];
+                View view = offersView.FlexView.Children[n];
                 // A child counts as shown once its top is above the scroll position, adjusted by
                 // ScrollY_Offset.
-                if (e.ScrollY - me.ScrollY_Offset < view.Bounds.Y)
+                if (e.ScrollY - offersView.ScrollY_Offset < view.Bounds.Y)
                     break;
                 var offer = view.BindingContext as IOffer;
                 offer.TrackingStatus |= OffersService.TrackingFlag.Shown;
 
                 // Also marks the next child, for two-column rows. The loop can then step two
                 // indices per pass.
-                if (n++ < me.FlexView.Children.Count - 1)
+                if (n++ < offersView.FlexView.Children.Count - 1)
                 {
 
-                    view = me.FlexView.Children[n++];
+                    view = offersView.FlexView.Children[n++];
                     offer = view.BindingContext as IOffer;
                     offer.TrackingStatus |= OffersService.TrackingFlag.Shown;
                 }
             }
 
-            if (me.ShownN < n)
+            if (offersView.ShownN < n)
             {
-                me.ShownN = n;
+                offersView.ShownN = n;
                 // A short delay lets several scroll events share one tracking upload.
-                me.OffersService.ScheduleTrackOffersOnBackGround(2000);
+                offersView.OffersService.ScheduleTrackOffersOnBackGround(2000);
             }
 
-            me.ShownY = e.ScrollY;
+            offersView.ShownY = e.ScrollY;
         }
     }
 }
